@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace InventoryPlus
+{
+    public partial class App : Application
+    {
+    }
+}

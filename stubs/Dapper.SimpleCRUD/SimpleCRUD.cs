@@ -1,0 +1,288 @@
+// Stand-in written for this project (InventoryPlus): it replaces the Dapper.SimpleCRUD library,
+// which is not served here, and was written from its callers. It has only what the project
+// calls, and builds its SQL for SQLite. Values always travel as Dapper parameters; only table and
+// column names, taken from the entity classes, are put into the SQL text.
+//
+// How an entity class maps onto its table:
+// - Table: [Table("x")] on the class (inherited by subclasses), else the class name.
+// - Columns: public instance properties, not indexers, with a public getter and a public setter,
+//   whose type is simple (primitives, enums, string, decimal, DateTime, DateTimeOffset, Guid,
+//   TimeSpan, byte[] and their nullables). Collections and other classes are skipped, and so is
+//   a property with no setter (such as Items.selling_rate): it is never written nor read.
+// - [Column("name")] maps the property to that column; selects say "[name] as [Property]" so
+//   Dapper maps the value back (e.g. [Column("rowid")] on Id).
+// - Editable(false), from Dapper or from System.ComponentModel.DataAnnotations (Items and
+//   Heads_groups use the latter), marks a property that is not a table column (e.g.
+//   UsersRole.DisplayName, General_Ledger.Head, Custom_field_master.fldval): it is left out of
+//   inserts, updates AND selects, since a select must not ask for a column that does not exist.
+//   Such properties are filled by hand-written queries instead.
+// - Key: the property with [Dapper.Key], else the property named Id (any case). An integer key
+//   is left out of inserts: SQLite assigns the rowid, Insert returns it and also stores it in the
+//   key property.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+
+namespace Dapper
+{
+    public static class SimpleCRUD
+    {
+        /// <summary>SQL dialects this stand-in can build SQL for; the project only uses SQLite.</summary>
+        public enum Dialect
+        {
+            SQLite
+        }
+
+        private static readonly ConcurrentDictionary<Type, EntityMap> Maps = new ConcurrentDictionary<Type, EntityMap>();
+
+        /// <summary>Chooses the SQL dialect. Only SQLite is supported.</summary>
+        public static void SetDialect(Dialect dialect)
+        {
+            if (dialect != Dialect.SQLite)
+                throw new NotSupportedException("This Dapper.SimpleCRUD stand-in only builds SQL for SQLite.");
+        }
+
+        /// <summary>Returns the row whose key equals id, or null (default) when there is none.</summary>
+        public static T Get<T>(this IDbConnection connection, object id, IDbTransaction transaction = null, int? commandTimeout = null)
+        {
+            EntityMap map = MapOf(typeof(T));
+            string sql = SelectSql(map) + " where " + Quote(map.RequireKey().Column) + " = @id";
+            return connection.Query<T>(sql, new { id }, transaction, true, commandTimeout).FirstOrDefault();
+        }
+
+        /// <summary>Returns every row of the table.</summary>
+        public static IEnumerable<T> GetList<T>(this IDbConnection connection)
+        {
+            return connection.Query<T>(SelectSql(MapOf(typeof(T))));
+        }
+
+        /// <summary>
+        /// Returns the rows matching an anonymous object: new { Group_Id = 5, type = "O" } gives
+        /// "where [Group_Id] = @Group_Id and [type] = @type"; a null value gives "[col] is null".
+        /// A name that matches a property of T (any case) uses that property's column name.
+        /// </summary>
+        public static IEnumerable<T> GetList<T>(this IDbConnection connection, object whereConditions, IDbTransaction transaction = null, int? commandTimeout = null)
+        {
+            EntityMap map = MapOf(typeof(T));
+            DynamicParameters parameters = new DynamicParameters();
+            string sql = SelectSql(map) + WhereSql(map, whereConditions, parameters);
+            return connection.Query<T>(sql, parameters, transaction, true, commandTimeout);
+        }
+
+        /// <summary>
+        /// Returns the rows matching conditions, text appended after "select ... from [table]"
+        /// (it starts with "where", may add "order by"/"limit", or is empty), with its @names
+        /// taken from parameters.
+        /// </summary>
+        public static IEnumerable<T> GetList<T>(this IDbConnection connection, string conditions, object parameters = null, IDbTransaction transaction = null, int? commandTimeout = null)
+        {
+            string sql = SelectSql(MapOf(typeof(T))) + " " + (conditions ?? "");
+            return connection.Query<T>(sql, parameters, transaction, true, commandTimeout);
+        }
+
+        /// <summary>Counts the rows matching conditions (as in GetList; empty counts all rows).</summary>
+        public static int RecordCount<T>(this IDbConnection connection, string conditions = "", object parameters = null, IDbTransaction transaction = null, int? commandTimeout = null)
+        {
+            string sql = "select count(1) from " + Quote(MapOf(typeof(T)).Table) + " " + (conditions ?? "");
+            return connection.ExecuteScalar<int>(sql, parameters, transaction, commandTimeout);
+        }
+
+        /// <summary>
+        /// Inserts the entity and returns the rowid SQLite gave the new row
+        /// (select last_insert_rowid()). An integer key is left out of the insert and set to
+        /// that id on the entity.
+        /// </summary>
+        public static long? Insert<TEntity>(this IDbConnection connection, TEntity entityToInsert, IDbTransaction transaction = null, int? commandTimeout = null)
+        {
+            if (entityToInsert == null) throw new ArgumentNullException(nameof(entityToInsert));
+            EntityMap map = MapOf(entityToInsert.GetType());
+            bool autoKey = map.Key != null && IsInteger(map.Key.Property.PropertyType);
+            List<ColumnMap> columns = map.Columns.Where(c => !(autoKey && c == map.Key)).ToList();
+
+            StringBuilder sql = new StringBuilder("insert into ").Append(Quote(map.Table));
+            if (columns.Count == 0)
+                sql.Append(" default values");
+            else
+                sql.Append(" (").Append(string.Join(", ", columns.Select(c => Quote(c.Column))))
+                   .Append(") values (").Append(string.Join(", ", columns.Select(c => "@" + c.Property.Name))).Append(")");
+            sql.Append("; select last_insert_rowid()");
+
+            long id = connection.ExecuteScalar<long>(sql.ToString(), ParametersOf(entityToInsert, columns), transaction, commandTimeout);
+            if (autoKey)
+            {
+                Type keyType = Nullable.GetUnderlyingType(map.Key.Property.PropertyType) ?? map.Key.Property.PropertyType;
+                map.Key.Property.SetValue(entityToInsert, Convert.ChangeType(id, keyType));
+            }
+            return id;
+        }
+
+        /// <summary>Writes every column but the key to the row with the entity's key; returns rows affected.</summary>
+        public static int Update<TEntity>(this IDbConnection connection, TEntity entityToUpdate, IDbTransaction transaction = null, int? commandTimeout = null)
+        {
+            if (entityToUpdate == null) throw new ArgumentNullException(nameof(entityToUpdate));
+            EntityMap map = MapOf(entityToUpdate.GetType());
+            ColumnMap key = map.RequireKey();
+            List<ColumnMap> columns = map.Columns.Where(c => c != key).ToList();
+            if (columns.Count == 0) return 0;
+
+            string sql = "update " + Quote(map.Table) + " set "
+                + string.Join(", ", columns.Select(c => Quote(c.Column) + " = @" + c.Property.Name))
+                + " where " + Quote(key.Column) + " = @" + key.Property.Name;
+            columns.Add(key);
+            return connection.Execute(sql, ParametersOf(entityToUpdate, columns), transaction, commandTimeout);
+        }
+
+        /// <summary>Deletes the row with the entity's key; returns rows affected.</summary>
+        public static int Delete<T>(this IDbConnection connection, T entityToDelete, IDbTransaction transaction = null, int? commandTimeout = null)
+        {
+            if (entityToDelete == null) throw new ArgumentNullException(nameof(entityToDelete));
+            EntityMap map = MapOf(entityToDelete.GetType());
+            ColumnMap key = map.RequireKey();
+            string sql = "delete from " + Quote(map.Table) + " where " + Quote(key.Column) + " = @id";
+            return connection.Execute(sql, new { id = key.Property.GetValue(entityToDelete) }, transaction, commandTimeout);
+        }
+
+        /// <summary>Deletes the row of table T whose key equals id; returns rows affected.</summary>
+        public static int Delete<T>(this IDbConnection connection, object id, IDbTransaction transaction = null, int? commandTimeout = null)
+        {
+            EntityMap map = MapOf(typeof(T));
+            string sql = "delete from " + Quote(map.Table) + " where " + Quote(map.RequireKey().Column) + " = @id";
+            return connection.Execute(sql, new { id }, transaction, commandTimeout);
+        }
+
+        // ---- mapping ------------------------------------------------------------------------
+
+        private sealed class ColumnMap
+        {
+            public PropertyInfo Property;
+            public string Column;
+        }
+
+        private sealed class EntityMap
+        {
+            public Type Type;
+            public string Table;
+            public List<ColumnMap> Columns; // every mapped column, the key included
+            public ColumnMap Key;           // null when the class has none
+
+            public ColumnMap RequireKey()
+            {
+                if (Key == null)
+                    throw new InvalidOperationException("Entity " + Type.Name + " has no [Key] property and no property named Id.");
+                return Key;
+            }
+        }
+
+        private static EntityMap MapOf(Type type)
+        {
+            return Maps.GetOrAdd(type, BuildMap);
+        }
+
+        private static EntityMap BuildMap(Type type)
+        {
+            TableAttribute table = type.GetCustomAttribute<TableAttribute>(true);
+            EntityMap map = new EntityMap { Type = type, Table = table != null ? table.Name : type.Name, Columns = new List<ColumnMap>() };
+
+            // Most derived declaration first, so a property re-declared with "new" is mapped once.
+            IEnumerable<PropertyInfo> properties = type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .OrderByDescending(p => Depth(p.DeclaringType));
+            HashSet<string> seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            foreach (PropertyInfo p in properties)
+            {
+                if (!seen.Add(p.Name)) continue;
+                if (p.GetIndexParameters().Length > 0) continue;
+                if (p.GetGetMethod() == null || p.GetSetMethod() == null) continue;
+                if (!IsSimple(p.PropertyType)) continue;
+                if (IsNotEditable(p)) continue;
+                ColumnAttribute column = p.GetCustomAttribute<ColumnAttribute>(true);
+                map.Columns.Add(new ColumnMap { Property = p, Column = column != null ? column.Name : p.Name });
+            }
+            // Columns in declaration order (base class first) reads better in the generated SQL.
+            map.Columns = map.Columns.OrderBy(c => Depth(c.Property.DeclaringType)).ThenBy(c => c.Property.MetadataToken).ToList();
+
+            map.Key = map.Columns.FirstOrDefault(c => c.Property.IsDefined(typeof(KeyAttribute), true))
+                   ?? map.Columns.FirstOrDefault(c => string.Equals(c.Property.Name, "Id", StringComparison.OrdinalIgnoreCase));
+            return map;
+        }
+
+        private static int Depth(Type type)
+        {
+            int depth = 0;
+            for (Type t = type; t != null; t = t.BaseType) depth++;
+            return depth;
+        }
+
+        private static bool IsNotEditable(PropertyInfo p)
+        {
+            EditableAttribute dapper = p.GetCustomAttribute<EditableAttribute>(true);
+            if (dapper != null && !dapper.AllowEdit) return true;
+            System.ComponentModel.DataAnnotations.EditableAttribute annotations =
+                p.GetCustomAttribute<System.ComponentModel.DataAnnotations.EditableAttribute>(true);
+            return annotations != null && !annotations.AllowEdit;
+        }
+
+        private static bool IsSimple(Type type)
+        {
+            Type t = Nullable.GetUnderlyingType(type) ?? type;
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal)
+                || t == typeof(DateTime) || t == typeof(DateTimeOffset) || t == typeof(Guid)
+                || t == typeof(TimeSpan) || t == typeof(byte[]);
+        }
+
+        private static bool IsInteger(Type type)
+        {
+            Type t = Nullable.GetUnderlyingType(type) ?? type;
+            return t == typeof(long) || t == typeof(int) || t == typeof(short) || t == typeof(byte)
+                || t == typeof(ulong) || t == typeof(uint) || t == typeof(ushort) || t == typeof(sbyte);
+        }
+
+        // ---- SQL pieces ---------------------------------------------------------------------
+
+        private static string Quote(string name)
+        {
+            return "[" + name + "]";
+        }
+
+        private static string SelectSql(EntityMap map)
+        {
+            IEnumerable<string> columns = map.Columns.Select(c =>
+                c.Column == c.Property.Name ? Quote(c.Column) : Quote(c.Column) + " as " + Quote(c.Property.Name));
+            return "select " + (map.Columns.Count == 0 ? "*" : string.Join(", ", columns)) + " from " + Quote(map.Table);
+        }
+
+        private static string WhereSql(EntityMap map, object whereConditions, DynamicParameters parameters)
+        {
+            if (whereConditions == null) return "";
+            List<string> terms = new List<string>();
+            foreach (PropertyInfo p in whereConditions.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (p.GetIndexParameters().Length > 0) continue;
+                ColumnMap mapped = map.Columns.FirstOrDefault(c => string.Equals(c.Property.Name, p.Name, StringComparison.OrdinalIgnoreCase));
+                string column = Quote(mapped != null ? mapped.Column : p.Name);
+                object value = p.GetValue(whereConditions);
+                if (value == null)
+                {
+                    terms.Add(column + " is null");
+                }
+                else
+                {
+                    terms.Add(column + " = @" + p.Name);
+                    parameters.Add(p.Name, value);
+                }
+            }
+            return terms.Count == 0 ? "" : " where " + string.Join(" and ", terms);
+        }
+
+        private static DynamicParameters ParametersOf(object entity, IEnumerable<ColumnMap> columns)
+        {
+            DynamicParameters parameters = new DynamicParameters();
+            foreach (ColumnMap c in columns)
+                parameters.Add(c.Property.Name, c.Property.GetValue(entity));
+            return parameters;
+        }
+    }
+}
