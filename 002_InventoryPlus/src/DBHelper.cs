@@ -5,6 +5,7 @@ using DevExpress.Xpf.Grid;
 using System;
 using System.Data;
 using System.Data.SQLite;
+using System.Runtime.InteropServices;
 
 namespace InventoryPlus
 {
@@ -16,6 +17,9 @@ namespace InventoryPlus
         /// </summary>
         private DBHelper()
         {
+            // System.Data.SQLite imports e_sqlite3; the encrypting build SQLite3MC serves it.
+            NativeLibrary.SetDllImportResolver(typeof(SQLiteConnection).Assembly, (name, assembly, path) =>
+                name == "e_sqlite3" ? NativeLibrary.Load("sqlite3mc", assembly, path) : IntPtr.Zero);
 
             SqlMapper.AddTypeHandler<DateTime?>(NullableDateTimeHandler.Default);
             SimpleCRUD.SetDialect(SimpleCRUD.Dialect.SQLite);

@@ -849,7 +849,7 @@ namespace InventoryPlus
                         var result1 = dbConn.Query<dynamic>("PRAGMA table_info(defaults)");
                         if (result1 != null)
                         {
-                            if (result1.Where(s => s.name == "enable_free_sales").Count() == 0) //for old db
+                            if (result1.Where(s => s.name == "enable_free_qty").Count() == 0) //for old db
                             {
                                 dbConn.Execute(@"alter TABLE defaults ADD enable_free_qty BOOLEAN");
                                 dbConn.Execute(@"alter TABLE Stock_register ADD qty_free NUMERIC");
@@ -903,7 +903,7 @@ namespace InventoryPlus
                         var result1 = dbConn.Query<dynamic>("PRAGMA table_info(Sales_header)");
                         if (result1 != null)
                         {
-                            if (result1.Where(s => s.name == "alt_amount_received").Count() == 0) //for old db
+                            if (result1.Where(s => s.name == "alt_net_amount").Count() == 0) //for old db
                             {
                                 dbConn.Execute(@"alter TABLE Sales_invoice ADD fld1 VARCHAR(30)");
                                 dbConn.Execute(@"alter TABLE Sales_invoice ADD fld2 VARCHAR(30)");

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Documents;
 using Dapper;
 using System.Data;
-using Business.Entities.Utils;
 
 namespace InventoryPlus.Helpers
 {

@@ -11,7 +11,7 @@ using Dapper;
 using InventoryPlus.DataSet;
 namespace InventoryPlus.Helpers
 {
-    public class GalneVexFunc
+    public partial class GalneVexFunc
     {
         
         /// <summary>

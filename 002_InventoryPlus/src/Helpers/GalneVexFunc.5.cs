@@ -12,7 +12,7 @@ using Dapper;
 
 namespace InventoryPlus.Helpers
 {
-    public class GalneVexFunc
+    public partial class GalneVexFunc
     {
         /// <summary>
         /// Returns one account's entries between fromDate and toDate, led by an "OB" opening row

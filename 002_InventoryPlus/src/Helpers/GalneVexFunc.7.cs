@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dapper;
-using Common.Enum;
 using Common.Utilities;
 using Entities = Business.Entities.Entities;
 using System.Data.SQLite;
 using NLog;
-using InventoryPlus.Model;
 using InventoryPlus.DataSet;
-using InventoryPlus.Business.Entities.Model;
 
 namespace InventoryPlus.Helpers
 {

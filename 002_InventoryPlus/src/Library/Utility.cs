@@ -31,7 +31,6 @@ using Dapper;
 using InventoryPlus.Views.CustomControl;
 using Microsoft.Win32;
 using NLog.Targets;
-using RegisterInventoryPlus;
 
 namespace InventoryPlus.Library
 {
@@ -470,10 +469,10 @@ namespace InventoryPlus.Library
         public  General_Ledger GetBalanceCash(General_Ledger ledger)
         {
             ledger.balance = 0;
-            // Debit minus credit for this row alone; a negative result is labelled DB and zero or
-            // positive CR.
+            // Debit minus credit for this row alone; a positive result is labelled DB, as in
+            // GetRunningBalanceCash.
             ledger.balance += (ledger.debit ?? 0.00m) - (ledger.credit ?? 0.00m);
-            ledger.type = ledger.balance < 0.00m ? "DB" : "CR";
+            ledger.type = ledger.balance > 0.00m ? "DB" : "CR";
             ledger.balance = Math.Abs(ledger.balance??0.00m);
             return ledger;
         }

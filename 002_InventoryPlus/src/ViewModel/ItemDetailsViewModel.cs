@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
 using Business.Entities;
+using Entities = Business.Entities.Entities;
 using Dapper;
 using Common.Utilities;
 using GalaSoft.MvvmLight;

@@ -1,7 +1,7 @@
 using Business.Entities.Entities;
 using Dapper;
 using GalaSoft.MvvmLight;
-using InventoryPlus.Library.Utility;
+using static InventoryPlus.Library.Utility;
 using LocalResources;
 using ModelBase;
 using NLog;

@@ -2,7 +2,7 @@ using Business.Entities.Entities;
 using Common.Utilities;
 using GalaSoft.MvvmLight;
 using InventoryPlus.DataSet;
-using InventoryPlus.Library.Utility;
+using static InventoryPlus.Library.Utility;
 using LocalResources;
 using NLog;
 using System;

@@ -6,7 +6,7 @@ using GalaSoft.MvvmLight;
 using InventoryPlus.DataSet;
 using InventoryPlus.Helpers;
 using InventoryPlus.Library;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using NLog;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,7 @@ using System.Windows.Input;
 
 using InventoryPlus.ViewModel;
 using InventoryPlus.Library;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using NLog;
 
 namespace InventoryPlus.Views

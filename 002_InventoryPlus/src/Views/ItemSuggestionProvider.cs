@@ -1,6 +1,6 @@
 using AutoComplete.provider;
 using Business.Entities.Entities;
-using InventoryPlus.Library.Utility;
+using static InventoryPlus.Library.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -8,7 +8,7 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using InventoryPlus.Library;
 using Business.Entities.Entities;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 
 namespace InventoryPlus.Views

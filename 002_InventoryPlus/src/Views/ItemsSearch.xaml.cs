@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Business.Entities.Entities;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using InventoryPlus.Helpers;
 using InventoryPlus.Library;
 using System.ServiceModel;

@@ -24,7 +24,7 @@ using InventoryPlus.Helpers;
 using InventoryPlus.Views.Accounts;
 using InventoryPlus.Model.SqliteDataAccess.DataOperations;
 using LocalResources;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using ModelBase;
 #endregion
 

@@ -10,7 +10,7 @@ using InventoryPlus.DataSet;
 using InventoryPlus.Helpers;
 using InventoryPlus.Library;
 using InventoryPlus.ViewModel;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace InventoryPlus.Views.Inventory
 {

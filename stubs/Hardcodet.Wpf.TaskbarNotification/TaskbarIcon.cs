@@ -1,0 +1,185 @@
+// Stand-in for the WPF NotifyIcon library (Hardcodet.Wpf.TaskbarNotification.TaskbarIcon).
+// A plain stand-in written for this project from its callers. No icon is put into the
+// notification area, so the tray mouse events are never raised; a custom balloon is shown in a
+// WPF Popup at the bottom right of the work area, with the BalloonShowing and BalloonClosing
+// routed events raised on it as the balloon's own XAML and code expect.
+using System;
+using System.Windows;
+using System.Windows.Controls.Primitives;
+using System.Windows.Markup;
+using System.Windows.Threading;
+
+[assembly: XmlnsDefinition("http://www.hardcodet.net/taskbar", "Hardcodet.Wpf.TaskbarNotification")]
+[assembly: XmlnsPrefix("http://www.hardcodet.net/taskbar", "tb")]
+
+namespace Hardcodet.Wpf.TaskbarNotification
+{
+    public class TaskbarIcon : FrameworkElement
+    {
+        private Popup _balloonPopup;
+        private UIElement _balloon;
+        private DispatcherTimer _balloonTimer;
+
+        public static readonly DependencyProperty IconProperty =
+            DependencyProperty.Register(nameof(Icon), typeof(System.Drawing.Icon), typeof(TaskbarIcon), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty ToolTipTextProperty =
+            DependencyProperty.Register(nameof(ToolTipText), typeof(string), typeof(TaskbarIcon), new PropertyMetadata(string.Empty));
+
+        /// <summary>The TaskbarIcon that shows a balloon; set on the balloon and inherited by its children.</summary>
+        public static readonly DependencyProperty ParentTaskbarIconProperty =
+            DependencyProperty.RegisterAttached("ParentTaskbarIcon", typeof(TaskbarIcon), typeof(TaskbarIcon),
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
+
+        public static readonly RoutedEvent TrayLeftMouseDownEvent =
+            EventManager.RegisterRoutedEvent("TrayLeftMouseDown", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
+
+        public static readonly RoutedEvent TrayRightMouseDownEvent =
+            EventManager.RegisterRoutedEvent("TrayRightMouseDown", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
+
+        public static readonly RoutedEvent TrayBalloonTipClickedEvent =
+            EventManager.RegisterRoutedEvent("TrayBalloonTipClicked", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
+
+        /// <summary>Raised on a custom balloon when it is shown.</summary>
+        public static readonly RoutedEvent BalloonShowingEvent =
+            EventManager.RegisterRoutedEvent("BalloonShowing", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
+
+        /// <summary>Raised on a custom balloon before it is closed; a handler that marks it handled closes the balloon itself.</summary>
+        public static readonly RoutedEvent BalloonClosingEvent =
+            EventManager.RegisterRoutedEvent("BalloonClosing", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
+
+        /// <summary>The icon of the tray entry.</summary>
+        public System.Drawing.Icon Icon
+        {
+            get { return (System.Drawing.Icon)GetValue(IconProperty); }
+            set { SetValue(IconProperty, value); }
+        }
+
+        /// <summary>The tool tip of the tray entry.</summary>
+        public string ToolTipText
+        {
+            get { return (string)GetValue(ToolTipTextProperty); }
+            set { SetValue(ToolTipTextProperty, value); }
+        }
+
+        public event RoutedEventHandler TrayLeftMouseDown
+        {
+            add { AddHandler(TrayLeftMouseDownEvent, value); }
+            remove { RemoveHandler(TrayLeftMouseDownEvent, value); }
+        }
+
+        public event RoutedEventHandler TrayRightMouseDown
+        {
+            add { AddHandler(TrayRightMouseDownEvent, value); }
+            remove { RemoveHandler(TrayRightMouseDownEvent, value); }
+        }
+
+        public event RoutedEventHandler TrayBalloonTipClicked
+        {
+            add { AddHandler(TrayBalloonTipClickedEvent, value); }
+            remove { RemoveHandler(TrayBalloonTipClickedEvent, value); }
+        }
+
+        public static TaskbarIcon GetParentTaskbarIcon(DependencyObject element)
+        {
+            return (TaskbarIcon)element.GetValue(ParentTaskbarIconProperty);
+        }
+
+        internal static void SetParentTaskbarIcon(DependencyObject element, TaskbarIcon value)
+        {
+            element.SetValue(ParentTaskbarIconProperty, value);
+        }
+
+        public static void AddBalloonClosingHandler(DependencyObject element, RoutedEventHandler handler)
+        {
+            ((UIElement)element).AddHandler(BalloonClosingEvent, handler);
+        }
+
+        /// <summary>
+        /// Shows a balloon made by the program in a Popup (which becomes the balloon's Parent) at
+        /// the bottom right of the work area, and closes it after timeout milliseconds if given.
+        /// </summary>
+        public void ShowCustomBalloon(UIElement balloon, PopupAnimation animation, int? timeout)
+        {
+            if (balloon == null)
+                throw new ArgumentNullException(nameof(balloon));
+            CloseBalloonNow();
+
+            balloon.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+            Rect workArea = SystemParameters.WorkArea;
+            var popup = new Popup
+            {
+                AllowsTransparency = true,
+                PopupAnimation = animation,
+                StaysOpen = true,
+                Placement = PlacementMode.AbsolutePoint,
+                HorizontalOffset = Math.Max(workArea.Left, workArea.Right - balloon.DesiredSize.Width - 1),
+                VerticalOffset = Math.Max(workArea.Top, workArea.Bottom - balloon.DesiredSize.Height - 1),
+                Child = balloon,
+            };
+            SetParentTaskbarIcon(balloon, this);
+            popup.Closed += Popup_Closed;
+            _balloonPopup = popup;
+            _balloon = balloon;
+            popup.IsOpen = true;
+            balloon.RaiseEvent(new RoutedEventArgs(BalloonShowingEvent, this));
+
+            if (timeout.HasValue)
+            {
+                _balloonTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(timeout.Value) };
+                _balloonTimer.Tick += (s, e) => CloseBalloon();
+                _balloonTimer.Start();
+            }
+        }
+
+        /// <summary>
+        /// Closes the balloon shown: raises BalloonClosing on it and closes the popup unless a
+        /// handler marked the event handled (the balloon then closes its popup itself).
+        /// </summary>
+        public void CloseBalloon()
+        {
+            StopTimer();
+            UIElement balloon = _balloon;
+            if (balloon == null)
+                return;
+            var args = new RoutedEventArgs(BalloonClosingEvent, this);
+            balloon.RaiseEvent(args);
+            if (!args.Handled)
+                CloseBalloonNow();
+        }
+
+        private void CloseBalloonNow()
+        {
+            StopTimer();
+            Popup popup = _balloonPopup;
+            _balloonPopup = null;
+            _balloon = null;
+            if (popup != null)
+            {
+                popup.Closed -= Popup_Closed;
+                popup.IsOpen = false;
+                popup.Child = null;
+            }
+        }
+
+        private void Popup_Closed(object sender, EventArgs e)
+        {
+            // The balloon closed its popup itself (after its own fade-out).
+            if (ReferenceEquals(sender, _balloonPopup))
+            {
+                StopTimer();
+                _balloonPopup = null;
+                _balloon = null;
+            }
+        }
+
+        private void StopTimer()
+        {
+            if (_balloonTimer != null)
+            {
+                _balloonTimer.Stop();
+                _balloonTimer = null;
+            }
+        }
+    }
+}
