@@ -11,7 +11,7 @@ namespace Business.Entities.Entities
         public string code { get { return GetValue(() => code); } set { SetValue(() => code, value); } }
         public string name { get { return GetValue(() => name); } set { SetValue(() => name, value); } }
         public int? discount_type { get { return GetValue(() => discount_type); } set { SetValue(() => discount_type, value); } }
-        public decimal? discount { get { return GetValue(() => discount); } set { SetValue(() => discount, value); } }
+        public decimal discount { get { return GetValue(() => discount); } set { SetValue(() => discount, value); } }
         public int? discount_type_on { get { return GetValue(() => discount_type_on); } set { SetValue(() => discount_type_on, value); } }
         public decimal? on_amount { get { return GetValue(() => on_amount); } set { SetValue(() => on_amount, value); } }
         public decimal? upto_max_discount { get { return GetValue(() => upto_max_discount); } set { SetValue(() => upto_max_discount, value); } }

@@ -1,3 +1,5 @@
+using Dapper;
+
 namespace Business.Entities.Entities
 {
     /// <summary>
@@ -5,6 +7,8 @@ namespace Business.Entities.Entities
     /// </summary>
     public class Item_rates : PropertyChangedNotification
     {
+        [Column("rowid")]
+        public long Id { get; set; }
         public long item_Id { get { return GetValue(() => item_Id); } set { SetValue(() => item_Id, value); } }
         public long price_Id { get { return GetValue(() => price_Id); } set { SetValue(() => price_Id, value); } }
         public decimal? rate { get { return GetValue(() => rate); } set { SetValue(() => rate, value); } }

@@ -8,6 +8,8 @@ namespace Business.Entities.Entities
     /// </summary>
     public class Purchase_invoice : PropertyChangedNotification
     {
+        [Column("rowid")]
+        public long Id { get; set; }
         public long? Head_Id { get { return GetValue(() => Head_Id); } set { SetValue(() => Head_Id, value); } }
         public long Item_Id { get { return GetValue(() => Item_Id); } set { SetValue(() => Item_Id, value); } }
         public string bill_no { get { return GetValue(() => bill_no); } set { SetValue(() => bill_no, value); } }

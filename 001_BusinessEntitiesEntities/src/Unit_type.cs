@@ -9,6 +9,6 @@ namespace Business.Entities.Entities
         public long Id { get; set; }
         public string name { get { return GetValue(() => name); } set { SetValue(() => name, value); } }
         public string symbol { get { return GetValue(() => symbol); } set { SetValue(() => symbol, value); } }
-        public decimal? decimal_part { get { return GetValue(() => decimal_part); } set { SetValue(() => decimal_part, value); } }
+        public float? decimal_part { get { return GetValue(() => decimal_part); } set { SetValue(() => decimal_part, value); } }
     }
 }

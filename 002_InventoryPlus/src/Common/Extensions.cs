@@ -62,6 +62,18 @@ namespace Common.Utilities
                 action(item);
         }
 
+        /// <summary>
+        /// A new object of the same type with the same public property values, so that editing
+        /// the copy leaves the original as it was.
+        /// </summary>
+        public static T DeepClone<T>(this T source) where T : new()
+        {
+            var copy = new T();
+            foreach (var property in typeof(T).GetProperties().Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0))
+                property.SetValue(copy, property.GetValue(source));
+            return copy;
+        }
+
         /// <summary>The text of the value's DescriptionAttribute (LocalizedDescription), else its name.</summary>
         public static string GetDescription(this Enum value)
         {

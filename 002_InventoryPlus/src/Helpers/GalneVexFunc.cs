@@ -7,6 +7,31 @@ namespace InventoryPlus.Helpers
 {
     public partial class GalneVexFunc
     {
+        /// <summary>
+        /// Stock of an item in all units and batches: opening and purchases, less purchase
+        /// returns and sales, plus sales returns and stock journal entries.
+        /// </summary>
+        public static decimal getStockByQty(Business.Entities.Entities.Items selectedItem)
+        {
+            return DBHelper.Instance.DbConnection.ExecuteScalar<decimal?>(string.Format(SQLHelper.SQL_Stock_by_QTY, selectedItem.Id)) ?? 0;
+        }
+
+        /// <summary>
+        /// A head's totals and closing balance over the financial year.
+        /// </summary>
+        public static DataSet.General_Ledger getLedgerBalance(Business.Entities.Entities.Heads head)
+        {
+            var transactions = getLedgerTransactions(head, Library.Utility.Instance.FyearStart, Library.Utility.Instance.FyearEnd);
+            var last = transactions.LastOrDefault();
+            return new DataSet.General_Ledger
+            {
+                debit = transactions.Sum(s => s.debit),
+                credit = transactions.Sum(s => s.credit),
+                balance = last == null ? 0 : last.balance,
+                type = last == null ? "CR" : last.type
+            };
+        }
+
         public static List<DataSet.Sales_Ledger> getStockByBatch(Business.Entities.Entities.Items selectedItem, List<DataSet.Sales_Ledger> selectedSalesItems, string purchaseWhere, string salesWhere, string limit)
         {
             _logger.Trace(string.Format(SQLHelper.SQL_Stock_by_QTY_AllBatch, selectedItem.Id, "", purchaseWhere, salesWhere, limit));

@@ -130,6 +130,7 @@ namespace InventoryPlus.Library
             StockJornal=1,
             StockVerification=2,
             SplitStock=3,
+            Sales=4,
         }
 
         public enum UserTypes

@@ -346,7 +346,7 @@ namespace InventoryPlus.ViewModel
 
                     // If the rate type matches none of the three kinds, TotalAmount stays 0 and
                     // TypeDetails is left unset. Only stored brokerage can then add to the total.
-                    if (rateType == (int)CommonData.BrokerageRateType.AMOUNT)
+                    if (rateType == (int)Utility.BrokerageType.amount)
                     {
                         // With a fixed-amount rate, the total is rate times the row count. For
                         // example, a rate of 10 and a count of 3 give 30.
@@ -357,7 +357,7 @@ namespace InventoryPlus.ViewModel
                         objBrokerageRepo.TypeDetails = LabelResources.Count;
                     }
 
-                    if (rateType == (int)CommonData.BrokerageRateType.PERCENTAGE)
+                    if (rateType == (int)Utility.BrokerageType.percentage)
                     {
                         // With a percentage rate, the total is net amount / 100 * rate, rounded to
                         // the company's currency decimal places. For example, 2500 at 2 gives 50.
@@ -368,7 +368,7 @@ namespace InventoryPlus.ViewModel
                         objBrokerageRepo.TypeDetails = LabelResources.Percentage;
                     }
 
-                    if (rateType == (int)CommonData.BrokerageRateType.QTY)
+                    if (rateType == (int)Utility.BrokerageType.qty)
                     {
                         // With a quantity rate, the total is rate times the summed quantity. For
                         // example, a rate of 1.5 and a quantity of 40 give 60.
@@ -435,21 +435,21 @@ namespace InventoryPlus.ViewModel
 
                 if ((o.brokerage_amt ?? 0) == 0)
                 {
-                    if (rateType == (int)CommonData.BrokerageRateType.AMOUNT)
+                    if (rateType == (int)Utility.BrokerageType.amount)
                     {
                         o.TotalAmount = rate;
                         o.brokerage_amt = rate;
                         o.TypeDetails = LabelResources.Count;
                     }
 
-                    if (rateType == (int)CommonData.BrokerageRateType.PERCENTAGE)
+                    if (rateType == (int)Utility.BrokerageType.percentage)
                     {
                         o.TotalAmount = Math.Round(((o.net_amount ?? 0) / 100) * rate, Library.Utility.Instance.CompanySettings.Currency_No_Of_DecimalPlace);
                         o.brokerage_amt = rate;
                         o.TypeDetails = LabelResources.Percentage;
                     }
 
-                    if (rateType == (int)CommonData.BrokerageRateType.QTY)
+                    if (rateType == (int)Utility.BrokerageType.qty)
                     {
                         o.TotalAmount = rate * o.qty;
                         o.brokerage_amt = rate;
@@ -461,19 +461,19 @@ namespace InventoryPlus.ViewModel
                     // In this branch the stored total is left as is. brokerage_amt is overwritten
                     // with the rate so the column shows the rate and its kind rather than the
                     // stored amount.
-                    if (rateType == (int)CommonData.BrokerageRateType.AMOUNT)
+                    if (rateType == (int)Utility.BrokerageType.amount)
                     {
                         o.brokerage_amt = rate;
                         o.TypeDetails = LabelResources.Count;
                     }
 
-                    if (rateType == (int)CommonData.BrokerageRateType.PERCENTAGE)
+                    if (rateType == (int)Utility.BrokerageType.percentage)
                     {
                         o.brokerage_amt = rate;
                         o.TypeDetails = LabelResources.Percentage;
                     }
 
-                    if (rateType == (int)CommonData.BrokerageRateType.QTY)
+                    if (rateType == (int)Utility.BrokerageType.qty)
                     {
                         o.brokerage_amt = rate;
                         o.TypeDetails = LabelResources.Qty;

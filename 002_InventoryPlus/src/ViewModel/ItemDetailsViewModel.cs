@@ -455,7 +455,7 @@ namespace InventoryPlus.ViewModel
             }
             if (saveType == 2 && _SelectedItem != null)
             {
-                using (var _connection = new System.Data.SQLite.SQLiteConnection(DBHelper.Instance.ConnectionString))
+                using (System.Data.IDbConnection _connection = new System.Data.SQLite.SQLiteConnection(DBHelper.Instance.ConnectionString))
                 {
                     _connection.Open();
 
@@ -606,7 +606,7 @@ namespace InventoryPlus.ViewModel
         /// </summary>
         public void BulkImportItem(List<Entities.Items> objItemsToImport)
         {
-            using (var _connection = new System.Data.SQLite.SQLiteConnection(DBHelper.Instance.ConnectionString))
+            using (System.Data.IDbConnection _connection = new System.Data.SQLite.SQLiteConnection(DBHelper.Instance.ConnectionString))
             {
                 _connection.Open();
 

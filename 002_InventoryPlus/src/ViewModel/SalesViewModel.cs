@@ -7,7 +7,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using InventoryPlus.DataSet;
 using InventoryPlus.Library;
-using InventoryPlus.Models;
 using InventoryPlus.Views;
 using NLog;
 using System;
@@ -1335,7 +1334,7 @@ namespace InventoryPlus.ViewModel
                             var sql = new StringBuilder();
                             foreach (var sv in SalesInvoice)
                             {
-                                if (sv.stock_type == (int)Utility.StockType.QuantityBased && sv.type == "S")
+                                if (sv.stock_type == (int)Utility.StockType.Batch && sv.type == "S")
                                 {
                                     sql.AppendLine("update Purchase_invoice set nil_stock=0 where Item_Id=" + sv.Item_Id + " and batch_no='" + (sv.batch_no ?? "").ToSqlString() + "' and (date(batch_dt)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.batch_dt) + "')  or batch_dt is null) and ifnull(uom,0) = " + sv.uom.GetValueOrDefault(0).ToString() + "  and ifnull(nil_stock,0)=1;");
                                     sql.AppendLine("update Stock_register set nil_stock=0 where Item_Id=" + sv.Item_Id + " and batch_no='" + (sv.batch_no ?? "").ToSqlString() + "' and (date(batch_dt)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.batch_dt) + "')  or batch_dt is null) and ifnull(uom,0) = " + sv.uom.GetValueOrDefault(0).ToString() + "  and ifnull(nil_stock,0)=1 and type='I';");
@@ -1347,8 +1346,8 @@ namespace InventoryPlus.ViewModel
                             sql.AppendLine("delete from Sales_invoice where bill_no= " + SelectedSalesHeader.bill_no.ToString() + " and type='" + SelectedSalesHeader.type + "';");
                             sql.AppendLine("delete from Sales_header where bill_no= " + SelectedSalesHeader.bill_no.ToString() + " and type='" + SelectedSalesHeader.type + "';");
                             sql.AppendLine("delete from Invoice_payment where bill_no= " + SelectedSalesHeader.bill_no.ToString() + " and date(bill_dt)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(SelectedSalesHeader.bill_dt) + "')  and bill_type='" + SelectedSalesHeader.type + "';");
-                            sql.AppendLine("delete from Stock_register where ref_no= " + SelectedSalesHeader.bill_no.ToString() + " and type='I' and ledger_type=" + (int)Utility.LedgerType.Sales + " ;");
-                            sql.AppendLine("delete from Stock_register where ref_no= " + SelectedSalesHeader.bill_no.ToString() + " and type='O' and ledger_type=" + (int)Utility.LedgerType.Sales + " ;");
+                            sql.AppendLine("delete from Stock_register where ref_no= " + SelectedSalesHeader.bill_no.ToString() + " and type='I' and ledger_type=" + (int)Utility.StockRegisterType.Sales + " ;");
+                            sql.AppendLine("delete from Stock_register where ref_no= " + SelectedSalesHeader.bill_no.ToString() + " and type='O' and ledger_type=" + (int)Utility.StockRegisterType.Sales + " ;");
                             sql.AppendLine("delete from cashbook where vrano= '" + SelectedSalesHeader.bill_no.ToString() + "' and date(date)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(SelectedSalesHeader.bill_dt) + "') and vratype='" + SelectedSalesHeader.type + "';");
                             DbConnection.Execute(sql.ToString());
 
@@ -1474,7 +1473,7 @@ namespace InventoryPlus.ViewModel
 
             foreach (var sv in this.SalesInvoice)
             {
-                if ((sv.ISUOMUpdateRequired) && (sv.type == "S") && (sv.stock_type == (int)Utility.StockType.QuantityBased))
+                if ((sv.ISUOMUpdateRequired) && (sv.type == "S") && (sv.stock_type == (int)Utility.StockType.Batch))
                 {
                     decimal convertedQty = 0, balUOM = 0;
 
@@ -1494,17 +1493,17 @@ namespace InventoryPlus.ViewModel
 
                     if (convertedQty > 0)
                     {
-                        build.AppendLine("insert into Stock_register ( Item_Id, ref_no, ref_dt,mrp,lc,rate,qty,batch_no,batch_dt,expire_dt,uom,ledger_type,type) values ( " + sv.Item_Id + "," + ID + ",date('" + billdate + "'), " + sv.mrp.ToStringUSCulture() + ", " + sv.landing_cost.ToStringUSCulture() + ", " + sv.selling_rate.ToStringUSCulture() + ", " + convertedQty + ",'" + (sv.batch_no ?? "").ToSqlString() + "', date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.batch_dt) + "'), date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.expire_dt) + "')," + sv.uom + ", " + (int)Utility.LedgerType.Sales + ",'I' );");
+                        build.AppendLine("insert into Stock_register ( Item_Id, ref_no, ref_dt,mrp,lc,rate,qty,batch_no,batch_dt,expire_dt,uom,ledger_type,type) values ( " + sv.Item_Id + "," + ID + ",date('" + billdate + "'), " + sv.mrp.ToStringUSCulture() + ", " + sv.landing_cost.ToStringUSCulture() + ", " + sv.selling_rate.ToStringUSCulture() + ", " + convertedQty + ",'" + (sv.batch_no ?? "").ToSqlString() + "', date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.batch_dt) + "'), date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.expire_dt) + "')," + sv.uom + ", " + (int)Utility.StockRegisterType.Sales + ",'I' );");
                     }
                     if ((balUOM > 0) && (convertedQty > 0))
                     {
-                        build.AppendLine("insert into Stock_register ( Item_Id, ref_no, ref_dt,mrp,lc,rate,qty,batch_no,batch_dt,expire_dt,uom,ledger_type,type) values ( " + sv.Item_Id + "," + ID + ",date('" + billdate + "'), " + sv.purchase_mrp.ToStringUSCulture() + ", " + sv.purchase_mrp.ToStringUSCulture() + ", " + sv.purchase_rate.ToStringUSCulture() + ", " + balUOM + ",'" + (sv.batch_no ?? "").ToSqlString() + "', date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.batch_dt) + "'), date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.expire_dt) + "')," + (sv.purchase_uom.GetValueOrDefault(0)) + ", " + (int)Utility.LedgerType.Sales + ",'O' );");
+                        build.AppendLine("insert into Stock_register ( Item_Id, ref_no, ref_dt,mrp,lc,rate,qty,batch_no,batch_dt,expire_dt,uom,ledger_type,type) values ( " + sv.Item_Id + "," + ID + ",date('" + billdate + "'), " + sv.purchase_mrp.ToStringUSCulture() + ", " + sv.purchase_mrp.ToStringUSCulture() + ", " + sv.purchase_rate.ToStringUSCulture() + ", " + balUOM + ",'" + (sv.batch_no ?? "").ToSqlString() + "', date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.batch_dt) + "'), date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.expire_dt) + "')," + (sv.purchase_uom.GetValueOrDefault(0)) + ", " + (int)Utility.StockRegisterType.Sales + ",'O' );");
                     }
                 }
 
                 else if (IsEdit == false)
                 {
-                    if ((sv.stock_type == (int)Utility.StockType.QuantityBased) && (sv.qty == sv.stock_qty) && (sv.ISUOMUpdateRequired == false) && (sv.type == "S"))
+                    if ((sv.stock_type == (int)Utility.StockType.Batch) && (sv.qty == sv.stock_qty) && (sv.ISUOMUpdateRequired == false) && (sv.type == "S"))
                     {
                         build.AppendLine("update Purchase_invoice set nil_stock=1 where Item_Id=" + sv.Item_Id + " and batch_no='" + (sv.batch_no ?? "").ToSqlString() + "' and (date(batch_dt)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.batch_dt) + "')  or batch_dt is null) and ifnull(uom,0) = " + sv.uom.GetValueOrDefault(0).ToString() + "  and ifnull(nil_stock,0)=0;");
                         build.AppendLine("update Stock_register set nil_stock=1 where Item_Id=" + sv.Item_Id + " and batch_no='" + (sv.batch_no ?? "").ToSqlString() + "' and (date(batch_dt)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.batch_dt) + "')  or batch_dt is null) and ifnull(uom,0) = " + sv.uom.GetValueOrDefault(0).ToString() + "  and ifnull(nil_stock,0)=0 and type='I';");
@@ -1568,9 +1567,9 @@ namespace InventoryPlus.ViewModel
             {
                 foreach (var sv in this.DeletedItemsInAmend)
                 {
-                    build.AppendLine("delete from Stock_register where ref_no=" + sv.bill_no+ " and date(ref_dt)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.bill_dt) + "') and Item_Id=" + sv.Item_Id + " and batch_no='" + (sv.batch_no ?? "").ToSqlString() + "' and date(batch_dt)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.batch_dt) + "')  and ifnull(uom,0) = " + sv.uom.GetValueOrDefault(0).ToString() + " and type='I' and ledger_type= " + (int)Utility.LedgerType.Sales + "  and ifnull(nil_stock,0)=0 ;");
-                    build.AppendLine("delete from Stock_register where ref_no=" + sv.bill_no + " and date(ref_dt)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.bill_dt) + "') and Item_Id=" + sv.Item_Id + " and batch_no='" + (sv.batch_no ?? "").ToSqlString() + "' and date(batch_dt)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.batch_dt) + "')  and ifnull(uom,0) = " + sv.item.unit.GetValueOrDefault(0).ToString() + " and type='O' and ledger_type= " + (int)Utility.LedgerType.Sales + "  and ifnull(nil_stock,0)=0  ;");
-                    if ((sv.stock_type == (int)Utility.StockType.QuantityBased) && (sv.type=="S"))
+                    build.AppendLine("delete from Stock_register where ref_no=" + sv.bill_no+ " and date(ref_dt)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.bill_dt) + "') and Item_Id=" + sv.Item_Id + " and batch_no='" + (sv.batch_no ?? "").ToSqlString() + "' and date(batch_dt)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.batch_dt) + "')  and ifnull(uom,0) = " + sv.uom.GetValueOrDefault(0).ToString() + " and type='I' and ledger_type= " + (int)Utility.StockRegisterType.Sales + "  and ifnull(nil_stock,0)=0 ;");
+                    build.AppendLine("delete from Stock_register where ref_no=" + sv.bill_no + " and date(ref_dt)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.bill_dt) + "') and Item_Id=" + sv.Item_Id + " and batch_no='" + (sv.batch_no ?? "").ToSqlString() + "' and date(batch_dt)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.batch_dt) + "')  and ifnull(uom,0) = " + sv.item.unit.GetValueOrDefault(0).ToString() + " and type='O' and ledger_type= " + (int)Utility.StockRegisterType.Sales + "  and ifnull(nil_stock,0)=0  ;");
+                    if ((sv.stock_type == (int)Utility.StockType.Batch) && (sv.type=="S"))
                     {
                         build.AppendLine("update Purchase_invoice set nil_stock=0 where Item_Id=" + sv.Item_Id + " and batch_no='" + (sv.batch_no ?? "").ToSqlString() + "' and (date(batch_dt)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(sv.batch_dt) + "')  or batch_dt is null) and ifnull(uom,0) = " + sv.uom.GetValueOrDefault(0).ToString() + "  and ifnull(nil_stock,0)=1;");
                     }

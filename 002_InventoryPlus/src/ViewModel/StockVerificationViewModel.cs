@@ -23,7 +23,7 @@ namespace InventoryPlus.ViewModel
 
         public bool IsNew { get; set; }
         public defaults DefaultSettings { get { return Library.Utility.Instance.DefaultSettings; } }
-        public int JournalType { get { return (int)LedgerType.PhysicalStock; } }
+        public int JournalType { get { return (int)Library.Utility.StockRegisterType.StockVerification; } }
 
         public List<Items> ItemsColl { get { return Library.Utility.Instance.ItemsColl; } }
         private Stock_register_header _selectedStockheader;

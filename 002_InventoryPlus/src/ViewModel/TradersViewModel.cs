@@ -146,7 +146,7 @@ namespace InventoryPlus.ViewModel
 
             TranderColl = new List<Heads>();
             SQLiteConnection db = DBHelper.Instance.DbConnection;
-            if (UserType == UserTypes.Supplier)
+            if (UserType == UserTypes.Trader)
             {
                 // Suppliers are read from the trade creditor group and from both sundry groups, so
                 // a sundry party appears in the supplier list and in the customer list.

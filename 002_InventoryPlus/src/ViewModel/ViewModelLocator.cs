@@ -32,7 +32,7 @@ namespace InventoryPlus.ViewModel
 
              // SimpleIoc becomes the container behind ServiceLocator.Current, which every property
              // below resolves through.
-             ServiceLocator.SetLocatorProvider(() => SimpleIoc.Default);
+             ServiceLocator.SetLocatorProvider(() => new SimpleIocServiceLocator(SimpleIoc.Default));
 
             // Registration happens when the locator is first built from App.xaml, before any view
             // binds to a property.

@@ -62,7 +62,7 @@ namespace InventoryPlus.Views
                 || Instance.GrantAccess(AccessRights.CustomerContributor) || Instance.GrantAccess(AccessRights.SupplierContributor))
             {
                 Vm.onLoad();
-                if (UserType == UserTypes.Supplier)
+                if (UserType == UserTypes.Trader)
                 {
                     this.Title = TitleResources.Suppliers_Detail;
                     grpDetails.Header = LabelResources.Supplier_Details;
@@ -137,7 +137,7 @@ namespace InventoryPlus.Views
         {
             // The suggested code is the list count plus one, so with 12 suppliers the new code is
             // "13"; after deletions it can equal an existing code.
-            if (Vm.UserType == UserTypes.Supplier) this.Vm.SelectedItem = new Heads() { Group_Id = Instance.TradeCreditor, interstate_party = false, ob = 0, obtype = "CR", cust_code = (this.Vm.TranderColl.Count() + 1).ToString(), Balance_bybill = false };
+            if (Vm.UserType == UserTypes.Trader) this.Vm.SelectedItem = new Heads() { Group_Id = Instance.TradeCreditor, interstate_party = false, ob = 0, obtype = "CR", cust_code = (this.Vm.TranderColl.Count() + 1).ToString(), Balance_bybill = false };
             if (Vm.UserType == UserTypes.Customer) this.Vm.SelectedItem = new Heads() { Group_Id = Instance.TradeDebtor, interstate_party = false, ob = 0, obtype = "DB", cust_code = (this.Vm.TranderColl.Count() + 1).ToString(), Balance_bybill = false };
             // Clears the grid selection so the blank record is not tied to a row.
             this.grdTraders.SelectedItem = null;
