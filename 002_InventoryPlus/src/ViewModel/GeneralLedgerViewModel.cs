@@ -193,15 +193,15 @@ namespace InventoryPlus.ViewModel
                     if (lstTransactions != null && lstTransactions.Count > 0)
                     {
                         // Purchase (IP) and purchase-return (IR) rows get a generated particular
-                        // only when the group id's text contains one of the configured values. The
+                        // only when the group id is one of the configured values. The
                         // party name falls back to an empty string when the head id is not in
                         // HeadsColl.
-                        lstTransactions.Where(s => s.vratype == "IP" && Library.Utility.Instance.LedgerExtractonFromTransactions.Any(val => s.Group_Id.Value.ToString().Contains(val))).ForEach(s =>
+                        lstTransactions.Where(s => s.vratype == "IP" && Library.Utility.Instance.LedgerExtractonFromTransactions.Any(val => s.Group_Id.Value.ToString() == val)).ForEach(s =>
                         {
                             s.particular = "P. Inv No. " + s.vrano + ", Party: " + HeadsColl.Where(hds => hds.Id == s.Head_Id).Select(sl => sl.head).DefaultIfEmpty("").First();
                         });
 
-                        lstTransactions.Where(s => s.vratype == "IR" && Library.Utility.Instance.LedgerExtractonFromTransactions.Any(val => s.Group_Id.Value.ToString().Contains(val))).ForEach(s =>
+                        lstTransactions.Where(s => s.vratype == "IR" && Library.Utility.Instance.LedgerExtractonFromTransactions.Any(val => s.Group_Id.Value.ToString() == val)).ForEach(s =>
                         {
                             s.particular = "P. R. Inv No. " + s.vrano + ", Party: " + HeadsColl.Where(hds => hds.Id == s.Head_Id).Select(sl => sl.head).DefaultIfEmpty("").First();
                         });
@@ -337,7 +337,7 @@ namespace InventoryPlus.ViewModel
                     // This query covers only bills with no stored brokerage amount. Their count,
                     // net amount and quantity feed the rate-based calculation below. The type
                     // argument is placed inside parentheses as an extra SQL condition.
-                    var objRecord = DBHelper.Instance.DbConnection.Query(string.Format(@" select count(*) as total_sales, ifnull(sum(net_amount),0) as totalAmount, ifnull(sum(si.qty),0) as qty from Sales_header sh inner join sales_Invoice si on sh.bill_no=si.bill_no and sh.bill_dt=si.bill_dt and sh.type=si.type where brokerage_Id=@brokerageId and date(sh.bill_dt)>=date(@fromDate) and date(sh.bill_dt)<=date(@toDate) and ({0}) and ifnull(brokerage_amt,0)=0 ", type), new { brokerageId = objBrokerage.Id, fromDate = fromDate.Date.ConvertToDbStringDateOnly(), toDate = toDate.Date.ConvertToDbStringDateOnly() }).FirstOrDefault();
+                    var objRecord = DBHelper.Instance.DbConnection.Query(string.Format(@" select count(*) as total_sales, ifnull(sum(net_amount),0) as totalAmount, ifnull(sum(qty),0) as qty from (select sh.net_amount, sum(si.qty) as qty from Sales_header sh inner join sales_Invoice si on sh.bill_no=si.bill_no and sh.bill_dt=si.bill_dt and sh.type=si.type where brokerage_Id=@brokerageId and date(sh.bill_dt)>=date(@fromDate) and date(sh.bill_dt)<=date(@toDate) and ({0}) and ifnull(brokerage_amt,0)=0 group by sh.type, sh.bill_no) ", type), new { brokerageId = objBrokerage.Id, fromDate = fromDate.Date.ConvertToDbStringDateOnly(), toDate = toDate.Date.ConvertToDbStringDateOnly() }).FirstOrDefault();
 
                     // This query covers only bills with a stored brokerage amount above zero.
                     // Their stored amounts are summed separately and added after the rate-based
@@ -421,7 +421,7 @@ namespace InventoryPlus.ViewModel
 
             // Rows are grouped per type, broker and bill number, and ordered that way. Each result
             // row is therefore one bill, with its line amounts and quantities summed.
-            List<BrokerageReport> lst = DBHelper.Instance.DbConnection.Query<BrokerageReport>(string.Format(@" select sh.bill_no, date(sh.bill_dt) as bill_dt, sh.type, ifnull(sum(net_amount),0) as net_amount, ifnull(sum(si.qty),0) as qty , ifnull(sum(sh.brokerage_amt),0) as brokerage_amt from Sales_header sh inner join sales_Invoice si on sh.bill_no=si.bill_no and sh.bill_dt=si.bill_dt and sh.type=si.type where brokerage_Id=@brokerageId and date(sh.bill_dt)>=date(@fromDate) and date(sh.bill_dt)<=date(@toDate) and ({0}) group by sh.type, sh.brokerage_Id, sh.bill_no order by sh.type, sh.brokerage_Id, sh.bill_no ", type), new { brokerageId = objBrokerage.Id, fromDate = fromDate.Date.ConvertToDbStringDateOnly(), toDate = toDate.Date.ConvertToDbStringDateOnly() }).ToList();
+            List<BrokerageReport> lst = DBHelper.Instance.DbConnection.Query<BrokerageReport>(string.Format(@" select sh.bill_no, date(sh.bill_dt) as bill_dt, sh.type, ifnull(sh.net_amount,0) as net_amount, ifnull(sum(si.qty),0) as qty , ifnull(sh.brokerage_amt,0) as brokerage_amt from Sales_header sh inner join sales_Invoice si on sh.bill_no=si.bill_no and sh.bill_dt=si.bill_dt and sh.type=si.type where brokerage_Id=@brokerageId and date(sh.bill_dt)>=date(@fromDate) and date(sh.bill_dt)<=date(@toDate) and ({0}) group by sh.type, sh.brokerage_Id, sh.bill_no order by sh.type, sh.brokerage_Id, sh.bill_no ", type), new { brokerageId = objBrokerage.Id, fromDate = fromDate.Date.ConvertToDbStringDateOnly(), toDate = toDate.Date.ConvertToDbStringDateOnly() }).ToList();
 
             foreach (var o in lst)
             {

@@ -544,7 +544,7 @@ namespace InventoryPlus.ViewModel
                                             batch_no = SelectedItem.barcode,
                                             lc = SelectedItem.lc,
                                             rate = SelectedItem.lc,
-                                            mrp = SelectedItem.lc
+                                            mrp = SelectedItem.selling_rate
                                         });
                                     }
 

@@ -224,10 +224,10 @@ namespace InventoryPlus.ViewModel
             // Customers are the Heads rows whose Group_Id is one of the four group ids held in
             // Utility, sorted by name. The ids are passed as parameters rather than written into
             // the SQL text.
-            return DBHelper.Instance.DbConnection.GetList<Heads>("Where Group_Id = @TradeCreditor or Group_Id = @SundryCreditor or Group_Id = @SundryDebtor or Group_Id = @CashAccount",
+            return DBHelper.Instance.DbConnection.GetList<Heads>("Where Group_Id = @TradeDebtor or Group_Id = @SundryCreditor or Group_Id = @SundryDebtor or Group_Id = @CashAccount",
                                                                  new
                                                                  {
-                                                                     TradeCreditor = Utility.Instance.TradeCreditor,
+                                                                     TradeDebtor = Utility.Instance.TradeDebtor,
                                                                      SundryCreditor = Utility.Instance.SundryCreditor,
                                                                      SundryDebtor = Utility.Instance.SundryDebtor,
                                                                      CashAccount = Utility.Instance.CashAccount

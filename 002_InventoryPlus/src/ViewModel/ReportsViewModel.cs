@@ -186,7 +186,7 @@ namespace InventoryPlus.ViewModel
               if (_SelectedItem != null)
               {
                   if (_SelectedItem.name != null)
-                      _SelectedItem.name = _SelectedItem.head;
+                      _SelectedItem.head = _SelectedItem.name;
              }
 
            if (saveType==1 && _SelectedItem !=null)

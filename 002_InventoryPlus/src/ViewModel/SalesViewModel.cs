@@ -770,7 +770,7 @@ namespace InventoryPlus.ViewModel
                             decimal amtToApply = sv.totalAmount * requiredDiscout;
                             if ((amtToApply > 0) && (amtToApply <= maxdiscount))
                             {
-                                sv.discount = amtToApply;
+                                sv.discount = Math.Round(amtToApply / sv.qty, 2);
                                 maxdiscount -= amtToApply;
                                 CalculateItemAmount(sv);
                                 isSuccss = true;
@@ -817,7 +817,7 @@ namespace InventoryPlus.ViewModel
                                 decimal amtToApply = sv.totalAmount * requiredDiscout;
                                 if ((amtToApply > 0) && (amtToApply <= maxdiscount))
                                 {
-                                    sv.discount = amtToApply;
+                                    sv.discount = Math.Round(amtToApply / sv.qty, 2);
                                     maxdiscount -= amtToApply;
                                     CalculateItemAmount(sv);
                                     isSuccss = true;
@@ -951,6 +951,7 @@ namespace InventoryPlus.ViewModel
             _logger.Debug(" Started");
             Counter_cash_received = 0;
             Counter_cash_returned = 0;
+            onLoad();
             try
             {
                 if (CustomerColl.Count > 0)
@@ -961,7 +962,6 @@ namespace InventoryPlus.ViewModel
                 }
             }
             catch { }
-            onLoad();
             CalcualteTotalAmount();
 
             RaisePropertyChanged("BackgroundColour");
@@ -1378,7 +1378,7 @@ namespace InventoryPlus.ViewModel
                 build.AppendLine("delete from Sales_address where bill_no= " + this.SelectedSalesHeader.bill_no+ "  and type='" + this.SelectedSalesHeader.type + "';");
                 build.AppendLine("delete from Sales_invoice where bill_no= " + this.SelectedSalesHeader.bill_no + "  and type='" + this.SelectedSalesHeader.type + "';");
                 build.AppendLine("delete from Sales_header where bill_no= " + this.SelectedSalesHeader.bill_no + "  and type='" + this.SelectedSalesHeader.type + "';");
-                build.AppendLine("delete from Invoice_payment where bill_no= " + this.SelectedSalesHeader.bill_no + " and date(bill_dt)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(this.SelectedSalesHeader.bill_dt) + "')  and bill_type='" + this.SelectedSalesHeader.type + "';");
+                build.AppendLine("delete from Invoice_payment where bill_no= " + this.SelectedSalesHeader.bill_no + " and date(bill_dt)=date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(this.SelectedSalesHeader.bill_dt) + "')  and bill_type='" + this.SelectedSalesHeader.type + "' and ifnull(vra_no,'')='';");
                 build.AppendLine("delete from cashbook where vrano= '" + this.SelectedSalesHeader.bill_no+ "'  and vratype='" + this.SelectedSalesHeader.type + "';");                
             }
 
@@ -1618,7 +1618,7 @@ namespace InventoryPlus.ViewModel
                         creditcardPaymentRemarks = ",Party: " + SelectedCustomer.name.ToSqlString();
                     }
 
-                    build.AppendLine("insert into cashbook (date,Head_Id, credit, vrano, vratype, particular ) values (date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(SelectedSalesHeader.bill_dt) + "'), " + (this.DefaultSettings.creditcard_head).ToString() + "," + SelectedSalesHeader.creditcard_amt.ToStringUSCulture() + ",  cast( cast(" + ID + " as integer) as text), 'C' ,'SR. Bill No ' || cast( cast(" + ID + " as integer) as text) || ', CC Pay," + creditcardPaymentRemarks + "');");
+                    build.AppendLine("insert into cashbook (date,Head_Id, credit, vrano, vratype, particular ) values (date('" + Common.Utilities.Extensions.ConvertToDbStringDateOnly(SelectedSalesHeader.bill_dt) + "'), " + (this.DefaultSettings.creditcard_head).ToString() + "," + SelectedSalesHeader.creditcard_amt.ToStringUSCulture() + ",  cast( cast(" + ID + " as integer) as text), 'C' ,'SR. Bill No ' || cast( cast(" + ID + " as integer) as text) || ', CC Pay" + creditcardPaymentRemarks + "');");
                 }
             }
 
@@ -1874,7 +1874,7 @@ namespace InventoryPlus.ViewModel
                     company_it_no = Utility.Instance.CompanySettings.it_no,
                     company_tin_no = Utility.Instance.CompanySettings.tin_no,
 
-                    Properator = Utility.Instance.CompanySettings.fld5,
+                    Properator = Utility.Instance.CompanySettings.Properator,
                     Payment_Type = outcash,
                     Amount_Paid = SelectedSalesHeader.cash_amt.GetValueOrDefault(0) + SelectedSalesHeader.cheque_amt.GetValueOrDefault(0) + SelectedSalesHeader.creditcard_amt.GetValueOrDefault(0),
                     Due_amount = balanceAmount,

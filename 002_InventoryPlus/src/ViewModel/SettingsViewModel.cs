@@ -349,7 +349,7 @@ namespace InventoryPlus.ViewModel
             CustomfieldmasterColl = DBHelper.Instance.DbConnection.GetList<Custom_field_master>().ToObservableCollection();
             PriceInformationsColl = DBHelper.Instance.DbConnection.GetList<Price_Informations>().ToObservableCollection();
             TaxInformationsColl = DBHelper.Instance.DbConnection.GetList<Tax_Informations>().ToObservableCollection();
-            VatLedgerColl = DBHelper.Instance.DbConnection.GetList<Heads>(new { _PlaceHolder = 42 }).ToList();
+            VatLedgerColl = DBHelper.Instance.DbConnection.GetList<Heads>(new { group_id = 42 }).ToList();
             BankAccountLedger = new List<Heads>();
             // Ledger lists are split by Group_Id; an account whose group matches none of these ids
             // appears in no list.

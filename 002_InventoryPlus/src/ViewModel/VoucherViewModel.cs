@@ -267,7 +267,7 @@ namespace InventoryPlus.ViewModel
                                     // by bill. They are marked is_edit, and both balance and paid
                                     // are set to the stored amount, so re-saving writes the same
                                     // amounts unchanged.
-                                    x.Customer_Transaction = new ObservableCollection<Invoice_BillWise_payment>(conn.GetList<Invoice_BillWise_payment>(" where vra_no=@vrano and date(vra_date)=date(@vradt) and vra_type=@vratype", new { vrano = Number, vradt = Header.date.GetValueOrDefault(DateTime.Now).ConvertToDbStringDateOnly(), vratype = type.Trim() }).ToList());
+                                    x.Customer_Transaction = new ObservableCollection<Invoice_BillWise_payment>(conn.GetList<Invoice_BillWise_payment>(" where vra_no=@vrano and date(vra_date)=date(@vradt) and vra_type=@vratype and party_id=@party_id", new { vrano = Number, vradt = Header.date.GetValueOrDefault(DateTime.Now).ConvertToDbStringDateOnly(), vratype = type.Trim(), party_id = x.Head_Id }).ToList());
                                     if (x.Customer_Transaction != null && x.Customer_Transaction.Count > 0)
                                     {
                                         x.Customer_Transaction.ForEach(s =>
@@ -300,7 +300,7 @@ namespace InventoryPlus.ViewModel
                                 if (x.Head_Id != null && HeadsColl.Where(s => s.Id == x.Head_Id).FirstOrDefault().Balance_bybill.GetValueOrDefault(false))
                                 {
                                     getCustomer(x.Head_Id.GetValueOrDefault(0));
-                                    x.Customer_Transaction = new ObservableCollection<Invoice_BillWise_payment>(conn.GetList<Invoice_BillWise_payment>(" where vra_no=@vrano and date(vra_date)=date(@vradt) and vra_type=@vratype", new { vrano = Number, vradt = Header.date.GetValueOrDefault(DateTime.Now).ConvertToDbStringDateOnly(), vratype = type.Trim() }).ToList());
+                                    x.Customer_Transaction = new ObservableCollection<Invoice_BillWise_payment>(conn.GetList<Invoice_BillWise_payment>(" where vra_no=@vrano and date(vra_date)=date(@vradt) and vra_type=@vratype and party_id=@party_id", new { vrano = Number, vradt = Header.date.GetValueOrDefault(DateTime.Now).ConvertToDbStringDateOnly(), vratype = type.Trim(), party_id = x.Head_Id }).ToList());
                                     if (x.Customer_Transaction != null && x.Customer_Transaction.Count > 0)
                                     {
                                         x.Customer_Transaction.ForEach(s =>
@@ -515,7 +515,7 @@ namespace InventoryPlus.ViewModel
                                             // 1 only when the bill's paid amount equals its
                                             // balance, meaning the payment settles that bill in
                                             // full.
-                                            conn.Execute("insert into  Invoice_payment  (party_id, bill_no, bill_dt, bill_type, vra_no, vra_date, vra_type, amount, interest_paid, credit_period, nil_balance, modifiedBy, nil_balance) VALUES (@party_id,@bill_no,date(@bill_dt),@bill_type,@vra_no,date(@vra_date),@vra_type,@amount,0,null,0,@modifiedBy,@nil_balance  ) ", new { party_id = x.Head_Id, bill_no = s.bill_no, bill_dt = s.bill_dt.ConvertToDbStringDateOnly(), bill_type = s.bill_type, vra_no = x.vrano, vra_date = x.date.Value.ConvertToDbStringDateOnly(), vra_type = x.vratype, amount = s.paid, modifiedBy = Utility.Instance.Identity.Id, nil_balance = nilbalance });
+                                            conn.Execute("insert into  Invoice_payment  (party_id, bill_no, bill_dt, bill_type, vra_no, vra_date, vra_type, amount, interest_paid, credit_period, modifiedBy, nil_balance) VALUES (@party_id,@bill_no,date(@bill_dt),@bill_type,@vra_no,date(@vra_date),@vra_type,@amount,0,null,@modifiedBy,@nil_balance  ) ", new { party_id = x.Head_Id, bill_no = s.bill_no, bill_dt = s.bill_dt.ConvertToDbStringDateOnly(), bill_type = s.bill_type, vra_no = x.vrano, vra_date = x.date.Value.ConvertToDbStringDateOnly(), vra_type = x.vratype, amount = s.paid, modifiedBy = Utility.Instance.Identity.Id, nil_balance = nilbalance });
                                         }
                                     }
                                 }
