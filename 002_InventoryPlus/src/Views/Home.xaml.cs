@@ -19,7 +19,6 @@ using System.Diagnostics;
 using System.Threading;
 using System.Globalization;
 using LocalResources;
-using InventoryPlus.Library.Animations;
 using InventoryPlus.ViewModel;
 using DevExpress.Xpf.Editors;
 

@@ -110,6 +110,9 @@ namespace InventoryPlus.Views
             try
             {
                 var user = _authenticationService.AuthenticateUser(txtUserName.Text, txtPassword.Password);
+                // Until support is registered the trial limit applies to every sign-in.
+                if (!Utility.Instance.SupportRegistered)
+                    TrialRun();
                 var customPrincipal = Thread.CurrentPrincipal as CustomPrincipal;
                 if (customPrincipal == null)
                     throw new ArgumentException(
