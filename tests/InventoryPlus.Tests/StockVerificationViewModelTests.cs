@@ -1,0 +1,41 @@
+using System.Linq;
+using Dapper;
+using InventoryPlus.DataSet;
+using InventoryPlus.Helpers;
+using InventoryPlus.Library;
+using InventoryPlus.ViewModel;
+using Xunit;
+
+namespace InventoryPlus.Tests
+{
+    public class StockVerificationViewModelTests : CompanyFileTest
+    {
+        [Fact]
+        public void CountAboveOrBelowTheStockPostsTheDifference()
+        {
+            var tea = StockJournalViewModelTests.AddItem("Tea", 10);
+            var salt = StockJournalViewModelTests.AddItem("Salt", 10);
+            var rice = StockJournalViewModelTests.AddItem("Rice", 10);
+            var vm = new StockVerificationViewModel();
+            vm.RefreshJournal();
+            vm.StockLedger.Add(Counted(tea, 13));
+            vm.StockLedger.Add(Counted(salt, 7));
+            vm.StockLedger.Add(Counted(rice, 10));
+            vm.Save(1);
+
+            var rows = DBHelper.Instance.DbConnection.GetList<Stock_Register_Ledger>(new { ledger_type = vm.JournalType }).ToList();
+            Assert.Equal(new[] { "I 3", "O 3" }, rows.OrderBy(s => s.type).Select(s => s.type + " " + s.qty.Value.ToString("0")));
+            Assert.Equal(13, GalneVexFunc.getStockByQty(tea));
+            Assert.Equal(7, GalneVexFunc.getStockByQty(salt));
+            Assert.Equal(10, GalneVexFunc.getStockByQty(rice));
+            Assert.Equal(2, Utility.Instance.DefaultSettings.physicalStock_no);
+        }
+
+        private static Stock_Register_Ledger Counted(Business.Entities.Entities.Items item, decimal qty)
+        {
+            var line = StockJournalViewModelTests.Line(item, 1);
+            line.qty_verified = qty;
+            return line;
+        }
+    }
+}
