@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using InventoryPlus.Controls;
 using InventoryPlus.ViewModel;
 using NLog;
 using C1.WPF.DataGrid;
@@ -132,8 +131,8 @@ namespace InventoryPlus.Views{
             }
         }
         void btnNew_Click(object sender, RoutedEventArgs e){
-            // A header Id of 0 sends focus back to the supplier box and adds no line.
-            if (Vm.SelectedPurchaseHeader.Head_Id == 0){
+            // A header without a supplier sends focus back to the supplier box and adds no line.
+            if (Vm.SelectedPurchaseHeader.Head_Id.GetValueOrDefault() == 0){
                 cmbTrader.Focus();
                 return;
             }
@@ -228,7 +227,11 @@ namespace InventoryPlus.Views{
             }
             UiServices.SetBusyState();
             // Save(1) is used here, while the delete-all button uses Save(2) on the same invoice.
-            Vm.Save(1);
+            if (!Vm.Save(1))
+            {
+                MessageBox.Show(Vm.SaveError, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             refreshScreen();
             cmbTrader.Focus();
         }
@@ -601,6 +604,8 @@ namespace InventoryPlus.Views{
         }
 
         private void RadioButton_Checked(object sender, RoutedEventArgs e) {
+            // Purchase is checked in the XAML, which raises this while the page is being built.
+            if (!IsLoaded) return;
             RadioButton rb = sender as RadioButton;
             if (rb.CommandParameter != null && rb.CommandParameter.ToString() == "Purchase") {
                 if (rb.IsChecked.Value) {
@@ -653,7 +658,11 @@ namespace InventoryPlus.Views{
                 return;
             }
             UiServices.SetBusyState();
-            Vm.Save(2);
+            if (!Vm.Save(2))
+            {
+                MessageBox.Show(Vm.SaveError, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             refreshScreen();
         }
 
@@ -703,8 +712,22 @@ namespace InventoryPlus.Views{
 
         private void btnOptions_Click(object sender, RoutedEventArgs e)
         {
-            var opt = new Purchase_Options();
-            opt.ShowDialog();
+            // Hide/show columns: a menu of the grid's columns, ticked while shown.
+            var menu = new ContextMenu { PlacementTarget = btnOptions };
+            foreach (GridColumn column in grdPurchase.Columns)
+            {
+                var col = column;
+                var item = new MenuItem { Header = col.Header ?? col.FieldName, IsCheckable = true, IsChecked = col.Visible };
+                item.Click += (o, a) => col.Visible = item.IsChecked;
+                menu.Items.Add(item);
+            }
+            menu.IsOpen = true;
+        }
+
+        private void grdPurchase_FocusedRowChanged(object sender, FocusedRowChangedEventArgs e)
+        {
+            // The view model's SelectedIndex is the focused line, which the line commands use.
+            Vm.SelectedIndex = Vm.PurchaseInvoice.IndexOf(e.NewRow as Purchase_invoice);
         }
 
         private void grdPurchase_BeganEdit(object sender, DataGridBeganEditEventArgs e)

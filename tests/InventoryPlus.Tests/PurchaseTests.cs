@@ -1,0 +1,183 @@
+using System.Linq;
+using Business.Entities.Entities;
+using Dapper;
+using InventoryPlus.Helpers;
+using InventoryPlus.Library;
+using InventoryPlus.ViewModel;
+using LocalResources;
+using Xunit;
+
+namespace InventoryPlus.Tests
+{
+    /// <summary>The purchase screen's view model, driven as Purchase.xaml.cs drives it.</summary>
+    public class PurchaseTests : CompanyFileTest
+    {
+        private static Heads AddSupplier(bool balanceByBill = false)
+        {
+            var supplier = new Heads { head = "Acme", name = "Acme", Group_Id = Utility.Instance.TradeCreditor, ob = 0, obtype = "CR", Balance_bybill = balanceByBill };
+            DBHelper.Instance.DbConnection.Insert(supplier);
+            return supplier;
+        }
+
+        private static Items AddItem(string name)
+        {
+            var item = new Items { name = name, group_Id = 1, unit = 1 };
+            DBHelper.Instance.DbConnection.Insert(item);
+            return item;
+        }
+
+        // Supplier, then bill number, then a line per item: what the screen's user does.
+        private static PurchaseViewModel NewBill(Heads supplier, string billNo, string type = "P")
+        {
+            var vm = new PurchaseViewModel();
+            vm.onLoad();
+            vm.PurchaseType = type;
+            vm.SelectedPurchaseHeader.Head_Id = supplier.Id;
+            vm.SelectedPurchaseHeader.bill_no = billNo;
+            vm.loadPurchase();
+            return vm;
+        }
+
+        private static Purchase_invoice AddLine(PurchaseViewModel vm, Items item, decimal qty, decimal rate, string batch = null)
+        {
+            vm.AddNewPurchaseInvoice(vm.PurchaseType);
+            var line = vm.PurchaseInvoice.Last();
+            line.Item_Id = item.Id;
+            vm.RefreshPurchaseInvoiceItem(item.Id, true);
+            line.qty = qty;
+            line.rate = rate;
+            line.mrp = 20;
+            line.batch_no = batch;
+            return line;
+        }
+
+        [Fact]
+        public void PurchaseRaisesStockAndCreditsTheSupplier()
+        {
+            var supplier = AddSupplier();
+            var item = AddItem("Soap");
+            var vm = NewBill(supplier, "INV-7");
+            AddLine(vm, item, 10, 15, "B1");
+
+            Assert.True(vm.Save(1), vm.SaveError);
+
+            Assert.Equal(10, GalneVexFunc.getStockByQty(item));
+            Assert.Equal(10, Assert.Single(GalneVexFunc.getStockByBatch(item, null, "", "", "")).stock_qty);
+            var row = GalneVexFunc.getLedgerTransactions(supplier, Utility.Instance.FyearStart, Utility.Instance.LoginDate).Single(s => s.vratype == "IP");
+            Assert.Equal("INV-7", row.vrano);
+            Assert.Equal(150, row.credit);
+            Assert.Empty(vm.PurchaseInvoice);
+        }
+
+        [Fact]
+        public void PurchaseReturnLowersStockAndDebitsTheSupplier()
+        {
+            var supplier = AddSupplier();
+            var item = AddItem("Oil");
+            var vm = NewBill(supplier, "1");
+            AddLine(vm, item, 10, 15);
+            Assert.True(vm.Save(1), vm.SaveError);
+
+            vm = NewBill(supplier, "R1", "R");
+            AddLine(vm, item, 4, 15);
+            Assert.True(vm.Save(1), vm.SaveError);
+
+            Assert.Equal(6, GalneVexFunc.getStockByQty(item));
+            var row = GalneVexFunc.getLedgerTransactions(supplier, Utility.Instance.FyearStart, Utility.Instance.LoginDate).Single(s => s.vratype == "IR");
+            Assert.Equal(60, row.debit);
+        }
+
+        [Fact]
+        public void SavedBillLoadsBackAndSavingItAgainReplacesIt()
+        {
+            var supplier = AddSupplier();
+            var item = AddItem("Rice");
+            var vm = NewBill(supplier, "42");
+            AddLine(vm, item, 5, 10);
+            vm.SelectedPurchaseHeader.trader_bill_no = "T-9";
+            Assert.True(vm.Save(1), vm.SaveError);
+
+            vm = NewBill(supplier, "42");
+
+            Assert.Equal("T-9", vm.SelectedPurchaseHeader.trader_bill_no);
+            Assert.Equal(50, vm.SelectedPurchaseHeader.net_amount);
+            var line = Assert.Single(vm.PurchaseInvoice);
+            Assert.Equal(5, line.qty);
+            Assert.Equal(50, line.amount);
+
+            line.qty = 7;
+            Assert.True(vm.Save(1), vm.SaveError);
+            Assert.Equal(7, GalneVexFunc.getStockByQty(item));
+            Assert.Equal(1, DBHelper.Instance.DbConnection.ExecuteScalar<long>("select count(*) from Purchase_header"));
+        }
+
+        [Fact]
+        public void UnpaidBillOfASupplierKeptByBillIsOpenForVouchers()
+        {
+            var supplier = AddSupplier(balanceByBill: true);
+            var item = AddItem("Salt");
+            var vm = NewBill(supplier, "101");
+            AddLine(vm, item, 10, 15);
+            vm.SelectedPurchaseHeader.cash = 50;
+            Assert.True(vm.Save(1), vm.SaveError);
+
+            var bill = Assert.Single(GalneVexFunc.getCustomerTranBalance(supplier, "'P'", ""));
+            Assert.Equal(101, bill.bill_no);
+            Assert.Equal(100, bill.amount);
+        }
+
+        [Fact]
+        public void DuplicateBatchNumberIsRefused()
+        {
+            var supplier = AddSupplier();
+            var item = AddItem("Tea");
+            var vm = NewBill(supplier, "1");
+            AddLine(vm, item, 10, 15, "B1");
+            Assert.True(vm.Save(1), vm.SaveError);
+
+            vm = NewBill(supplier, "2");
+            AddLine(vm, item, 1, 15, "b1");
+            Assert.True(vm.ValidateBatchNumberExists());
+            vm.PurchaseInvoice[0].batch_no = "B2";
+            Assert.False(vm.ValidateBatchNumberExists());
+
+            AddLine(vm, item, 1, 15, "B2");
+            Assert.True(vm.ValidateBatchNumberExists());
+            Assert.False(vm.Save(1));
+            Assert.Contains(MessageResources.Batch_No_found_in_Purchase_Ledger, vm.SaveError);
+            Assert.Equal(1, DBHelper.Instance.DbConnection.ExecuteScalar<long>("select count(*) from Purchase_header"));
+        }
+
+        [Fact]
+        public void LocatorHandsOutOnePurchaseViewModel()
+        {
+            var locator = new ViewModelLocator();
+            try
+            {
+                Assert.Same(locator.Purchase, locator.Purchase);
+            }
+            finally
+            {
+                ViewModelLocator.UnRegisterVM();
+            }
+        }
+
+        [Fact]
+        public void BillWithoutSupplierOrQuantityIsRefused()
+        {
+            var supplier = AddSupplier();
+            var item = AddItem("Milk");
+            var vm = NewBill(supplier, "1");
+            AddLine(vm, item, 0, 15);
+
+            Assert.False(vm.Save(1));
+            Assert.Equal(MessageResources.Quantity_can_not_be_blank, vm.SaveError);
+
+            vm.PurchaseInvoice[0].qty = 1;
+            vm.SelectedPurchaseHeader.Head_Id = 0;
+            Assert.False(vm.Save(1));
+            Assert.Equal(MessageResources.Select_Party, vm.SaveError);
+            Assert.Equal(0, DBHelper.Instance.DbConnection.ExecuteScalar<long>("select count(*) from Purchase_header"));
+        }
+    }
+}
