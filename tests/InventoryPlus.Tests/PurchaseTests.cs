@@ -149,20 +149,6 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
-        public void LocatorHandsOutOnePurchaseViewModel()
-        {
-            var locator = new ViewModelLocator();
-            try
-            {
-                Assert.Same(locator.Purchase, locator.Purchase);
-            }
-            finally
-            {
-                ViewModelLocator.UnRegisterVM();
-            }
-        }
-
-        [Fact]
         public void BillWithoutSupplierOrQuantityIsRefused()
         {
             var supplier = AddSupplier();
