@@ -56,6 +56,12 @@ namespace Common.Utilities
             return new ObservableCollection<T>(source);
         }
 
+        /// <summary>The items in groups of at most size, in order: 250 items by 100 give 100, 100 and 50.</summary>
+        public static IEnumerable<T[]> Batch<T>(this IEnumerable<T> source, int size)
+        {
+            return source.Chunk(size);
+        }
+
         public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
         {
             foreach (T item in source.ToList())

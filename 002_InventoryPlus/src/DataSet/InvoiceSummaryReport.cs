@@ -18,7 +18,7 @@ namespace InventoryPlus.DataSet
         public string fld4 { get; set; }
         public string fld5 { get; set; }
         public long bill_no { get; set; }
-        public DateTime bill_dt { get; set; }
+        public DateTime? bill_dt { get; set; }
         public long? Head_Id { get; set; }
         public decimal? net_amount { get; set; }
     }

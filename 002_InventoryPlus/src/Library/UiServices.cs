@@ -29,6 +29,17 @@ namespace InventoryPlus.Library
             }, Application.Current.Dispatcher).Start();
         }
 
+        /// <summary>
+        /// Shows the grid's view in the print preview, to print or export it. The DevExpress
+        /// stand-in keeps the document and renders nothing.
+        /// </summary>
+        public static void GridViewPreview(DevExpress.Xpf.Grid.GridControl grid, Window owner)
+        {
+            var preview = new Views.DxPreview { Owner = owner };
+            preview.PreviewControl.DocumentSource = grid.View;
+            preview.ShowDialog();
+        }
+
         /// <summary>Makes the named culture the culture of this thread and of new threads.</summary>
         public static void SetCulture(string cultureName)
         {

@@ -4,10 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Globalization;
-using System.IO;
-using System.Linq;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -203,58 +199,6 @@ namespace DevExpress.Xpf.Grid
         public new bool Focus()
         {
             return grid != null && grid.Focus();
-        }
-
-        /// <summary>Writes the shown rows of the visible columns to an Excel (xlsx) file.</summary>
-        public void ExportToXlsx(string filePath)
-        {
-            List<string> headers;
-            List<object[]> rows;
-            ReadShownCells(out headers, out rows);
-            XlsxWriter.Write(filePath, headers, rows);
-        }
-
-        /// <summary>Writes the shown rows of the visible columns to a CSV file (UTF-8).</summary>
-        public void ExportToCsv(string filePath)
-        {
-            List<string> headers;
-            List<object[]> rows;
-            ReadShownCells(out headers, out rows);
-            StringBuilder csv = new StringBuilder();
-            csv.AppendLine(string.Join(",", headers.Select(CsvField)));
-            foreach (object[] row in rows)
-            {
-                csv.AppendLine(string.Join(",", row.Select(v => CsvField(v == null ? string.Empty : Convert.ToString(v, CultureInfo.CurrentCulture)))));
-            }
-            File.WriteAllText(filePath, csv.ToString(), new UTF8Encoding(true));
-        }
-
-        private static string CsvField(string value)
-        {
-            if (value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
-            {
-                return value;
-            }
-            return "\"" + value.Replace("\"", "\"\"") + "\"";
-        }
-
-        private void ReadShownCells(out List<string> headers, out List<object[]> rows)
-        {
-            IList<GridColumn> columns = VisibleColumns.Where(c => !string.IsNullOrEmpty(c.FieldName) || c.Binding != null).ToList();
-            headers = columns.Select(c => Convert.ToString(c.Header ?? c.FieldName, CultureInfo.CurrentCulture)).ToList();
-            rows = new List<object[]>();
-            if (grid == null)
-            {
-                return;
-            }
-            foreach (object item in grid.Items)
-            {
-                if (item == CollectionView.NewItemPlaceholder)
-                {
-                    continue;
-                }
-                rows.Add(columns.Select(c => DataControlBase.FieldValue(item, c.FieldName)).ToArray());
-            }
         }
 
         internal void Attach(DataControlBase owner)

@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using Business.Entities;
+using Entities = Business.Entities.Entities;
 using System.Collections.Generic;
 using System.Collections;
 using InventoryPlus.DataSet;

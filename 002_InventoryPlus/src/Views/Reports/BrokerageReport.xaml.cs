@@ -58,7 +58,7 @@ namespace InventoryPlus.Views.Reports
                 wherecond = " sh.type = 'S'";
             }
             // && binds tighter than ||, so this reads (Return and Detailed) or (Return and Summary
-            // and not Sales); All and Party Wise never add 'C'.
+            // and not Sales).
             if (chkSales_Return.IsChecked.GetValueOrDefault(false) && chkDetailedReport.IsChecked.GetValueOrDefault(false) || (chkSales_Return.IsChecked.GetValueOrDefault(false) && chkSummaryReport.IsChecked.GetValueOrDefault(false) && !chkSales_Ledger.IsChecked.GetValueOrDefault(false)))
             {
                 // Join with " or " only when a Sales clause is already present, giving " sh.type =
@@ -68,8 +68,7 @@ namespace InventoryPlus.Views.Reports
                 wherecond += " sh.type = 'C'";
             }
 
-            // The radio buttons share one group, so Party Wise and Detailed cannot both be checked
-            // and this prompt is not reached by clicking.
+            // A detailed report for one party needs the broker chosen.
             if (chkDetailedReport.IsChecked.GetValueOrDefault(false))
             {
                 if (chkPartyWise.IsChecked.GetValueOrDefault(false))
@@ -86,8 +85,7 @@ namespace InventoryPlus.Views.Reports
             // unchanged.
             UiServices.SetBusyState();
             Vm.GetAllBrokerageReports(txtFromDate.DateTime, txtToDate.DateTime, wherecond, chkDetailedReport.IsChecked.GetValueOrDefault(false), chkAllReport.IsChecked.GetValueOrDefault(false));
-            // Only one grid is visible at a time; All and Party Wise fall into the detailed
-            // branch.
+            // Only one grid is visible at a time.
             if (chkSummaryReport.IsChecked.GetValueOrDefault())
             {
                 grdReportSummary.Visibility = Visibility.Visible;
@@ -130,8 +128,7 @@ namespace InventoryPlus.Views.Reports
         }
 
         /// <summary>
-        /// Export picks the grid by the Detailed radio alone, so for All or Party Wise it previews
-        /// the summary grid even though the details grid is showing.
+        /// Export previews the grid that Summary or Detailed shows.
         /// </summary>
         private void menuExportToExcel_Click(object sender, RoutedEventArgs e)
         {
@@ -148,8 +145,7 @@ namespace InventoryPlus.Views.Reports
         private void btnPrint_Click(object sender, RoutedEventArgs e)
         {
             UiServices.SetBusyState();
-            // The detailed layout is used only when Detailed is checked; All and Party Wise print
-            // the summary layout.
+            // The detailed layout is used only when Detailed is checked.
             string reportName = "rptBrokerageSummary.rdlc";
             PrintPreview rpt = new PrintPreview();
             rpt.WinHost.Visibility = Visibility.Visible;

@@ -238,6 +238,7 @@ namespace InventoryPlus.Views.Reports
                 Hds.IsHead = true;
                 Hds.grdHeads.Visibility = Visibility.Visible;
                 Hds.grdGroup.Visibility = Visibility.Collapsed;
+                Hds.grdHeads.ItemsSource = Vm.HeadsColl;
                 Hds.ShowDialog();
                 // The filter is switched on after the selection dialog closes, whether or not any
                 // ledger was ticked in it.
@@ -252,6 +253,7 @@ namespace InventoryPlus.Views.Reports
                 GLedgerSelect Hds = new GLedgerSelect();
                 Hds.grdGroup.Visibility = Visibility.Visible;
                 Hds.grdHeads.Visibility = Visibility.Collapsed;
+                Hds.grdGroup.ItemsSource = Vm.GroupColl;
                 Hds.ShowDialog();
                 chkFilterByGroup.IsChecked = true;
                 btnReconsile.IsEnabled = false;
@@ -330,8 +332,10 @@ namespace InventoryPlus.Views.Reports
 
         private void grdledger_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            // Any key press on the grid opens the selected entry, not only Enter.
-            OpenLedger();
+            if (e.Key == Key.Enter)
+            {
+                OpenLedger();
+            }
         }
 
         private void OpenLedger()
@@ -391,7 +395,7 @@ namespace InventoryPlus.Views.Reports
                             Purchase.Vm.SelectedPurchaseHeader.type = type;
                             Purchase.Vm.SelectedPurchaseHeader.bill_no = SelectedItem.vrano;
                             Purchase.txtInvDate.DateTime = SelectedItem.date.Value.Date;
-                            Purchase.Vm.PurchaseType = SelectedItem.type;
+                            Purchase.Vm.PurchaseType = type;
                             Purchase.LoadPurchase();
                             Purchase.txtRefNo.Focus();
                         };

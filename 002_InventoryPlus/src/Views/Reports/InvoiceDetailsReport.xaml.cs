@@ -3,7 +3,6 @@ using Common.Utilities;
 using DevExpress.Xpf.Printing;
 using InventoryPlus.DataSet;
 using InventoryPlus.Library;
-using InventoryPlus.Service;
 using InventoryPlus.ViewModel;
 using Microsoft.Reporting.WinForms;
 using NLog;
@@ -447,7 +446,7 @@ namespace InventoryPlus.Views.Reports
                 // place.
                 if (selectedItem.type == LocalResources.LabelResources.Sales || selectedItem.type == LocalResources.LabelResources.Sales_Return)
                 {
-                    var frmSales = new InventoryPlus.Views.Sales.SalesEntry();
+                    var frmSales = new InventoryPlus.Views.SalesEntry();
                     frmSales.Loaded += (o, i) =>
                         {
                             if (selectedItem.type == LocalResources.LabelResources.Sales)
@@ -502,7 +501,7 @@ namespace InventoryPlus.Views.Reports
                 }
                 if (selectedItem.type == LocalResources.LabelResources.Sales || selectedItem.type == LocalResources.LabelResources.Sales_Return)
                 {
-                    var frmSales = new InventoryPlus.Views.Sales.SalesEntry();
+                    var frmSales = new InventoryPlus.Views.SalesEntry();
                     frmSales.Loaded += (o, i) =>
                         {
                             if (selectedItem.type == LocalResources.LabelResources.Sales)

@@ -25,8 +25,7 @@ namespace InventoryPlus.Views.Reports
         }
                
         /// <summary>
-        /// Vm casts DataContext, so the opener must set a ReportsViewModel before searching, or the
-        /// cast fails or Vm is null.
+        /// Vm casts DataContext, the ReportsViewModel the XAML binds.
         /// </summary>
         public ViewModel.ReportsViewModel Vm
         {

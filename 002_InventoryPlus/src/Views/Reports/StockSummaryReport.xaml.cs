@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using InventoryPlus.Library;
 using Business.Entities.Entities;
-using InventoryPlus.Views.Bills;
 using InventoryPlus.ViewModel;
 
 namespace InventoryPlus.Views.Reports

@@ -13,7 +13,7 @@ using DevExpress.Data;
 using DevExpress.Xpf.Grid;
 using GalaSoft.MvvmLight.Messaging;
 using InventoryPlus.DataSet;
-using InventoryPlus.Library.Messages;
+using InventoryPlus.Library;
 using InventoryPlus.ViewModel;
 using Microsoft.Reporting.WinForms;
 using DataGrid = DevExpress.Xpf.Grid.DataControlBase;

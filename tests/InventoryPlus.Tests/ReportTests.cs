@@ -1,0 +1,259 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Business.Entities.Entities;
+using Dapper;
+using InventoryPlus.Library;
+using InventoryPlus.ViewModel;
+using LocalResources;
+using Xunit;
+
+namespace InventoryPlus.Tests
+{
+    /// <summary>
+    /// The rows each report screen shows, computed by the view model methods the screens call.
+    /// </summary>
+    public class ReportTests : CompanyFileTest
+    {
+        private static Items AddItem(string name, long groupId = 1)
+        {
+            var item = new Items { name = name, group_Id = groupId, unit = 1, item_rates = new List<Item_rates>(), item_uom = new List<Item_uom>() };
+            DBHelper.Instance.DbConnection.Insert(item);
+            Utility.Instance.ItemsColl = null;
+            return item;
+        }
+
+        private static void AddPurchase(long itemId, string billNo, string type, decimal qty, string batch = "B1", DateTime? expires = null, decimal vatPer = 0, decimal vatAmt = 0)
+        {
+            DBHelper.Instance.DbConnection.Insert(new Purchase_invoice { Item_Id = itemId, bill_no = billNo, bill_dt = DateTime.Today, type = type, qty = qty, mrp = 20, rate = 15, lc = 15, batch_no = batch, uom = 1, expire_dt = expires, vat_per = vatPer, vat_amt = vatAmt });
+        }
+
+        private static void AddSale(long itemId, long billNo, decimal qty, decimal netAmount, long headId = 1, long? broker = null, decimal? brokerage = null, long? user = null, decimal vatPer = 0, decimal vatAmt = 0)
+        {
+            var conn = DBHelper.Instance.DbConnection;
+            conn.Insert(new Sales_header { bill_no = billNo, bill_dt = DateTime.Today, Head_Id = headId, type = "S", net_amount = netAmount, brokerage_Id = broker, brokerage_amt = brokerage, createdBy = user });
+            conn.Insert(new Sales_invoice { Item_Id = itemId, bill_no = billNo, bill_dt = DateTime.Today, type = "S", qty = qty, mrp = 20, rate = netAmount / qty, discount = 0, batch_no = "B1", uom = 1, vat_per = vatPer, vat_amt = vatAmt });
+        }
+
+        /// <summary>
+        /// StockbookViewModel loads its parties on a task; running it on an inline scheduler makes
+        /// that load finish before the test reads the company file on the same connection.
+        /// </summary>
+        private static StockbookViewModel NewStockbook()
+        {
+            return Task.Factory.StartNew(() => new StockbookViewModel(), CancellationToken.None, TaskCreationOptions.None, new InlineScheduler()).Result;
+        }
+
+        private sealed class InlineScheduler : TaskScheduler
+        {
+            protected override void QueueTask(Task task) { TryExecuteTask(task); }
+            protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued) { return TryExecuteTask(task); }
+            protected override IEnumerable<Task> GetScheduledTasks() { return Enumerable.Empty<Task>(); }
+        }
+
+        [Fact]
+        public void BrokerageSummaryChargesItsRateOnBillsWithoutStoredBrokerage()
+        {
+            var item = AddItem("Rice");
+            var broker = new Brokerage { name = "Anil", Type_Id = (int)Utility.BrokerageType.percentage, value = 2 };
+            DBHelper.Instance.DbConnection.Insert(broker);
+            AddSale(item.Id, 1, 1, 1000, broker: broker.Id);
+            AddSale(item.Id, 2, 1, 500, broker: broker.Id, brokerage: 15);
+            var vm = new GeneralLedgerViewModel();
+
+            vm.GetAllBrokerageReports(Utility.Instance.FyearStart, DateTime.Today, " sh.type = 'S'", false, true);
+
+            var row = Assert.Single(vm.BrokerageRepoColl);
+            Assert.Equal("Anil", row.name);
+            Assert.Equal(35, row.TotalAmount);
+        }
+
+        [Fact]
+        public void DetailedPartyWiseBrokerageListsOnlyTheChosenBrokersBills()
+        {
+            var item = AddItem("Rice");
+            var anil = new Brokerage { name = "Anil", Type_Id = (int)Utility.BrokerageType.amount, value = 10 };
+            var bina = new Brokerage { name = "Bina", Type_Id = (int)Utility.BrokerageType.amount, value = 10 };
+            DBHelper.Instance.DbConnection.Insert(anil);
+            DBHelper.Instance.DbConnection.Insert(bina);
+            AddSale(item.Id, 1, 1, 100, broker: anil.Id);
+            AddSale(item.Id, 2, 1, 100, broker: bina.Id);
+            var vm = new GeneralLedgerViewModel();
+            vm.SelectedBrokerage = vm.BrokerColl.Single(s => s.name == "Bina");
+
+            vm.GetAllBrokerageReports(Utility.Instance.FyearStart, DateTime.Today, " sh.type = 'S'", true, false);
+
+            var row = Assert.Single(vm.BrokerageRepoColl);
+            Assert.Equal(2, row.bill_no);
+            Assert.Equal(10, row.TotalAmount);
+            Assert.Equal(LabelResources.Sales, row.type);
+        }
+
+        [Fact]
+        public void DueBillsShowWhatIsLeftAfterAReceipt()
+        {
+            var conn = DBHelper.Instance.DbConnection;
+            var customer = new Heads { head = "Ravi", name = "Ravi", Group_Id = Utility.Instance.TradeDebtor, ob = 0, obtype = "DB" };
+            conn.Insert(customer);
+            conn.Execute("insert into Invoice_payment (party_id, bill_no, bill_dt, bill_type, vra_no, amount) values (@party, 1, @day, 'S', '', 100), (@party, 1, @day, 'S', '4', 30)",
+                new { party = customer.Id, day = DateTime.Today.ToString("yyyy-MM-dd") });
+            var vm = new GeneralLedgerViewModel();
+
+            vm.GetAllBillBalance(Utility.Instance.FyearStart, DateTime.Today, new List<Heads> { customer }, "'S','C'", " and ifnull(nil_balance,0)=0 ");
+
+            var bill = Assert.Single(vm.BillWise_PaymentColl);
+            Assert.Equal(LabelResources.Sales, bill.bill_type);
+            Assert.Equal("Ravi", bill.party_name);
+            Assert.Equal(100, bill.amount);
+            Assert.Equal(70, bill.balance);
+            Assert.Equal(30, bill.paid);
+        }
+
+        [Fact]
+        public void TaxReportRowsAreNamedByBillType()
+        {
+            var item = AddItem("Rice");
+            DBHelper.Instance.DbConnection.Execute("insert into Purchase_header (bill_no, bill_dt, Head_Id, type, net_amount) values ('P1', @day, 1, 'P', 157.5)", new { day = DateTime.Today });
+            AddPurchase(item.Id, "P1", "P", 10, vatPer: 5, vatAmt: 7.5m);
+            AddSale(item.Id, 1, 2, 40, vatPer: 5, vatAmt: 2);
+            var vm = new GeneralLedgerViewModel();
+
+            vm.GetAllVatDetails(Utility.Instance.FyearStart, DateTime.Today);
+
+            Assert.Equal(150, vm.VarReportColl.Single(s => s.type == LabelResources.Purchase).amount);
+            Assert.Equal(2, vm.VarReportColl.Single(s => s.type == LabelResources.Sales).vat_amt);
+        }
+
+        [Fact]
+        public void SalesByCashierFindsTheBillsOfOneUser()
+        {
+            var item = AddItem("Rice");
+            var admin = Utility.Instance.Identity.Id;
+            AddSale(item.Id, 1, 1, 100, user: admin);
+            AddSale(item.Id, 2, 1, 100, user: admin + 1);
+            var vm = new ReportsViewModel();
+
+            var bills = vm.SearchInvoiceByCashiers(" createdBy=" + admin + " ");
+
+            var bill = Assert.Single(bills);
+            Assert.Equal(1, bill.bill_no);
+            Assert.Equal("admin", bill.CreatedUser.Username);
+            Assert.Contains(vm.UsersColl, s => s.Id == admin);
+        }
+
+        [Fact]
+        public void StockSummaryGivesTheStockOfEachItem()
+        {
+            var item = AddItem("Rice");
+            AddPurchase(item.Id, "P1", "P", 10);
+            AddSale(item.Id, 1, 3, 60);
+            var vm = NewStockbook();
+            vm.StockSummaryColl = new List<DataSet.Sales_Ledger>();
+
+            vm.GetStockSummaryReportAllItems(vm.ItemsColl.ToList(), false);
+
+            var row = Assert.Single(vm.StockSummaryColl);
+            Assert.Equal("Rice", row.item_name);
+            Assert.Equal(7, row.qty);
+        }
+
+        [Fact]
+        public void BatchWiseStockSummaryAddsTheBatchesOfOnePrice()
+        {
+            var group = new Item_groups { group_name = "Dairy", under = 1, stock_type = 2 };
+            DBHelper.Instance.DbConnection.Insert(group);
+            var item = AddItem("Milk", group.Id);
+            AddPurchase(item.Id, "P1", "P", 10, "M1");
+            AddPurchase(item.Id, "P1", "P", 5, "M2");
+            AddPurchase(item.Id, "P1", "P", 3, "M3");
+            DBHelper.Instance.DbConnection.Execute("update Purchase_invoice set mrp = 25 where batch_no = 'M3'");
+            var vm = NewStockbook();
+            vm.StockSummaryColl = new List<DataSet.Sales_Ledger>();
+
+            vm.GetStockSummaryReportAllItems(vm.ItemsColl.ToList(), false);
+
+            Assert.Equal(new decimal[] { 15, 3 }, vm.StockSummaryColl.OrderBy(s => s.mrp).Select(s => s.qty));
+        }
+
+        [Fact]
+        public void ExpiredItemsShowTheStockLeftInTheExpiringBatch()
+        {
+            var item = AddItem("Milk");
+            AddPurchase(item.Id, "P1", "P", 10, "M1", DateTime.Today.AddDays(10));
+            AddPurchase(item.Id, "P1", "P", 5, "M2", DateTime.Today.AddDays(90));
+            AddSale(item.Id, 1, 4, 80);
+            DBHelper.Instance.DbConnection.Execute("update Sales_invoice set batch_no='M1'");
+            var vm = NewStockbook();
+
+            vm.GetExpiredItemStock("  (type ='P' or type ='O' )  and date(expire_dt) <= date('" + DateTime.Today.AddDays(30).ToString("yyyy-MM-dd") + "') ");
+
+            var row = Assert.Single(vm.ExpiredItemColl);
+            Assert.Equal("M1", row.batch_no);
+            Assert.Equal(6, row.stock_qty);
+        }
+
+        [Fact]
+        public void StockBookCountsPurchasesAndSalesOfThePeriod()
+        {
+            var item = AddItem("Rice");
+            AddPurchase(item.Id, "P1", "P", 10);
+            AddSale(item.Id, 1, 3, 60);
+            var vm = NewStockbook();
+
+            var row = Assert.Single(vm.GetAllItemsStock(vm.ItemsColl, Utility.Instance.FyearStart, DateTime.Today));
+
+            Assert.Equal(10, row.qty_Purchase);
+            Assert.Equal(3, row.qty_Sales);
+            Assert.Equal(7, row.qty_CB);
+        }
+
+        [Fact]
+        public void InvoiceDetailsListTheLinesAndTheBillsOfASale()
+        {
+            var item = AddItem("Rice");
+            AddSale(item.Id, 7, 2, 40);
+            var vm = NewStockbook();
+            string condition = " {0}type != 'O' and date({0}bill_dt)>=date('" + Utility.Instance.FyearStart.ToString("yyyy-MM-dd") + "') and date({0}bill_dt)<=date('" + DateTime.Today.ToString("yyyy-MM-dd") + "')  and  Item_Id=" + item.Id + "  and {0}type='S'";
+
+            vm.GetAllInvoice(condition, "S");
+            vm.GetAllInvoiceSummary(" {0}type != 'O' and {0}type='S'", "S");
+
+            var line = Assert.Single(vm.InvoiceColl);
+            Assert.Equal("Rice", line.item_name);
+            Assert.Equal(40, line.totalAmount);
+            var bill = Assert.Single(vm.InvoiceSummaryColl);
+            Assert.Equal("7", bill.inv_no);
+            Assert.Equal(DateTime.Today, bill.bill_dt.Value.Date);
+        }
+
+        [Fact]
+        public void LedgerBalancesKeepOnlyHeadsWithMovement()
+        {
+            var conn = DBHelper.Instance.DbConnection;
+            var ravi = new Heads { head = "Ravi", name = "Ravi", Group_Id = Utility.Instance.TradeDebtor, ob = 0, obtype = "DB" };
+            var idle = new Heads { head = "Idle", name = "Idle", Group_Id = Utility.Instance.TradeDebtor, ob = 0, obtype = "DB" };
+            conn.Insert(ravi);
+            conn.Insert(idle);
+            conn.Insert(new Sales_header { bill_no = 1, bill_dt = DateTime.Today, Head_Id = ravi.Id, type = "S", net_amount = 100, cash_amt = 0, cheque_amt = 0, creditcard_amt = 0 });
+            var vm = new GeneralLedgerViewModel { ShowOnlyBalance = true };
+
+            vm.GetAllLedgersDetails(new[] { ravi.Id, idle.Id }, Utility.Instance.FyearStart, DateTime.Today);
+
+            var row = Assert.Single(vm.TransactionsColl);
+            Assert.Equal("Ravi", row.Head);
+            Assert.Equal(vm.GroupColl.Single(s => s.Id == Utility.Instance.TradeDebtor).Group_Name, row.Group_Name);
+            Assert.Equal(100, row.balance);
+        }
+
+        [Fact]
+        public void LabelPageSizesAreTheLabelLayoutsByReportId()
+        {
+            var sizes = Utility.Instance.GetReportCollection(2);
+
+            Assert.Equal(new[] { 6, 7 }, sizes.Select(s => s.Id));
+            Assert.Equal("A4 paper (65 labels)", sizes[0].DisplayName);
+        }
+    }
+}
