@@ -1,0 +1,96 @@
+using System.IO;
+using System.Linq;
+using Business.Entities.Entities;
+using Common.Utilities;
+using Dapper;
+using InventoryPlus.Helpers;
+using InventoryPlus.Library;
+using InventoryPlus.ViewModel;
+using Xunit;
+
+namespace InventoryPlus.Tests
+{
+    public class VoucherViewModelTests : CompanyFileTest
+    {
+        /// <summary>A sales bill of the customer, as SalesViewModel leaves it in Invoice_payment.</summary>
+        private static void AddBill(Heads customer, long billNo, decimal amount)
+        {
+            DBHelper.Instance.DbConnection.Execute("insert into Invoice_payment (party_id, amount, bill_no, bill_dt, bill_type) values (@Id, @amount, @billNo, date(@dt), 'S')", new { customer.Id, amount, billNo, dt = Utility.Instance.LoginDate.ConvertToDbStringDateOnly() });
+        }
+
+        /// <summary>
+        /// The Voucher screen: receipt mode, the cash head, one line per party; a bill-wise party's
+        /// line gets its open bills (grdVoucher_CurrentItemChanged) and pays each in full.
+        /// </summary>
+        private static VoucherViewModel Receipt(params (Heads party, decimal amount)[] lines)
+        {
+            var vm = new VoucherViewModel();
+            vm.onLoad("R");
+            vm.Header.Head_Id = 1;
+            foreach (var (party, amount) in lines)
+            {
+                vm.AddNewVourcher("R");
+                var line = vm.Voucher.Last();
+                line.Head_Id = party.Id;
+                line.balance = amount;
+                if (party.Balance_bybill == true)
+                {
+                    vm.getCustomer(party.Id);
+                    line.Customer_Transaction = GalneVexFunc.getCustomerTranBalance(vm.SelectedCustomer, "'S'", " and ifnull(nil_balance,0)=0 ").ToObservableCollection();
+                    line.Customer_Transaction.ForEach(s => s.paid = s.balance);
+                }
+            }
+            return vm;
+        }
+
+        /// <summary>Save commits the voucher, then prints it through a WPF window, which cannot load here.</summary>
+        private static void Save(VoucherViewModel vm)
+        {
+            Assert.Contains("PresentationFramework", Assert.Throws<FileNotFoundException>(() => vm.Save("R")).Message);
+        }
+
+        [Fact]
+        public void ReceiptFromACustomerLowersHisBalanceAndTakesTheNextNumber()
+        {
+            var ravi = SalesViewModelTests.NewCustomer("Ravi", ob: 100);
+
+            Save(Receipt((ravi, 60)));
+
+            var balance = GalneVexFunc.getLedgerBalance(ravi);
+            Assert.Equal(40, balance.balance);
+            Assert.Equal("DB", balance.type);
+            var cash = Assert.Single(DBHelper.Instance.DbConnection.GetList<cashbook>(new { Head_Id = 1L }));
+            Assert.Equal(60, cash.debit);
+            Assert.Equal("1", cash.vrano);
+            Assert.Equal(2, DBHelper.Instance.DbConnection.ExecuteScalar<long>("select receiptno from defaults"));
+        }
+
+        [Fact]
+        public void ReceiptPayingABillInFullMarksItNilBalance()
+        {
+            var ravi = SalesViewModelTests.NewCustomer("Ravi", billwise: true);
+            AddBill(ravi, 1, 100);
+
+            Save(Receipt((ravi, 100)));
+
+            Assert.Equal(1, DBHelper.Instance.DbConnection.ExecuteScalar<long>("select nil_balance from Invoice_payment where vra_no = '1'"));
+        }
+
+        [Fact]
+        public void ReloadedReceiptGivesEachPartyOnlyItsOwnBills()
+        {
+            var ravi = SalesViewModelTests.NewCustomer("Ravi", billwise: true);
+            var mala = SalesViewModelTests.NewCustomer("Mala", billwise: true);
+            AddBill(ravi, 1, 100);
+            AddBill(mala, 2, 50);
+            Save(Receipt((ravi, 100), (mala, 50)));
+
+            var vm = new VoucherViewModel();
+            vm.onLoad("R");
+            Assert.True(vm.loadVoucher(1, "R"));
+
+            Assert.Equal(2, vm.Voucher.Count);
+            Assert.All(vm.Voucher, line => Assert.Equal(line.Head_Id, Assert.Single(line.Customer_Transaction).party_id));
+        }
+    }
+}
