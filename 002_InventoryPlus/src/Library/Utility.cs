@@ -158,6 +158,16 @@ namespace InventoryPlus.Library
             [Common.Utilities.LocalizedDescription("BrokerageType_qty", typeof(LocalResources.LabelResources))]
             qty,
         }
+
+        /// <summary>
+        /// The save modes UsersViewModel.SaveUser takes: 1 adds, 2 updates, 3 deletes.
+        /// </summary>
+        public enum StatusType
+        {
+            New = 1,
+            modify = 2,
+            delete = 3
+        }
         #endregion
         #region Methods
 

@@ -9,6 +9,7 @@ using InventoryPlus.Library;
 using LocalResources;
 using NLog;
 using System.Windows.Markup;
+using CommonServiceLocator;
 
 namespace InventoryPlus.Views
 {
@@ -21,6 +22,7 @@ namespace InventoryPlus.Views
         public BrokerageDlg()
         {
             InitializeComponent();
+            DataContext = ServiceLocator.Current.GetInstance<ViewModel.BrokerageViewModel>();
             this.Loaded += Traders_Loaded;
             this.KeyDown += BrokerageDlg_KeyDown;
         }

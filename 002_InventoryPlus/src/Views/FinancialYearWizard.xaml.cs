@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Business.Entities.Entities;
-using Business.Entities.Utilities;
 using Common.Utilities;
 using DevExpress.Xpf.Printing;
 using InventoryPlus.DataSet;
@@ -125,11 +124,11 @@ namespace InventoryPlus.Views
 
         private void OpenCompanyFile()
         {
-            // Spaces are removed here rather than replaced with underscores as in the new-year
-            // name, so this default name can differ from a file the wizard created.
+            // Spaces become underscores as in the new-year name, so this default name matches a
+            // file the wizard created.
             var cmpName = Utility.Instance.CompanySettings.name.Replace(".", "")
                                                             .Replace("'", "")
-                                                            .Replace(" ", "")
+                                                            .Replace(" ", "_")
                                                             .Replace(@"\", "");
 
             var defaultfileName = cmpName + "_" + 

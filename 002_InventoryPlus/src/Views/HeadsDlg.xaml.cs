@@ -24,6 +24,7 @@ namespace InventoryPlus.Views
         public HeadsDlg()
         {
             InitializeComponent();
+            DataContext = ServiceLocator.Current.GetInstance<AccountInfoViewModel>();
             Loaded += new RoutedEventHandler(HeadsDlg_Loaded);
             KeyDown += new KeyEventHandler(HeadsDlg_KeyDown);
         }

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using InventoryPlus.ViewModel;
 using Business.Entities.Entities;
+using CommonServiceLocator;
 
 namespace InventoryPlus.Views
 {
@@ -14,13 +15,14 @@ namespace InventoryPlus.Views
         public ItemsBulkUpdate()
         {
             InitializeComponent();
+            DataContext = ServiceLocator.Current.GetInstance<ItemDetailsViewModel>();
             this.Loaded += ItemsBulkUpdate_Loaded;
         }
 
         void ItemsBulkUpdate_Loaded(object sender, RoutedEventArgs e)
         {
             // No group is preselected, so Save does nothing until a group is chosen. The tax
-            // ledger defaults to the first entry.
+            // defaults to the first entry.
             cmbSelectedGroup.SelectedIndex = -1;
             cmbSelectedTaxLedger.SelectedIndex = 0;
             lblDiscountAmt.Content = Library.Utility.Instance.CompanySettings.Currency_Symbol;
@@ -51,7 +53,7 @@ namespace InventoryPlus.Views
                         // SelectedValue is the group Id and is unboxed straight to long, so the Id
                         // property must be a long or this cast throws.
                         long group = (long)cmbSelectedGroup.SelectedValue;
-                        // The tax ledger is not checked for a selection; if VatLedgerColl is
+                        // The tax is not checked for a selection; if TaxInformationsColl is
                         // empty, SelectedValue is null and the unboxing fails.
                         long taxhead = (long)cmbSelectedTaxLedger.SelectedValue;
 

@@ -22,6 +22,7 @@ namespace InventoryPlus.Views
         public ItemsGroups()
         {
             InitializeComponent();
+            DataContext = ServiceLocator.Current.GetInstance<ItemsGroupsViewModel>();
             this.Loaded += ItemsGroups_Loaded;
         }
 

@@ -12,7 +12,9 @@ using System.Windows.Markup;
 using System.IO;
 using System.Text.RegularExpressions;
 using InventoryPlus.ViewModel;
+using InventoryPlus.Library;
 using System.Data;
+using CommonServiceLocator;
 
 namespace InventoryPlus.Views
 {
@@ -29,6 +31,7 @@ namespace InventoryPlus.Views
         public ItemsImport()
         {
             InitializeComponent();
+            DataContext = ServiceLocator.Current.GetInstance<ItemDetailsViewModel>();
             this.Loaded += ItemsDetail_Loaded;
         }
     
@@ -349,14 +352,11 @@ namespace InventoryPlus.Views
                 }
                 else 
                 {
-                    // Names are compared to existing items ignoring case. Answering Yes breaks out
-                    // of the whole loop, so the rows after this one skip the group, unit and
-                    // barcode checks.
+                    // Names are compared to existing items ignoring case. Answering Yes goes on to
+                    // the group, unit and barcode checks of this row and the rows after it.
                     if (itm.name != null && itm.name.Length > 0 && Library.Utility.Instance.ItemsColl.Where(s => s.name.ToUpper() == itm.name.ToUpper()).Count() > 0)
                     {
-                        if (MessageBox.Show(LocalResources.MessageResources.Material_already_exist + " : " + itm.name + System.Environment.NewLine + LocalResources.MessageResources.Do_you_want_to_Continue, LocalResources.MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Information, MessageBoxResult.No) != MessageBoxResult.No)
-                        { break; }
-                        else
+                        if (MessageBox.Show(LocalResources.MessageResources.Material_already_exist + " : " + itm.name + System.Environment.NewLine + LocalResources.MessageResources.Do_you_want_to_Continue, LocalResources.MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Information, MessageBoxResult.No) == MessageBoxResult.No)
                             return;
                     }
                 }
@@ -428,7 +428,7 @@ namespace InventoryPlus.Views
         {
             // Opens the sample file from a Help folder next to the executing assembly, using its
             // default program.
-            System.Diagnostics.Process.Start(Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName + "\\Help\\FileImport.csv");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName + "\\Help\\FileImport.csv") { UseShellExecute = true });
         }
     }
 }

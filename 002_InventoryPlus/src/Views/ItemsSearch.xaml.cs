@@ -112,12 +112,13 @@ namespace InventoryPlus.Views
             {
                 Parallel.ForEach(objItems, objItm =>
                 {
-                    // qty is reset first, so items whose group is Serviceable always show 0.
+                    // qty is reset first, so items whose group keeps no stock (stock type None, the
+                    // service items) always show 0.
                     objItm.qty = 0;
 
                     // The first match is used directly, so an item whose group_Id is missing from
                     // ItemsGroups throws; the catch below then ends the whole loop.
-                    if (Utility.Instance.ItemsGroups.Where(s => s.Id == objItm.group_Id.GetValueOrDefault(0)).FirstOrDefault().stock_type != InventoryPlusFunc.StockType.Serviceable)
+                    if (Utility.Instance.ItemsGroups.Where(s => s.Id == objItm.group_Id.GetValueOrDefault(0)).FirstOrDefault().stock_type != (int)Utility.StockType.None)
                     {
                         objItm.qty = GalneVexFunc.getStockByQty(objItm);
                     }

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using Business.Entities.Entities;
 using InventoryPlus.Library;
 using InventoryPlus.ViewModel;
+using CommonServiceLocator;
 
 
 namespace InventoryPlus.Views
@@ -21,6 +22,7 @@ namespace InventoryPlus.Views
         public ItemsUnits()
         {
             InitializeComponent();
+            DataContext = ServiceLocator.Current.GetInstance<UnitViewModel>();
             this.Loaded +=new RoutedEventHandler(ItemsUnits_Loaded);
 
         }

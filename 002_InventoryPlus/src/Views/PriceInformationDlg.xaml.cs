@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Globalization;
 using System.Linq;
 using Business.Entities.Entities;
+using CommonServiceLocator;
 
 namespace InventoryPlus.Views
 {
@@ -18,6 +19,7 @@ namespace InventoryPlus.Views
         public PriceInformationDlg()
         {
             InitializeComponent();
+            DataContext = ServiceLocator.Current.GetInstance<ViewModel.SettingsViewModel>();
 
             this.Loaded += PriceInformationDlg_Loaded;
         }

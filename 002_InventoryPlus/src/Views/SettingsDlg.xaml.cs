@@ -13,6 +13,7 @@ using System.Windows.Input;
 using DevExpress.Xpf.Editors;
 using Business.Entities.Entities;
 using System.Drawing.Imaging;
+using CommonServiceLocator;
  
 namespace InventoryPlus.Views
 {
@@ -24,6 +25,7 @@ namespace InventoryPlus.Views
         public SettingsDlg()
         {
             InitializeComponent();
+            DataContext = ServiceLocator.Current.GetInstance<SettingsViewModel>();
             this.Loaded += new RoutedEventHandler(SettingsDlg_Loaded);
         }
         private void SettingsDlg_Loaded(object sender, RoutedEventArgs e)
@@ -426,8 +428,7 @@ namespace InventoryPlus.Views
                 {
                     Vm.AddCurrencyDetailColl(cmbCurrencyName.Text);
                 }
-                // A symbol is filled in only while the base company symbol is blank. This check
-                // applies to the alternate branch as well.
+                // A symbol is filled in only while the base company symbol is blank.
                 if (string.IsNullOrWhiteSpace(Vm.Company.Currency_Symbol) && !(string.IsNullOrWhiteSpace(cmbCurrencyName.Text)))
                 {
                     if (Vm.CurrencyDetailColl.ContainsKey(cmbCurrencyName.Text))
@@ -442,7 +443,7 @@ namespace InventoryPlus.Views
                 {
                     Vm.AddCurrencyDetailColl(cmbAltCurrencyName.Text);
                 }
-                if (string.IsNullOrWhiteSpace(Vm.Company.Currency_Symbol) && !(string.IsNullOrWhiteSpace(cmbAltCurrencyName.Text)))
+                if (string.IsNullOrWhiteSpace(Vm.Company.AltCurrency_Symbol) && !(string.IsNullOrWhiteSpace(cmbAltCurrencyName.Text)))
                 {
                     if (Vm.CurrencyDetailColl.ContainsKey(cmbAltCurrencyName.Text))
                     {
@@ -613,10 +614,9 @@ namespace InventoryPlus.Views
             {
                 return;
             }
-            // The label is replaced only when both the typed text and the existing label are
-            // non-blank. Clearing the box keeps the old label, and a label that was blank is never
-            // set from here.
-            if (!string.IsNullOrWhiteSpace(cmbBrokerage.Text) && !string.IsNullOrWhiteSpace(Vm.Defaults.brokerage_label))
+            // The label is replaced only when the typed text is non-blank. Clearing the box keeps
+            // the old label.
+            if (!string.IsNullOrWhiteSpace(cmbBrokerage.Text))
             {
                 Vm.Defaults.brokerage_label = cmbBrokerage.Text;
             }

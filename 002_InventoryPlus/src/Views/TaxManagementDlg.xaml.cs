@@ -8,6 +8,7 @@ using System.Globalization;
 using System.Linq;
 using Business.Entities.Entities;
 using System;
+using CommonServiceLocator;
 
 namespace InventoryPlus.Views
 {
@@ -19,6 +20,7 @@ namespace InventoryPlus.Views
         public TaxManagementDlg()
         {
             InitializeComponent();
+            DataContext = ServiceLocator.Current.GetInstance<ViewModel.SettingsViewModel>();
 
             this.Loaded += TaxManagementDlg_Loaded;
         }

@@ -6,6 +6,7 @@ using InventoryPlus.ViewModel;
 using System.Windows.Input;
 using LocalResources;
 using CommonServiceLocator;
+using InventoryPlus.Library;
 using static InventoryPlus.Library.Utility;
 using Business.Entities.Entities;
 using NLog;
@@ -24,6 +25,7 @@ namespace InventoryPlus.Views
         public TradersDlg()
         {
             InitializeComponent();
+            DataContext = ServiceLocator.Current.GetInstance<TradersViewModel>();
             this.Loaded += new RoutedEventHandler(Traders_Loaded);
             this.KeyDown += TradersDlg_KeyDown;
         }
@@ -305,8 +307,7 @@ namespace InventoryPlus.Views
                     break;
                 case System.Windows.Forms.DialogResult.Cancel:
                 default:
-                    // Cancelling the dialog clears any photo already on the record.
-                    Vm.SelectedItem.photo = null;
+                    // Cancelling the dialog keeps the photo already on the record.
                     setPhoto();
                     break;
             }

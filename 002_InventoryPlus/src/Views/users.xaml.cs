@@ -5,13 +5,14 @@ namespace InventoryPlus.Views
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Markup;
-    using ModelBase.ViewModel.Base;
+    using ModelBase.Bases;
     using Business.Entities.Entities;
     using DevExpress.Xpf.Grid;
     using InventoryPlus.Library;
     using InventoryPlus.ViewModel;  
     using C1.WPF.DataGrid; 
     using System.Linq;
+    using CommonServiceLocator;
 
     /// <summary>
     /// Interaction logic for users.xaml
@@ -24,6 +25,7 @@ namespace InventoryPlus.Views
         public frmUsers()
         {
             InitializeComponent();
+            DataContext = ServiceLocator.Current.GetInstance<UsersViewModel>();
             this.Loaded += new RoutedEventHandler(frmUsers_Loaded);   
         }
         

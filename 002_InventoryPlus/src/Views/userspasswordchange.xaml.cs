@@ -8,6 +8,7 @@ namespace InventoryPlus.Views
     using System.Threading;
     using InventoryPlus.Library;
     using InventoryPlus.ViewModel;
+    using CommonServiceLocator;
 
     /// <summary>
     /// Interaction logic for userspasswordchange.xaml
@@ -20,6 +21,7 @@ namespace InventoryPlus.Views
         public UsersPasswordChange()
         {
             InitializeComponent();
+            DataContext = ServiceLocator.Current.GetInstance<UsersViewModel>();
             this.Loaded += new RoutedEventHandler(UsersPasswordChange_Loaded);
         }
 

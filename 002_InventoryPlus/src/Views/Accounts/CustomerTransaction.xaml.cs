@@ -49,7 +49,7 @@ namespace InventoryPlus.Views.Accounts
 
         private void grdTransaction_CurrentItemChanged(object sender, DevExpress.Xpf.Grid.CurrentItemChangedEventArgs e)
         {
-            Invoice_BillWise_payment item = e.NewItem as Invoice_BillWise_payment;
+            Invoice_BillWise_payment item = e.OldItem as Invoice_BillWise_payment;
            
                     if (item!=null)
                     {

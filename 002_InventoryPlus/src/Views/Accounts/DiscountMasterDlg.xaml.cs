@@ -61,6 +61,7 @@ namespace InventoryPlus.Views.Accounts
             // -1 stands for "Unlimited" in both usage limits, which matches index 0 of the two
             // usage combo boxes set below.
             Vm.SelectedItem = new Business.Entities.Entities.Discount_Coupon { coupon_can_be_used = -1, coupon_can_be_used_by_user = -1, claim_Count = 0 };
+            Vm.DiscountItemId = null;
             txtName.Focus();
             GenerateCode();
             // The usage combos are not bound, so their text is reset by hand for each new coupon.
@@ -132,12 +133,12 @@ namespace InventoryPlus.Views.Accounts
                 txtOverAmt.Focus();
                 return;
             }
-            if (Vm.SelectedItem.discount_type_on == 3 && Vm.DiscountItemId == 0)
+            if (Vm.SelectedItem.discount_type_on == 3 && (Vm.DiscountItemId ?? 0) == 0)
             {
                 cmbSelectItems.Focus();
                 return;
             }
-            if (Vm.SelectedItem.discount_type_on == 4 && Vm.DiscountItemId == 0)
+            if (Vm.SelectedItem.discount_type_on == 4 && (Vm.DiscountItemId ?? 0) == 0)
             {
                 cmbSelectItems.Focus();
                 return;
@@ -258,10 +259,10 @@ namespace InventoryPlus.Views.Accounts
             var rng = RandomNumberGenerator.Create();
             uint random;
             rng.GetBytes(bytes);
-            // The remainder is below 100,000,000, and D10 pads it with zeros to ten digits, so
-            // 1234 becomes "0000001234".
+            // The remainder is below 100,000,000, and D8 pads it with zeros to eight digits, so
+            // 1234 becomes "00001234".
             random = BitConverter.ToUInt32(bytes, 0) % 100000000; // 100,000,000
-            return String.Format("{0:D10}", random);
+            return String.Format("{0:D8}", random);
         }
 
         private void cmbDiscountType_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
@@ -298,7 +299,7 @@ namespace InventoryPlus.Views.Accounts
             }
         }
 
-        private void grdCoupon_SelectionChanged(object sender, C1.WPF.DataGrid.DataGridSelectionChangedEventArgs e)
+        private void grdCoupon_SelectionChanged(object sender, DevExpress.Xpf.Grid.SelectedItemChangedEventArgs e)
         {
             // The unbound usage combos are reset to "Unlimited" and then show the stored number
             // when it is not -1.

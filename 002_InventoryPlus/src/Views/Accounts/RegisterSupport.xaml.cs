@@ -77,7 +77,7 @@ namespace InventoryPlus.Views.Accounts
 
                     File.WriteAllText(path + ".xml", data);
 
-                    List<RegisterationInfo> list = Serializer.DeserializeFromFile<List<RegisterationInfo>>(Path.GetFileName(path), Path.GetDirectoryName(path), SerializationFormat.Xml);
+                    List<RegisterationInfo> list = Serializer.DeserializeFromFile<List<RegisterationInfo>>(Path.GetFileName(path), Path.GetDirectoryName(path), Common.Utilities.SerializationFormat.Xml);
                     File.Delete(path);
                     File.Delete(path + ".xml");
 

@@ -5,6 +5,7 @@ using InventoryPlus.ViewModel;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
+using CommonServiceLocator;
 
 namespace InventoryPlus.Views.Others
 {
@@ -16,6 +17,7 @@ namespace InventoryPlus.Views.Others
         public ManageReports()
         {
             InitializeComponent();
+            DataContext = ServiceLocator.Current.GetInstance<ReportConfigViewModel>();
         }
 
         public ReportConfigViewModel Vm

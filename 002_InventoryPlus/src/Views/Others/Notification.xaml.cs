@@ -17,6 +17,7 @@ namespace InventoryPlus.Views.Others
         public Notification()
         {
             InitializeComponent();
+            LoadRSS();
         }
 
         private void LoadRSS()

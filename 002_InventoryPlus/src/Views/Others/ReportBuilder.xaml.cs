@@ -72,7 +72,7 @@ namespace InventoryPlus.Views.Others
                     _SelectedReportsInfo = value;
                     // The source order is a draft layout first, then the saved file, then an
                     // embedded resource named after filename. The first non-null source wins.
-                    if (_SelectedReportsInfo.is_draft && _SelectedReportsInfo.draft_file != null)
+                    if (_SelectedReportsInfo.is_draft == true && _SelectedReportsInfo.draft_file != null)
                     {
                         System.IO.Stream strm = new System.IO.MemoryStream(_SelectedReportsInfo.draft_file);
                         openReport(strm);

@@ -1,0 +1,114 @@
+using System;
+using System.Linq;
+using Business.Entities.Entities;
+using Common.Utilities;
+using Dapper;
+using InventoryPlus.Helpers;
+using InventoryPlus.Library;
+using InventoryPlus.ViewModel;
+using LocalResources;
+using Xunit;
+
+namespace InventoryPlus.Tests
+{
+    /// <summary>Suppliers and customers, ledgers, brokers, discount coupons and support registration.</summary>
+    public class AccountScreensTests : CompanyFileTest
+    {
+        [Fact]
+        public void CustomerIsSavedUnderItsNameAndListedAmongCustomers()
+        {
+            var vm = new TradersViewModel { UserType = Utility.UserTypes.Customer };
+            vm.onLoad();
+            vm.SelectedItem = new Heads { Group_Id = Utility.Instance.TradeDebtor, name = "Ravi", cust_code = "1", ob = 0, obtype = "DB", interstate_party = false, price_Id = 1, discount_coupon = "WELCOME" };
+            vm.SaveTraders(1);
+
+            var saved = DBHelper.Instance.DbConnection.GetList<Heads>(new { name = "Ravi" }).Single();
+            Assert.Equal("Ravi", saved.head);
+            Assert.Equal("WELCOME", saved.discount_coupon);
+            Assert.Contains(vm.TranderColl, h => h.Id == saved.Id);
+        }
+
+        [Fact]
+        public void PartyWithABillIsReportedAsInUse()
+        {
+            var conn = DBHelper.Instance.DbConnection;
+            var supplier = new Heads { head = "Acme", name = "Acme", Group_Id = Utility.Instance.TradeCreditor, ob = 0, obtype = "CR" };
+            conn.Insert(supplier);
+            conn.Execute("insert into Purchase_header (bill_no, bill_dt, Head_Id, type) values ('P1', date('now'), @Id, 'P')", new { supplier.Id });
+
+            new TradersViewModel().IsTraderExistInInvoice(supplier.Id, out long purchases, out long sales, out long ledger);
+
+            Assert.Equal(1, purchases);
+            Assert.Equal(0, sales + ledger);
+        }
+
+        [Fact]
+        public void LedgerWithADebitOpeningCarriesItAsDebit()
+        {
+            var vm = new AccountInfoViewModel();
+            // "DB" is the debit choice of the ledger screen; the ledger query knows only DB and CR.
+            vm.SelectedItem = new Heads { name = "Rent", Group_Id = 11, ob = 500, obtype = "DB", interstate_party = false };
+            vm.Save(SaveMode.Add);
+
+            var rent = DBHelper.Instance.DbConnection.GetList<Heads>(new { head = "Rent" }).Single();
+            var balance = GalneVexFunc.getLedgerBalance(rent);
+            Assert.Equal(500, balance.debit);
+            Assert.Equal("DB", balance.type);
+            Assert.Contains(vm.LedgerColl, h => h.Id == rent.Id);
+        }
+
+        [Fact]
+        public void BrokerIsSavedAndABrokerOnABillIsReportedAsInUse()
+        {
+            var vm = new BrokerageViewModel();
+            vm.onLoad();
+            vm.SelectedItem = new Brokerage { name = "Agent", Type_Id = (int)Utility.BrokerageType.percentage, value = 2 };
+            vm.SaveBroker(1);
+            var broker = vm.BrokerColl.Single(b => b.name == "Agent");
+            Assert.Equal(2, broker.value);
+
+            DBHelper.Instance.DbConnection.Execute("insert into Sales_header (bill_no, bill_dt, Head_Id, type, brokerage_Id) values (1, date('now'), 1, 'S', @Id)", new { broker.Id });
+            vm.IsTraderExistInInvoice(broker.Id, out long sales);
+            Assert.Equal(1, sales);
+        }
+
+        [Fact]
+        public void CouponOnAnItemIsSavedWithItsLink()
+        {
+            var vm = new DiscountViewModel();
+            vm.onLoad();
+            vm.SelectedItem = new Discount_Coupon { code = "ITEM1", name = "Item off", discount_type = 1, discount = 5, discount_type_on = 4, coupon_can_be_used = -1, coupon_can_be_used_by_user = -1, claim_Count = 0 };
+            vm.DiscountItemId = 7;
+            vm.Save(1);
+
+            var coupon = vm.DiscountCouponColl.Single(c => c.code == "ITEM1");
+            Assert.Equal(7, DBHelper.Instance.DbConnection.GetList<Discount_Items>(new { coupon_Id = coupon.Id }).Single().item_Id);
+        }
+
+        [Fact]
+        public void ExpiredCouponIsRefusedAtTheSale()
+        {
+            var vm = new DiscountViewModel();
+            vm.onLoad();
+            // valid_from / valid_to are the columns the coupon screen's dates write.
+            vm.SelectedItem = new Discount_Coupon { code = "OLD1", name = "Old", discount_type = 1, discount = 5, discount_type_on = 1, coupon_can_be_used = -1, coupon_can_be_used_by_user = -1, claim_Count = 0, valid_from = DateTime.Today.AddDays(-10), valid_to = DateTime.Today.AddDays(-1) };
+            vm.Save(1);
+
+            var sale = new SalesViewModel { SelectedSalesHeader = new Sales_header() };
+            Assert.False(sale.ApplayCoupon("OLD1", out string message));
+            Assert.Equal(MessageResources.Coupon_does_not_exists, message);
+        }
+
+        [Fact]
+        public void RegistrationWithoutAConfirmedKeyLeavesSupportUnregistered()
+        {
+            var serial = RegisterInventoryPlus.getSerial();
+            DBHelper.Instance.DbConnection.Insert(new RegisterationInfo { Serial = serial, KeyInfo = serial, Company = "Test", FromDate = DateTime.Today.AddDays(-1), ToDate = DateTime.Today.AddDays(30), RegisteredDate = DateTime.Now });
+
+            Utility.Instance.ValidateSupport();
+
+            Assert.Null(EncryptionHelper.Decrypt(serial));
+            Assert.False(Utility.Instance.SupportRegistered);
+        }
+    }
+}

@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AutoComplete.provider;
+using Business.Entities.Entities;
+using Dapper;
+using InventoryPlus.Library;
+using InventoryPlus.ViewModel;
+using Xunit;
+
+namespace InventoryPlus.Tests
+{
+    /// <summary>Items, groups, units, import, bulk update, price lists and taxes.</summary>
+    public class ItemScreensTests : CompanyFileTest
+    {
+        private static Items AddItem(string name, long groupId = 1)
+        {
+            var item = new Items { name = name, group_Id = groupId, unit = 1 };
+            DBHelper.Instance.DbConnection.Insert(item);
+            DBHelper.Instance.DbConnection.Insert(new Item_rates { item_Id = item.Id, price_Id = 1, rate = 10, tax_Id = 1 });
+            return item;
+        }
+
+        [Fact]
+        public void GroupInUseCannotBeDeletedButAnUnusedOneIs()
+        {
+            var vm = new ItemsGroupsViewModel();
+            vm.onLoadItemsGroups();
+            var group = new Item_groups { group_name = "Oils", stock_type = (int)Utility.StockType.Quantity, purchase_Head_Id = 2, purchaseReturn_Head_Id = 2, sales_Head_Id = 3, SalesReturn_Head_Id = 3 };
+            vm.SelectedGroupItem = group;
+            vm.SaveGroup(1);
+            Assert.Contains(vm.ItemsGroups, g => g.Id == group.Id && g.group_name == "Oils");
+
+            AddItem("Coconut oil", group.Id);
+            Assert.True(vm.GroupNameExistInItem(group.Id));
+            Assert.False(vm.GroupNameExistInItem(1));
+
+            var unused = new Item_groups { group_name = "Spare", stock_type = (int)Utility.StockType.Quantity };
+            vm.SelectedGroupItem = unused;
+            vm.SaveGroup(1);
+            vm.SelectedGroupItem = unused;
+            vm.SaveGroup(3);
+            Assert.DoesNotContain(vm.ItemsGroups, g => g.group_name == "Spare");
+        }
+
+        [Fact]
+        public void NewUnitIsAddedAndAPickedUnitIsUpdated()
+        {
+            var vm = new UnitViewModel();
+            vm.onLoadUnitType();
+            // As the screen does: a blank unit, then the name typed into it.
+            vm.SelectedUnitItem = new Unit_type { decimal_part = 0, name = "", symbol = "" };
+            vm.SelectedUnitItem.name = "Box";
+            vm.SelectedUnitItem.symbol = "bx";
+            Assert.Equal("", vm.SelectedUnitType);
+            vm.SaveUnit(1);
+
+            vm.SelectedUnitItem = vm.UnitType.Single(u => u.name == "Box");
+            Assert.Equal("Box", vm.SelectedUnitType);
+            vm.SelectedUnitItem.symbol = "BX";
+            vm.SaveUnit(2);
+
+            Assert.Equal("BX", DBHelper.Instance.DbConnection.GetList<Unit_type>(new { name = "Box" }).Single().symbol);
+        }
+
+        [Fact]
+        public void ImportedItemGetsItsRateTaxAndOpeningStock()
+        {
+            var vm = new ItemDetailsViewModel();
+            vm.BulkImportItem(new List<Items> { new Items { name = "Soap", gpname = "Primary", group_Id = 1, unit = 1, lc = 8, import_rate = 10, qty = 5, vat = 0 } });
+
+            var conn = DBHelper.Instance.DbConnection;
+            var soap = conn.GetList<Items>(new { name = "Soap" }).Single();
+            var rate = conn.GetList<Item_rates>(new { item_Id = soap.Id }).Single();
+            Assert.Equal(10, rate.rate);
+            Assert.Equal(1, rate.tax_Id);
+            Assert.Equal(5, conn.GetList<Purchase_invoice>(new { Item_Id = soap.Id, type = "O" }).Single().qty);
+        }
+
+        [Fact]
+        public void ImportingAnExistingNameReplacesItsOpeningStock()
+        {
+            var vm = new ItemDetailsViewModel();
+            vm.BulkImportItem(new List<Items> { new Items { name = "Soap", group_Id = 1, unit = 1, import_rate = 10, qty = 5, vat = 0 } });
+            vm.BulkImportItem(new List<Items> { new Items { name = "SOAP", group_Id = 1, unit = 1, import_rate = 12, qty = 2, vat = 0 } });
+
+            var conn = DBHelper.Instance.DbConnection;
+            var soap = conn.GetList<Items>().Single();
+            Assert.Equal(2, conn.GetList<Purchase_invoice>(new { Item_Id = soap.Id, type = "O" }).Single().qty);
+            Assert.Equal(12, conn.GetList<Item_rates>(new { item_Id = soap.Id }).Single().rate);
+        }
+
+        [Fact]
+        public void BulkUpdateGivesTheGroupsRatesATaxRateAndDiscount()
+        {
+            var conn = DBHelper.Instance.DbConnection;
+            var vat5 = new Tax_Informations { description = "VAT 5", percentage = 5, tax_head_Id = 4 };
+            conn.Insert(vat5);
+            var item = AddItem("Rice");
+
+            var vm = new ItemDetailsViewModel();
+            // The tax combo lists TaxInformationsColl, whose ids Item_rates.tax_Id holds.
+            Assert.Contains(vm.TaxInformationsColl, t => t.Id == vat5.Id);
+            vm.UpdateTax(1, vat5.Id);
+            vm.UpdateDiscount(1, 10, 0);
+
+            Assert.Equal(5, conn.ExecuteScalar<decimal>("select t.percentage from Item_rates r join Tax_Informations t on t.Id = r.tax_Id where r.item_Id = @Id", new { item.Id }));
+            Assert.Equal(10, conn.GetList<Item_rates>(new { item_Id = item.Id }).Single().discount_per);
+        }
+
+        [Fact]
+        public void PriceListAndTaxRateAreSaved()
+        {
+            var vm = new SettingsViewModel();
+            vm.SelectedPriceInformations = new Price_Informations { description = "Wholesale", currency = "INR" };
+            vm.SavePriceInformationMaster(1);
+            vm.SelectedTaxInformations = new Tax_Informations { description = "VAT 12", percentage = 12, tax_head_Id = 4 };
+            vm.SaveTaxInformationMaster(1);
+
+            Assert.Contains(vm.PriceInformationsColl, p => p.description == "Wholesale");
+            Assert.Equal(12, vm.TaxInformationsColl.Single(t => t.description == "VAT 12").percentage);
+        }
+
+        [Fact]
+        public void SuggestionsMatchNameOrAliasInPartAndBarcodeOrCodeWhole()
+        {
+            var conn = DBHelper.Instance.DbConnection;
+            conn.Insert(new Items { name = "Green tea", alias = "chai", group_Id = 1, unit = 1 });
+            conn.Insert(new Items { name = "Milk", barcode = "8901", code = "M1", group_Id = 1, unit = 1 });
+            Utility.Instance.LoadDefaults();
+            var provider = (IAutoCompleteDataProvider)Activator.CreateInstance(typeof(DBHelper).Assembly.GetType("InventoryPlus.Views.ItemSuggestionProvider"));
+
+            Assert.Equal(new[] { "Green tea" }, provider.GetItems("HAI"));
+            Assert.Equal(new[] { "Milk" }, provider.GetItems("8901"));
+            Assert.Equal(new[] { "Milk" }, provider.GetItems("m1"));
+            Assert.Empty(provider.GetItems("890"));
+        }
+    }
+}
