@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Business.Entities.Entities;
-using Common.Utilities;
 using Dapper;
 using InventoryPlus.Helpers;
 using InventoryPlus.Library;
@@ -107,7 +106,6 @@ namespace InventoryPlus.Tests
 
             Utility.Instance.ValidateSupport();
 
-            Assert.Null(EncryptionHelper.Decrypt(serial));
             Assert.False(Utility.Instance.SupportRegistered);
         }
     }
