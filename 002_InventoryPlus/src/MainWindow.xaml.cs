@@ -279,9 +279,8 @@ namespace InventoryPlus
             {
                 string saveFileName = System.IO.Path.GetFileNameWithoutExtension(dlg.FileName);
                 var saveDbName = saveFileName;
-                // IndexOf(...) > 0 rejects a quote or dot anywhere but the first character; a name
-                // that starts with one of them passes this check.
-                if (saveFileName.IndexOf("'") > 0 || saveFileName.IndexOf(".") > 0)
+                // A quote or dot anywhere in the name is rejected.
+                if (saveFileName.IndexOf("'") >= 0 || saveFileName.IndexOf(".") >= 0)
                 {
                     MessageBox.Show(LocalResources.MessageResources.Do_not_enter_special_charector, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Information);
                     return false;
@@ -433,8 +432,8 @@ namespace InventoryPlus
             else
             {
                 // Reached both when the file is missing and when no recent entry matches the
-                // selected path; in the second case sel is null.
-                MessageBox.Show(LocalResources.MessageResources.Selected_company_doest_not_exist + " : " + sel.CompanyName + Environment.NewLine + "Path : " + sel.Path, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Error);
+                // selected path; in the second case sel is null and the selected path is shown.
+                MessageBox.Show(LocalResources.MessageResources.Selected_company_doest_not_exist + " : " + sel?.CompanyName + Environment.NewLine + "Path : " + (sel?.Path ?? lstRecentCompanies.SelectedValue.ToString()), LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Error);
             }
             sel = null;
         }
@@ -456,14 +455,14 @@ namespace InventoryPlus
         }
         private void RibbonLangMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            var item = sender as Microsoft.Windows.Controls.Ribbon.RibbonMenuItem;
+            var item = sender as System.Windows.Controls.Ribbon.RibbonMenuItem;
             mnuLanguage.Label = item.Header.ToString();
             UiServices.SetCulture(item.CommandParameter.ToString());
            _mainFrame.NavigationService.Refresh();
         }
         private void RibbonOtherReportMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            var item = sender as Microsoft.Windows.Controls.Ribbon.RibbonMenuItem;
+            var item = sender as System.Windows.Controls.Ribbon.RibbonMenuItem;
             if (item.CommandParameter.ToString() == "SalesByCashiers")
             {
                 var dlg = new Views.Reports.SalesbyCashier {Owner = this};
@@ -476,7 +475,7 @@ namespace InventoryPlus
         /// </summary>
         private void RibbonPluginMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            var item = sender as Microsoft.Windows.Controls.Ribbon.RibbonMenuItem;
+            var item = sender as System.Windows.Controls.Ribbon.RibbonMenuItem;
             if (item != null && (item.DataContext as Library.PluginCollection).ViewPlugin != null)
             {
                 var en = new Host();
@@ -557,6 +556,69 @@ namespace InventoryPlus
             UiServices.SetBusyState();
             var dlg = new DiscountMasterDlg { Owner = this };
             dlg.ShowDialog();
+        }
+
+        private void btnHome_Click(object sender, RoutedEventArgs e)
+        {
+            _mainFrame.NavigationService.Navigate(new Home());
+        }
+
+        private void btnPurchase_Click(object sender, RoutedEventArgs e)
+        {
+            UiServices.SetBusyState();
+            _mainFrame.NavigationService.Navigate(new Purchase());
+        }
+
+        private void btnSales_Click(object sender, RoutedEventArgs e)
+        {
+            UiServices.SetBusyState();
+            _mainFrame.NavigationService.Navigate(new SalesEntry());
+        }
+
+        private void btnSalesQuickLink_Click(object sender, RoutedEventArgs e)
+        {
+            UiServices.SetBusyState();
+            new SalesQuickLink { Owner = this }.ShowDialog();
+        }
+
+        private void btnVoucher_Click(object sender, RoutedEventArgs e)
+        {
+            UiServices.SetBusyState();
+            _mainFrame.NavigationService.Navigate(new Voucher());
+        }
+
+        private void mnuStockJournal_Click(object sender, RoutedEventArgs e)
+        {
+            UiServices.SetBusyState();
+            _mainFrame.NavigationService.Navigate(new Views.Inventory.StockJournal());
+        }
+
+        private void mnuStockVerification_Click(object sender, RoutedEventArgs e)
+        {
+            UiServices.SetBusyState();
+            _mainFrame.NavigationService.Navigate(new Views.Inventory.PhysicalStock());
+        }
+
+        private void btnItemsImport_Click(object sender, RoutedEventArgs e)
+        {
+            UiServices.SetBusyState();
+            new ItemsImport { Owner = this }.ShowDialog();
+        }
+
+        private void btnItemsBulkUpdate_Click(object sender, RoutedEventArgs e)
+        {
+            UiServices.SetBusyState();
+            new ItemsBulkUpdate { Owner = this }.ShowDialog();
+        }
+
+        /// <summary>
+        /// Opens the report page of namespace Views.Reports that the button's Tag names.
+        /// </summary>
+        private void rptPage_Click(object sender, RoutedEventArgs e)
+        {
+            UiServices.SetBusyState();
+            var pageType = Type.GetType("InventoryPlus.Views.Reports." + ((FrameworkElement)sender).Tag);
+            _mainFrame.NavigationService.Navigate(Activator.CreateInstance(pageType));
         }
 
         private void rptBarcodeLabelPrinting_Click(object sender, RoutedEventArgs e)

@@ -179,6 +179,7 @@ namespace InventoryPlus.Views
 
         private void btnNotification_Click(object sender, RoutedEventArgs e)
         {
+            new Others.Notification { Owner = Window.GetWindow(this) }.Show();
         }
 
         /// <summary>
