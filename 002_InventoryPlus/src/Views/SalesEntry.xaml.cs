@@ -1551,7 +1551,7 @@ public partial class SalesEntry : Page
 
     private void txtAltCashPaid_ValueChanged(object sender, C1.WPF.PropertyChangedEventArgs<double> e)
     {
-        Vm.Counter_cash_received = Convert.ToDecimal(txtCashPaid.Value);
+        Vm.Counter_cash_received = Convert.ToDecimal(txtAltCashPaid.Value);
         // Change in the second currency is measured against AltNetAmount. The header's
         // alt_net_amount is stored only while some amount in that currency has been received, and
         // is otherwise reset to 0.

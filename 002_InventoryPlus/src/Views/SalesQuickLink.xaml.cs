@@ -6,7 +6,7 @@ using System.IO;
 using InventoryPlus.Library;
 using InventoryPlus.ViewModel;
 using LocalResources;
-using DialogResult = System.Windows.Forms.DialogResult;
+using CommonServiceLocator;
 using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 
 namespace InventoryPlus.Views
@@ -23,6 +23,7 @@ namespace InventoryPlus.Views
         private readonly string quicklinkFolder = System.Windows.Forms.Application.StartupPath + "\\Images\\QuickLinkImage";
         public SalesQuickLink()
         {
+            DataContext = ServiceLocator.Current.GetInstance<SalesQuickLinkModel>();
             InitializeComponent();
             Loaded += SalesQuickLink_Loaded;
         }
@@ -139,14 +140,14 @@ namespace InventoryPlus.Views
 
             switch (dlgResult)
             {
-                case DialogResult.OK:
+                case System.Windows.Forms.DialogResult.OK:
                     var fileName = dlgOpenImage.FileName;
                     // Only the full path is stored here; the file is copied into the app folder
                     // later, on Save.
                     Vm.SelectedSalesQuicklink.src = fileName;
                     imgItem.Source = new BitmapImage(new Uri(fileName, UriKind.RelativeOrAbsolute));
                     break;
-                case DialogResult.Cancel:
+                case System.Windows.Forms.DialogResult.Cancel:
                     if (Vm.SelectedSalesQuicklink.src.Length <= 0)
                     {
                         Vm.SelectedSalesQuicklink.src = "";

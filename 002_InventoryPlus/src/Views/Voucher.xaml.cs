@@ -22,7 +22,6 @@ using Common.Utilities;
 using Dapper;
 using InventoryPlus.Helpers;
 using InventoryPlus.Views.Accounts;
-using InventoryPlus.Model.SqliteDataAccess.DataOperations;
 using LocalResources;
 using CommonServiceLocator;
 using ModelBase;
@@ -39,6 +38,7 @@ namespace InventoryPlus.Views
 
         public Voucher()
         {
+            DataContext = ServiceLocator.Current.GetInstance<VoucherViewModel>();
             InitializeComponent();
             Loaded += Payment_Loaded;
         }
@@ -203,10 +203,10 @@ namespace InventoryPlus.Views
             if (sVoucher == "R" || sVoucher == "P")
             {
                 // Rows with a zero balance or no head are dropped here without warning, so the
-                // user is never asked about half-filled lines. The check below then only blocks
-                // rows that still have a zero balance or no head after this filter.
+                // user is never asked about half-filled lines. The check below then refuses a
+                // voucher with no line left.
                 Vm.Voucher = Vm.Voucher.Except(Vm.Voucher.Where(s => s.balance == 0 || s.Head_Id == 0).ToArray()).ToObservableCollection<General_Ledger>();
-                if (Vm.Voucher.Count(s => Vm.Voucher.Count == 0 || (s.balance == 0 || s.Head_Id == 0)) > 0)
+                if (Vm.Voucher.Count == 0)
                 {
                     MessageBox.Show(MessageResources.Enter_Valid_Voucher_Details_to_Save, MessageResources.NotSaved, MessageBoxButton.OK, MessageBoxImage.Stop);
                     grdVoucher.Focus();
@@ -457,7 +457,7 @@ namespace InventoryPlus.Views
                 // it is inspected.
                 gridControl.View.PostEditor();
                 var rowHandle = gridControl.View.FocusedRowHandle;
-                int currentColIdx = grdVoucher.CurrentColumn.VisibleIndex;
+                int currentColIdx = gridControl.CurrentColumn.VisibleIndex;
                 string sVoucher = GetVoucherType();
                 if (Vm.Voucher.Count > 0)
                 {
@@ -517,9 +517,9 @@ namespace InventoryPlus.Views
                         {
                             if (gen.Head_Id == 0 && currentColIdx == 1)
                             {
-                                grdVoucher.CurrentColumn = grdVoucher.Columns[currentColIdx];
-                                grdVoucher.View.FocusedRowHandle = rowHandle;
-                                grdVoucher.View.ShowEditor(true);
+                                grdJournal.CurrentColumn = grdJournal.Columns[currentColIdx];
+                                grdJournal.View.FocusedRowHandle = rowHandle;
+                                grdJournal.View.ShowEditor(true);
                                 return;
                             }
                         }
@@ -527,17 +527,17 @@ namespace InventoryPlus.Views
                         // Columns 0 to 2 advance one column to the right on the same row.
                         if (currentColIdx == 0 || currentColIdx == 1 || (currentColIdx == 2 && gen != null))
                         {
-                            grdVoucher.CurrentColumn = grdVoucher.Columns[currentColIdx + 1];
-                            grdVoucher.View.FocusedRowHandle = rowHandle;
-                            grdVoucher.View.ShowEditor(true);
+                            grdJournal.CurrentColumn = grdJournal.Columns[currentColIdx + 1];
+                            grdJournal.View.FocusedRowHandle = rowHandle;
+                            grdJournal.View.ShowEditor(true);
                             return;
                         }
                         // On the last column, a line with neither credit nor debit keeps the
                         // editor open on that row.
                         if (currentColIdx == 3 && gen != null && (gen.credit + gen.debit == 0))
                         {
-                            grdVoucher.View.FocusedRowHandle = rowHandle;
-                            grdVoucher.View.ShowEditor(true);
+                            grdJournal.View.FocusedRowHandle = rowHandle;
+                            grdJournal.View.ShowEditor(true);
                             return;
                         }
                     }
@@ -589,7 +589,7 @@ namespace InventoryPlus.Views
                         string vouType = "";
                         // The bill type depends on the head's group and the voucher. For debtors
                         // it is "S", or "C" when paying. For creditors it is "P", or "R" when
-                        // paying.
+                        // receiving.
                         if (selectedHead.Group_Id == Library.Utility.Instance.TradeDebtor)
                         {
                             vouType = "S";
@@ -599,7 +599,7 @@ namespace InventoryPlus.Views
                         if (selectedHead.Group_Id == Library.Utility.Instance.TradeCreditor)
                         {
                             vouType = "P";
-                            if (GetVoucherType() == "P")
+                            if (GetVoucherType() == "R")
                                 vouType = "R";
                         }
                         Vm.getCustomer(gen.Head_Id.GetValueOrDefault(0));

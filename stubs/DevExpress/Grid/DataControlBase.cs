@@ -129,10 +129,10 @@ namespace DevExpress.Xpf.Grid
             get { return columns; }
         }
 
-        /// <summary>The focused column.</summary>
+        /// <summary>The focused column; while no cell is focused, the first column shown (DevExpress always focuses one).</summary>
         public new GridColumn CurrentColumn
         {
-            get { return ColumnOf(base.CurrentColumn); }
+            get { return ColumnOf(base.CurrentColumn ?? base.Columns.Where(c => c.Visibility == Visibility.Visible).OrderBy(c => c.DisplayIndex).FirstOrDefault()); }
             set { base.CurrentColumn = value == null ? null : value.DataGridColumn; }
         }
 
@@ -576,12 +576,7 @@ namespace DevExpress.Xpf.Grid
             {
                 return;
             }
-            RaiseEvent(new CurrentItemChangedEventArgs(CurrentItemChangedEvent, this, oldItem, newItem));
-            DataViewBase view = View;
-            if (view != null)
-            {
-                view.OnFocusedRowChanged(oldItem, newItem);
-            }
+            // The selection follows first, so the handlers below read the new row as SelectedItem.
             if (!syncingSelection && base.SelectionMode == DataGridSelectionMode.Single && newItem != null && !Equals(SelectedItem, newItem))
             {
                 syncingSelection = true;
@@ -593,6 +588,12 @@ namespace DevExpress.Xpf.Grid
                 {
                     syncingSelection = false;
                 }
+            }
+            RaiseEvent(new CurrentItemChangedEventArgs(CurrentItemChangedEvent, this, oldItem, newItem));
+            DataViewBase view = View;
+            if (view != null)
+            {
+                view.OnFocusedRowChanged(oldItem, newItem);
             }
         }
 

@@ -11,6 +11,7 @@ using InventoryPlus.Helpers;
 using InventoryPlus.Library;
 using InventoryPlus.ViewModel;
 using CommonServiceLocator;
+using LocalResources;
 
 namespace InventoryPlus.Views.Inventory
 {
@@ -21,6 +22,7 @@ namespace InventoryPlus.Views.Inventory
     {
         public PhysicalStock()
         {
+            DataContext = ServiceLocator.Current.GetInstance<StockVerificationViewModel>();
             InitializeComponent();
             this.Loaded += PhysicalStock_Loaded;
         }
@@ -200,13 +202,13 @@ namespace InventoryPlus.Views.Inventory
             grdSource.Columns["batch_no"].Visibility = System.Windows.Visibility.Collapsed;
             grdSource.Columns["batch_dt"].Visibility = System.Windows.Visibility.Collapsed;
             // Loading an existing count shows Delete. The batch columns are shown when any line's
-            // item has group_Id 2.
+            // item is a batch item (stock_type 2).
             if (Vm.FindJournal(Convert.ToInt64(txtNumber.Value)))
             {
                 btnDeleteTransaction.Visibility = System.Windows.Visibility.Visible;
                 foreach (Stock_Register_Ledger itm in Vm.StockLedger)
                 {
-                    if (InventoryPlus.Library.Utility.Instance.ItemsColl.Where(s => s.Id == itm.Item_Id && s.group_Id == 2).Count() > 0)
+                    if (InventoryPlus.Library.Utility.Instance.ItemsColl.Where(s => s.Id == itm.Item_Id && s.stock_type == 2).Count() > 0)
                     {
                         grdSource.Columns["batch_no"].Visibility = System.Windows.Visibility.Visible;
                         grdSource.Columns["batch_dt"].Visibility = System.Windows.Visibility.Visible;

@@ -13,7 +13,6 @@ using InventoryPlus.Library;
 using InventoryPlus.ViewModel;
 using InventoryPlus.Classes.Constants;
 using InventoryPlus.DataSet;
-using InventoryPlus.Properties;
 
 using Business.Entities.Entities;
 using DevExpress.Xpf.Grid;
@@ -21,6 +20,7 @@ using InventoryPlus.Views.Others;
 using LocalResources;
 using InventoryPlus.Views.Sales;
 using InventoryPlus.Helpers;
+using CommonServiceLocator;
 namespace InventoryPlus.Views.Inventory
 {
     /// <summary>
@@ -30,6 +30,7 @@ namespace InventoryPlus.Views.Inventory
     {
         public StockJournal()
         {
+            DataContext = ServiceLocator.Current.GetInstance<StockJournalViewModel>();
             InitializeComponent();
             this.Loaded += new RoutedEventHandler(StockJournal_Loaded);
         }
@@ -136,8 +137,8 @@ namespace InventoryPlus.Views.Inventory
 
                 if (!string.IsNullOrWhiteSpace(txtEntered) && cmbItemsSource.SelectedItem == null)
                 {
-                    // When nothing matches, this assigns 0 as the selected item.
-                    cmbItemsSource.SelectedItem = Library.Utility.Instance.ItemsColl.Where(s =>
+                    // When nothing matches, this assigns the id 0, which selects no item.
+                    cmbItemsSource.EditValue = Library.Utility.Instance.ItemsColl.Where(s =>
                         (!string.IsNullOrWhiteSpace(s.barcode) && string.Equals(s.barcode, txtEntered, StringComparison.CurrentCultureIgnoreCase)) ||
                         (string.Equals(s.code, txtEntered, StringComparison.CurrentCultureIgnoreCase))).Select(s => s.Id).DefaultIfEmpty(0).FirstOrDefault();
                 }
@@ -169,7 +170,7 @@ namespace InventoryPlus.Views.Inventory
 
                 if (!string.IsNullOrWhiteSpace(txtEntered) && cmbItemsTarget.SelectedItem == null)
                 {
-                    cmbItemsTarget.SelectedItem = Library.Utility.Instance.ItemsColl.Where(s =>
+                    cmbItemsTarget.EditValue = Library.Utility.Instance.ItemsColl.Where(s =>
                         (!string.IsNullOrWhiteSpace(s.barcode) && string.Equals(s.barcode, txtEntered, StringComparison.CurrentCultureIgnoreCase)) ||
                         (string.Equals(s.code, txtEntered, StringComparison.CurrentCultureIgnoreCase))).Select(s => s.Id).DefaultIfEmpty(0).FirstOrDefault();
                 }
@@ -446,7 +447,7 @@ namespace InventoryPlus.Views.Inventory
             }
 
             if (selectdGrp.show_expiredt.GetValueOrDefault(false))
-                grdSource.Columns["expire_dt"].Visible = true;
+                grdTarget.Columns["expire_dt"].Visible = true;
 
             return true;
         }
@@ -473,7 +474,7 @@ namespace InventoryPlus.Views.Inventory
 
                 foreach (var itm in Vm.StockLedgerSource)
                 {
-                    var existItem = Library.Utility.Instance.ItemsColl.Where(s => s.Id == itm.Item_Id && s.group_Id == 2).Count();
+                    var existItem = Library.Utility.Instance.ItemsColl.Where(s => s.Id == itm.Item_Id && s.stock_type == 2).Count();
 
                     if (existItem > 0)
                     {
@@ -484,7 +485,7 @@ namespace InventoryPlus.Views.Inventory
 
                 foreach (var itm in Vm.StockLedgerTarget)
                 {
-                    var existItem = Library.Utility.Instance.ItemsColl.Where(s => s.Id == itm.Item_Id && s.group_Id == 2).Count();
+                    var existItem = Library.Utility.Instance.ItemsColl.Where(s => s.Id == itm.Item_Id && s.stock_type == 2).Count();
 
                     if (existItem > 0)
                     {
@@ -650,7 +651,7 @@ namespace InventoryPlus.Views.Inventory
             {
                 // Amount is recalculated as qty × rate when the current item changes. For example,
                 // 3 × 40 gives 120.
-                if (grdSource.CurrentColumn.FieldName == "qty" || grdSource.CurrentColumn.Name == "rate")
+                if (grdSource.CurrentColumn.FieldName == "qty" || grdSource.CurrentColumn.FieldName == "rate")
                 {
                     Stock_Register_Ledger row = (grdSource.SelectedItem as Stock_Register_Ledger);
 

@@ -281,7 +281,7 @@ namespace InventoryPlus.Views.Sales
 
         private void btnExpand_Click(object sender, RoutedEventArgs e)
         {
-            var tbTextBox = new Views.EditNoteDlg();
+            var tbTextBox = new EditNoteDlg();
             tbTextBox.tbBindingSource.Text = Vm.SelectedSalesHeader.note;
             tbTextBox.ShowDialog();
             // A blank result from the note editor leaves the existing note in place, so the note

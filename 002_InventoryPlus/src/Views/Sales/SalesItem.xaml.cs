@@ -112,7 +112,7 @@ namespace InventoryPlus.Views.Sales
 
         private void cmbSellUnit_EditValueChanged(object sender, EditValueChangedEventArgs e)
         {
-            // Changes raised before Loaded are ignored, so the initial binding of sv.UOM_id does
+            // Changes raised before Loaded are ignored, so the initial binding of uom does
             // not reset the discount or the rate.
             if (this.IsLoaded == false) return;
 
@@ -144,8 +144,8 @@ namespace InventoryPlus.Views.Sales
                 Item_uom baseUOM = sv.item.item_uom.Where(s => s.alt_Unit == selectedUnit.alt_Unit).FirstOrDefault();               
                 if (baseUOM != null)
                 {
-                    // EditValue holds alt_qty, per ValueMember, and is compared with sv.uom as
-                    // text.
+                    // EditValue holds the unit id (alt_Unit, per ValueMember) and is compared
+                    // with sv.uom as text.
                     if (cmbSellUnit.EditValue.ToString() != sv.uom.GetValueOrDefault(0).ToString() && cmbSellUnit.IsEnabled)
                     {
                         // Changing the unit clears any discount on the line.

@@ -105,7 +105,7 @@ namespace InventoryPlus.Views.Sales
             if (chkByCustomer.IsChecked == true && cmbCustomer.SelectedIndex != -1)
             {
                 if (filter.Length > 0) filter = filter + " and ";
-                filter = filter + string.Format(" Head_Id={0} ", ((Business.Entities.Entities.Heads)cmbCustomer.SelectedItemValue).Id);
+                filter = filter + string.Format(" Head_Id={0} ", ((Business.Entities.Entities.Heads)cmbCustomer.SelectedItem).Id);
             }
 
             if (chkByNo.IsChecked == true)

@@ -10,7 +10,9 @@ using System.Windows.Markup;
 using System.Windows.Media.Imaging;
 using Business.Entities;
 using DevExpress.Xpf.Grid;
+using InventoryPlus.Library;
 using InventoryPlus.ViewModel;
+using Entities = Business.Entities.Entities;
 
 namespace InventoryPlus.Views.Sales
 {
@@ -71,6 +73,7 @@ namespace InventoryPlus.Views.Sales
 			if (Vm.SelectedCustomer == null || Vm.SelectedCustomer.photo == null)
 			{
 				imgCustomer.Source = new BitmapImage(new Uri("/InventoryPlus;component/Images/no_profile_image.png", UriKind.Relative));
+				imgCustomer.Visibility = Visibility.Visible;
 				return;
 			}
 			string photoPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Images\\Customers\\") + Vm.SelectedCustomer.photo;
