@@ -1302,14 +1302,14 @@ public partial class SalesEntry : Page
 
                 if (invoice.nil_batch_item == true)
                 {
-                    invoice.batch_dt = frm.txtBatchDt.DateTime;
+                    invoice.batch_dt = frm.txtBatchDt.EditValue as DateTime?;
                     invoice.batch_no = frm.txtBatchNo.Text;
                 }
 
                 // The expiry date is always written back, even if unchanged. The batch number and
                 // batch date are written back only for nil-stock lines, the only ones whose fields
                 // were editable.
-                invoice.expire_dt = frm.txtExpireDt.DateTime;
+                invoice.expire_dt = frm.txtExpireDt.EditValue as DateTime?;
 
                 if (Vm.SalesType != "C" && invoice.stock_type == 2 && frm.cmbSellUnit.EditValue != null && frm.cmbSellUnit.IsEnabled == true)
                 {
