@@ -10,7 +10,7 @@ using System.Windows.Input;
 using System.Windows.Navigation;
 using System.Windows.Threading;
 using InventoryPlus.Library;
-using InventoryPlus.Properties;
+using ModelBase.Bases;
 using InventoryPlus.View;
 using InventoryPlus.ViewModel;
 using InventoryPlus.Views;
