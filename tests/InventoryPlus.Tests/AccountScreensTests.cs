@@ -93,7 +93,7 @@ namespace InventoryPlus.Tests
             vm.SelectedItem = new Discount_Coupon { code = "OLD1", name = "Old", discount_type = 1, discount = 5, discount_type_on = 1, coupon_can_be_used = -1, coupon_can_be_used_by_user = -1, claim_Count = 0, valid_from = DateTime.Today.AddDays(-10), valid_to = DateTime.Today.AddDays(-1) };
             vm.Save(1);
 
-            var sale = new SalesViewModel { SelectedSalesHeader = new Sales_header() };
+            var sale = Inline(() => new SalesViewModel { SelectedSalesHeader = new Sales_header() });
             Assert.False(sale.ApplayCoupon("OLD1", out string message));
             Assert.Equal(MessageResources.Coupon_does_not_exists, message);
         }

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using System.IO;
 using System.Threading;
 using Business.Entities.Entities;
@@ -45,6 +48,22 @@ namespace InventoryPlus.Tests
             var user = service.AuthenticateUser(userName, password);
             ((CustomPrincipal)Thread.CurrentPrincipal).Identity = new CustomIdentity(user.Id, user.Username, user.Email, user.LocalCulture, DateTime.Now, user.Roles);
             return user;
+        }
+
+        /// <summary>
+        /// Makes a view model whose loading starts on a task with that task run on the test's
+        /// thread, so that it does not share the company connection with the test.
+        /// </summary>
+        protected static T Inline<T>(Func<T> create)
+        {
+            return Task.Factory.StartNew(create, CancellationToken.None, TaskCreationOptions.None, new InlineScheduler()).Result;
+        }
+
+        private sealed class InlineScheduler : TaskScheduler
+        {
+            protected override void QueueTask(Task task) { TryExecuteTask(task); }
+            protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued) { return TryExecuteTask(task); }
+            protected override IEnumerable<Task> GetScheduledTasks() { return Enumerable.Empty<Task>(); }
         }
 
         public void Dispose()

@@ -37,22 +37,6 @@ namespace InventoryPlus.Tests
             conn.Insert(new Sales_invoice { Item_Id = itemId, bill_no = billNo, bill_dt = DateTime.Today, type = "S", qty = qty, mrp = 20, rate = netAmount / qty, discount = 0, batch_no = "B1", uom = 1, vat_per = vatPer, vat_amt = vatAmt });
         }
 
-        /// <summary>
-        /// StockbookViewModel loads its parties on a task; running it on an inline scheduler makes
-        /// that load finish before the test reads the company file on the same connection.
-        /// </summary>
-        private static StockbookViewModel NewStockbook()
-        {
-            return Task.Factory.StartNew(() => new StockbookViewModel(), CancellationToken.None, TaskCreationOptions.None, new InlineScheduler()).Result;
-        }
-
-        private sealed class InlineScheduler : TaskScheduler
-        {
-            protected override void QueueTask(Task task) { TryExecuteTask(task); }
-            protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued) { return TryExecuteTask(task); }
-            protected override IEnumerable<Task> GetScheduledTasks() { return Enumerable.Empty<Task>(); }
-        }
-
         [Fact]
         public void BrokerageSummaryChargesItsRateOnBillsWithoutStoredBrokerage()
         {
@@ -149,7 +133,7 @@ namespace InventoryPlus.Tests
             var item = AddItem("Rice");
             AddPurchase(item.Id, "P1", "P", 10);
             AddSale(item.Id, 1, 3, 60);
-            var vm = NewStockbook();
+            var vm = Inline(() => new StockbookViewModel());
             vm.StockSummaryColl = new List<DataSet.Sales_Ledger>();
 
             vm.GetStockSummaryReportAllItems(vm.ItemsColl.ToList(), false);
@@ -169,7 +153,7 @@ namespace InventoryPlus.Tests
             AddPurchase(item.Id, "P1", "P", 5, "M2");
             AddPurchase(item.Id, "P1", "P", 3, "M3");
             DBHelper.Instance.DbConnection.Execute("update Purchase_invoice set mrp = 25 where batch_no = 'M3'");
-            var vm = NewStockbook();
+            var vm = Inline(() => new StockbookViewModel());
             vm.StockSummaryColl = new List<DataSet.Sales_Ledger>();
 
             vm.GetStockSummaryReportAllItems(vm.ItemsColl.ToList(), false);
@@ -185,7 +169,7 @@ namespace InventoryPlus.Tests
             AddPurchase(item.Id, "P1", "P", 5, "M2", DateTime.Today.AddDays(90));
             AddSale(item.Id, 1, 4, 80);
             DBHelper.Instance.DbConnection.Execute("update Sales_invoice set batch_no='M1'");
-            var vm = NewStockbook();
+            var vm = Inline(() => new StockbookViewModel());
 
             vm.GetExpiredItemStock("  (type ='P' or type ='O' )  and date(expire_dt) <= date('" + DateTime.Today.AddDays(30).ToString("yyyy-MM-dd") + "') ");
 
@@ -200,7 +184,7 @@ namespace InventoryPlus.Tests
             var item = AddItem("Rice");
             AddPurchase(item.Id, "P1", "P", 10);
             AddSale(item.Id, 1, 3, 60);
-            var vm = NewStockbook();
+            var vm = Inline(() => new StockbookViewModel());
 
             var row = Assert.Single(vm.GetAllItemsStock(vm.ItemsColl, Utility.Instance.FyearStart, DateTime.Today));
 
@@ -214,7 +198,7 @@ namespace InventoryPlus.Tests
         {
             var item = AddItem("Rice");
             AddSale(item.Id, 7, 2, 40);
-            var vm = NewStockbook();
+            var vm = Inline(() => new StockbookViewModel());
             string condition = " {0}type != 'O' and date({0}bill_dt)>=date('" + Utility.Instance.FyearStart.ToString("yyyy-MM-dd") + "') and date({0}bill_dt)<=date('" + DateTime.Today.ToString("yyyy-MM-dd") + "')  and  Item_Id=" + item.Id + "  and {0}type='S'";
 
             vm.GetAllInvoice(condition, "S");

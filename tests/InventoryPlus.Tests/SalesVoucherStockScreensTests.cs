@@ -29,7 +29,7 @@ namespace InventoryPlus.Tests
             var anu = AddParty("Anu", Utility.Instance.TradeDebtor);
             DBHelper.Instance.DbConnection.Insert(new Sales_header { bill_no = 1, bill_dt = DateTime.Today, Head_Id = ravi.Id, type = "S", net_amount = 250 });
             DBHelper.Instance.DbConnection.Insert(new Sales_header { bill_no = 2, bill_dt = DateTime.Today, Head_Id = anu.Id, type = "S", net_amount = 90 });
-            var vm = new SalesViewModel { SalesType = "S", CustomerColl = new List<Heads> { ravi, anu } };
+            var vm = Inline(() => new SalesViewModel { SalesType = "S", CustomerColl = new List<Heads> { ravi, anu } });
 
             // The filter SalesTransaction builds with By Date and By Customer checked.
             string today = DateTime.Today.ConvertToDbStringDateOnly();

@@ -143,7 +143,7 @@ namespace InventoryPlus.Tests
             Utility.Instance.LoadDefaults();
 
             // As the financial-year wizard does for each item group.
-            var stock = new StockbookViewModel { StockSummaryColl = new List<Sales_Ledger>() };
+            var stock = Inline(() => new StockbookViewModel { StockSummaryColl = new List<Sales_Ledger>() });
             stock.GetStockSummaryReportAllItems(Utility.Instance.ItemsColl.Where(s => s.group_Id == 1).ToList(), false);
             var opening = Assert.Single(stock.ConvertToInvoice(stock.StockSummaryColl));
 
