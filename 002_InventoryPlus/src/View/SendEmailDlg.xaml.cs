@@ -262,9 +262,8 @@ namespace InventoryPlus.View
             {
                 return;
             }
-            // Attachments are matched by folder, not name, so with several files from one folder
-            // the first one in the list is removed, which may not be the one clicked.
-            this.AttachmentColl.Remove(AttachmentColl.FirstOrDefault(s => s.Path == filePath));
+            // The clicked attachment is the one with that folder and file name.
+            this.AttachmentColl.Remove(AttachmentColl.FirstOrDefault(s => s.Path == filePath && s.Filename == (string)button.CommandParameter));
             this.lstAttachment.ItemsSource = this.AttachmentColl;
             this.lstAttachment.Items.Refresh();
             this.UpdateLayout();
