@@ -960,25 +960,16 @@ INSERT INTO Heads_groups (Id, Group_Name, PRNT_GRP, BS_GROUP) VALUES (44, 'Suppl
 -- (creditcard_head, takes card payments of sales bills), 9 Other Charges (addother_head, takes
 -- bank_other_amt of sales bills), 10 Capital.
 INSERT INTO Heads (Id, head, alias, Group_Id, ob, obtype, name, interstate_party, Balance_bybill, credit_period, price_Id, modifiedBy, modifiedOn)
-VALUES (1,  'Cash',          'Cash',          20, 0, 'DB', 'Cash',          0, 0, 0, 1,    1, '2026-04-01 00:00:00');
-INSERT INTO Heads (Id, head, alias, Group_Id, ob, obtype, name, interstate_party, Balance_bybill, credit_period, price_Id, modifiedBy, modifiedOn)
-VALUES (2,  'Purchase',      'Purchase',      6,  0, 'DB', 'Purchase',      0, 0, 0, NULL, 1, '2026-04-01 00:00:00');
-INSERT INTO Heads (Id, head, alias, Group_Id, ob, obtype, name, interstate_party, Balance_bybill, credit_period, price_Id, modifiedBy, modifiedOn)
-VALUES (3,  'Sales',         'Sales',         5,  0, 'CR', 'Sales',         0, 0, 0, NULL, 1, '2026-04-01 00:00:00');
-INSERT INTO Heads (Id, head, alias, Group_Id, ob, obtype, name, interstate_party, Balance_bybill, credit_period, price_Id, modifiedBy, modifiedOn)
-VALUES (4,  'VAT',           'VAT',           42, 0, 'CR', 'VAT',           0, 0, 0, NULL, 1, '2026-04-01 00:00:00');
-INSERT INTO Heads (Id, head, alias, Group_Id, ob, obtype, name, interstate_party, Balance_bybill, credit_period, price_Id, modifiedBy, modifiedOn)
-VALUES (5,  'Round Off',     'Round Off',     11, 0, 'DB', 'Round Off',     0, 0, 0, NULL, 1, '2026-04-01 00:00:00');
-INSERT INTO Heads (Id, head, alias, Group_Id, ob, obtype, name, interstate_party, Balance_bybill, credit_period, price_Id, modifiedBy, modifiedOn)
-VALUES (6,  'Discount',      'Discount',      11, 0, 'DB', 'Discount',      0, 0, 0, NULL, 1, '2026-04-01 00:00:00');
-INSERT INTO Heads (Id, head, alias, Group_Id, ob, obtype, name, interstate_party, Balance_bybill, credit_period, price_Id, modifiedBy, modifiedOn)
-VALUES (7,  'Bank Account',  'Bank Account',  19, 0, 'DB', 'Bank Account',  0, 0, 0, NULL, 1, '2026-04-01 00:00:00');
-INSERT INTO Heads (Id, head, alias, Group_Id, ob, obtype, name, interstate_party, Balance_bybill, credit_period, price_Id, modifiedBy, modifiedOn)
-VALUES (8,  'Credit Card',   'Credit Card',   19, 0, 'DB', 'Credit Card',   0, 0, 0, NULL, 1, '2026-04-01 00:00:00');
-INSERT INTO Heads (Id, head, alias, Group_Id, ob, obtype, name, interstate_party, Balance_bybill, credit_period, price_Id, modifiedBy, modifiedOn)
-VALUES (9,  'Other Charges', 'Other Charges', 14, 0, 'CR', 'Other Charges', 0, 0, 0, NULL, 1, '2026-04-01 00:00:00');
-INSERT INTO Heads (Id, head, alias, Group_Id, ob, obtype, name, interstate_party, Balance_bybill, credit_period, price_Id, modifiedBy, modifiedOn)
-VALUES (10, 'Capital',       'Capital',       1,  0, 'CR', 'Capital',       0, 0, 0, NULL, 1, '2026-04-01 00:00:00');
+VALUES (1,  'Cash',          'Cash',          20, 0, 'DB', 'Cash',          0, 0, 0, 1,    1, '2026-04-01 00:00:00'),
+       (2,  'Purchase',      'Purchase',      6,  0, 'DB', 'Purchase',      0, 0, 0, NULL, 1, '2026-04-01 00:00:00'),
+       (3,  'Sales',         'Sales',         5,  0, 'CR', 'Sales',         0, 0, 0, NULL, 1, '2026-04-01 00:00:00'),
+       (4,  'VAT',           'VAT',           42, 0, 'CR', 'VAT',           0, 0, 0, NULL, 1, '2026-04-01 00:00:00'),
+       (5,  'Round Off',     'Round Off',     11, 0, 'DB', 'Round Off',     0, 0, 0, NULL, 1, '2026-04-01 00:00:00'),
+       (6,  'Discount',      'Discount',      11, 0, 'DB', 'Discount',      0, 0, 0, NULL, 1, '2026-04-01 00:00:00'),
+       (7,  'Bank Account',  'Bank Account',  19, 0, 'DB', 'Bank Account',  0, 0, 0, NULL, 1, '2026-04-01 00:00:00'),
+       (8,  'Credit Card',   'Credit Card',   19, 0, 'DB', 'Credit Card',   0, 0, 0, NULL, 1, '2026-04-01 00:00:00'),
+       (9,  'Other Charges', 'Other Charges', 14, 0, 'CR', 'Other Charges', 0, 0, 0, NULL, 1, '2026-04-01 00:00:00'),
+       (10, 'Capital',       'Capital',       1,  0, 'CR', 'Capital',       0, 0, 0, NULL, 1, '2026-04-01 00:00:00');
 
 -- Units: 1 'Number' (ItemsImport's default unit).
 INSERT INTO Unit_type (Id, name, symbol, decimal_part) VALUES (1, 'Number', 'Nos', 0);

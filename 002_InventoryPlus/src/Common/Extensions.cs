@@ -18,17 +18,12 @@ namespace Common.Utilities
             return value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
-        /// <summary>Empty for null, which date()/datetime() turn into NULL.</summary>
-        public static string ConvertToDbString(this DateTime? value)
-        {
-            return value.HasValue ? value.Value.ConvertToDbString() : string.Empty;
-        }
-
         public static string ConvertToDbStringDateOnly(this DateTime value)
         {
             return value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         }
 
+        /// <summary>Empty for null, which date() turns into NULL.</summary>
         public static string ConvertToDbStringDateOnly(this DateTime? value)
         {
             return value.HasValue ? value.Value.ConvertToDbStringDateOnly() : string.Empty;

@@ -160,7 +160,8 @@ namespace InventoryPlus.Library
         }
 
         /// <summary>
-        /// The save modes UsersViewModel.SaveUser takes: 1 adds, 2 updates, 3 deletes.
+        /// The save modes the users, ledger and stock journal screens pass: 1 adds, 2 updates,
+        /// 3 deletes.
         /// </summary>
         public enum StatusType
         {

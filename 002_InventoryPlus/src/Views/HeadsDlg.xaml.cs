@@ -161,7 +161,7 @@ namespace InventoryPlus.Views
             {
                 return;
             }
-            Vm.Save(SaveMode.Delete);
+            Vm.Save((int)Utility.StatusType.delete);
             MessageBox.Show(LocalResources.MessageResources.Deleted_Sucessfully, LocalResources.MessageResources.Saved);
             RefreshScreen();
         }
@@ -194,7 +194,7 @@ namespace InventoryPlus.Views
             {
                 if (MessageBox.Show(LocalResources.MessageResources.Do_you_want_to_Update + " - " + Vm.SelectedItem.head, LocalResources.MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                     return;
-                Vm.Save(SaveMode.Update);
+                Vm.Save((int)Utility.StatusType.modify);
                 MessageBox.Show(LocalResources.MessageResources.Updated_Sucessfully, LocalResources.MessageResources.Saved);
             }
              
@@ -212,7 +212,7 @@ namespace InventoryPlus.Views
                 {
                     return;
                 }
-                Vm.Save(SaveMode.Add);
+                Vm.Save((int)Utility.StatusType.New);
                 MessageBox.Show(LocalResources.MessageResources.Added_Sucessfully, LocalResources.MessageResources.Saved);
             }
             RefreshScreen();

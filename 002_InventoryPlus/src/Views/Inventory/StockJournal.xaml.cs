@@ -7,11 +7,9 @@ using System.Windows.Documents;
 using System.Windows.Input;
 
 using Business.Entities;
-using InventoryPlus.Classes;
 using InventoryPlus.Library;
 
 using InventoryPlus.ViewModel;
-using InventoryPlus.Classes.Constants;
 using InventoryPlus.DataSet;
 
 using Business.Entities.Entities;
@@ -540,7 +538,7 @@ namespace InventoryPlus.Views.Inventory
                         MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                     return;
 
-                EnumDbOperation dbOPeration = EnumDbOperation.UPDATE;
+                Utility.StatusType dbOPeration = Utility.StatusType.modify;
 
                 Vm.Save((int)dbOPeration);
 
@@ -555,7 +553,7 @@ namespace InventoryPlus.Views.Inventory
                         MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                 return;
 
-            Vm.Save((int)EnumDbOperation.INSERT);
+            Vm.Save((int)Utility.StatusType.New);
 
             MessageBox.Show(MessageResources.Added_Sucessfully, MessageResources.Saved);
 
@@ -578,7 +576,7 @@ namespace InventoryPlus.Views.Inventory
                     == MessageBoxResult.No)
                 return;
 
-            Vm.Save((int)EnumDbOperation.DELETE);
+            Vm.Save((int)Utility.StatusType.delete);
 
             MessageBox.Show(MessageResources.Deleted_Sucessfully, MessageResources.Saved);
 
