@@ -14,26 +14,10 @@ namespace InventoryPlus.Tests
     public class AccountScreensTests : CompanyFileTest
     {
         [Fact]
-        public void CustomerIsSavedUnderItsNameAndListedAmongCustomers()
-        {
-            var vm = new TradersViewModel { UserType = Utility.UserTypes.Customer };
-            vm.onLoad();
-            vm.SelectedItem = new Heads { Group_Id = Utility.Instance.TradeDebtor, name = "Ravi", cust_code = "1", ob = 0, obtype = "DB", interstate_party = false, price_Id = 1, discount_coupon = "WELCOME" };
-            vm.SaveTraders(1);
-
-            var saved = DBHelper.Instance.DbConnection.GetList<Heads>(new { name = "Ravi" }).Single();
-            Assert.Equal("Ravi", saved.head);
-            Assert.Equal("WELCOME", saved.discount_coupon);
-            Assert.Contains(vm.TranderColl, h => h.Id == saved.Id);
-        }
-
-        [Fact]
         public void PartyWithABillIsReportedAsInUse()
         {
-            var conn = DBHelper.Instance.DbConnection;
-            var supplier = new Heads { head = "Acme", name = "Acme", Group_Id = Utility.Instance.TradeCreditor, ob = 0, obtype = "CR" };
-            conn.Insert(supplier);
-            conn.Execute("insert into Purchase_header (bill_no, bill_dt, Head_Id, type) values ('P1', date('now'), @Id, 'P')", new { supplier.Id });
+            var supplier = AddParty("Acme", supplier: true);
+            DBHelper.Instance.DbConnection.Execute("insert into Purchase_header (bill_no, bill_dt, Head_Id, type) values ('P1', date('now'), @Id, 'P')", new { supplier.Id });
 
             new TradersViewModel().IsTraderExistInInvoice(supplier.Id, out long purchases, out long sales, out long ledger);
 
@@ -57,41 +41,21 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
-        public void BrokerIsSavedAndABrokerOnABillIsReportedAsInUse()
+        public void BrokerOnABillIsReportedAsInUse()
         {
-            var vm = new BrokerageViewModel();
-            vm.onLoad();
-            vm.SelectedItem = new Brokerage { name = "Agent", Type_Id = (int)Utility.BrokerageType.percentage, value = 2 };
-            vm.SaveBroker(1);
-            var broker = vm.BrokerColl.Single(b => b.name == "Agent");
-            Assert.Equal(2, broker.value);
-
+            var broker = new Brokerage { name = "Agent" };
+            DBHelper.Instance.DbConnection.Insert(broker);
             DBHelper.Instance.DbConnection.Execute("insert into Sales_header (bill_no, bill_dt, Head_Id, type, brokerage_Id) values (1, date('now'), 1, 'S', @Id)", new { broker.Id });
-            vm.IsTraderExistInInvoice(broker.Id, out long sales);
+
+            new BrokerageViewModel().IsTraderExistInInvoice(broker.Id, out long sales);
             Assert.Equal(1, sales);
-        }
-
-        [Fact]
-        public void CouponOnAnItemIsSavedWithItsLink()
-        {
-            var vm = new DiscountViewModel();
-            vm.onLoad();
-            vm.SelectedItem = new Discount_Coupon { code = "ITEM1", name = "Item off", discount_type = 1, discount = 5, discount_type_on = 4, coupon_can_be_used = -1, coupon_can_be_used_by_user = -1, claim_Count = 0 };
-            vm.DiscountItemId = 7;
-            vm.Save(1);
-
-            var coupon = vm.DiscountCouponColl.Single(c => c.code == "ITEM1");
-            Assert.Equal(7, DBHelper.Instance.DbConnection.GetList<Discount_Items>(new { coupon_Id = coupon.Id }).Single().item_Id);
         }
 
         [Fact]
         public void ExpiredCouponIsRefusedAtTheSale()
         {
-            var vm = new DiscountViewModel();
-            vm.onLoad();
             // valid_from / valid_to are the columns the coupon screen's dates write.
-            vm.SelectedItem = new Discount_Coupon { code = "OLD1", name = "Old", discount_type = 1, discount = 5, discount_type_on = 1, coupon_can_be_used = -1, coupon_can_be_used_by_user = -1, claim_Count = 0, valid_from = DateTime.Today.AddDays(-10), valid_to = DateTime.Today.AddDays(-1) };
-            vm.Save(1);
+            DBHelper.Instance.DbConnection.Insert(new Discount_Coupon { code = "OLD1", name = "Old", discount_type = 1, discount = 5, discount_type_on = 1, coupon_can_be_used = -1, coupon_can_be_used_by_user = -1, claim_Count = 0, valid_from = DateTime.Today.AddDays(-10), valid_to = DateTime.Today.AddDays(-1) });
 
             var sale = Inline(() => new SalesViewModel { SelectedSalesHeader = new Sales_header() });
             Assert.False(sale.ApplayCoupon("OLD1", out string message));

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using System.IO;
 using System.Threading;
 using Business.Entities.Entities;
+using Dapper;
 using InventoryPlus.Library;
 using InventoryPlus.ViewModel;
 using ModelBase.Bases;
@@ -48,6 +49,38 @@ namespace InventoryPlus.Tests
             var user = service.AuthenticateUser(userName, password);
             ((CustomPrincipal)Thread.CurrentPrincipal).Identity = new CustomIdentity(user.Id, user.Username, user.Email, user.LocalCulture, DateTime.Now, user.Roles);
             return user;
+        }
+
+        /// <summary>An item of group 1 (or the one given), with a purchase of the stock given.</summary>
+        protected static Items AddItem(string name, long groupId = 1, decimal stock = 0)
+        {
+            var item = new Items { name = name, group_Id = groupId, unit = 1, item_rates = new List<Item_rates>(), item_uom = new List<Item_uom>() };
+            DBHelper.Instance.DbConnection.Insert(item);
+            if (stock > 0)
+                AddPurchase(item.Id, "P", stock);
+            Utility.Instance.ItemsColl = null;
+            return item;
+        }
+
+        protected static void AddPurchase(long itemId, string type, decimal qty, string batch = "B1", DateTime? expires = null, decimal vatPer = 0, decimal vatAmt = 0)
+        {
+            DBHelper.Instance.DbConnection.Insert(new Purchase_invoice { Item_Id = itemId, bill_no = "P1", bill_dt = DateTime.Today, type = type, qty = qty, mrp = 20, rate = 15, lc = 15, batch_no = batch, uom = 1, expire_dt = expires, vat_per = vatPer, vat_amt = vatAmt });
+        }
+
+        /// <summary>A one-line sale (or return, type "C") of batch B1 and its header.</summary>
+        protected static void AddSale(long itemId, long billNo, decimal qty, decimal netAmount, string type = "S", long headId = 1, long? broker = null, decimal? brokerage = null, long? user = null, decimal vatPer = 0, decimal vatAmt = 0)
+        {
+            var conn = DBHelper.Instance.DbConnection;
+            conn.Insert(new Sales_header { bill_no = billNo, bill_dt = DateTime.Today, Head_Id = headId, type = type, net_amount = netAmount, brokerage_Id = broker, brokerage_amt = brokerage, createdBy = user });
+            conn.Insert(new Sales_invoice { Item_Id = itemId, bill_no = billNo, bill_dt = DateTime.Today, type = type, qty = qty, mrp = 20, rate = netAmount / qty, discount = 0, batch_no = "B1", uom = 1, vat_per = vatPer, vat_amt = vatAmt });
+        }
+
+        /// <summary>A customer, or a supplier, with no opening balance unless one is given.</summary>
+        protected static Heads AddParty(string name, bool supplier = false, bool billwise = false, decimal ob = 0)
+        {
+            var party = new Heads { head = name, name = name, Group_Id = supplier ? Utility.Instance.TradeCreditor : Utility.Instance.TradeDebtor, ob = ob, obtype = supplier ? "CR" : "DB", Balance_bybill = billwise };
+            DBHelper.Instance.DbConnection.Insert(party);
+            return party;
         }
 
         /// <summary>

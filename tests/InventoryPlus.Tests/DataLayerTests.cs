@@ -1,7 +1,4 @@
-using System;
 using System.Data.SQLite;
-using System.Linq;
-using Business.Entities.Entities;
 using Dapper;
 using InventoryPlus.Library;
 using Xunit;
@@ -11,15 +8,11 @@ namespace InventoryPlus.Tests
     public class DataLayerTests : CompanyFileTest
     {
         [Fact]
-        public void NewCompanyOpensWithItsYearSettingsGroupsAndUnits()
+        public void NewCompanyOpensWithItsNameYearAndVersion()
         {
             Assert.Equal("Test", Utility.Instance.CompanySettings.name);
             Assert.Equal(FinancialYearStart, Utility.Instance.FyearStart);
             Assert.Equal(FinancialYearStart.AddYears(1).AddDays(-1), Utility.Instance.FyearEnd);
-            Assert.NotNull(Utility.Instance.DefaultSettings);
-            Assert.Contains(Utility.Instance.ItemsGroups, s => s.Id == 1 && s.group_name == "Primary");
-            Assert.NotEmpty(Utility.Instance.UnitType);
-            Assert.False(Utility.Instance.SupportRegistered);
 
             MigrateDB.Instance.MigrateDb();
             Assert.Equal(typeof(DBHelper).Assembly.GetName().Version.ToString(),

@@ -1,5 +1,4 @@
 using Business.Entities.Entities;
-using Dapper;
 using InventoryPlus.ViewModel;
 using Xunit;
 
@@ -10,8 +9,7 @@ namespace InventoryPlus.Tests
         [Fact]
         public void ProductCouponIsSavedWithItsItemAndHiddenOnceDeleted()
         {
-            var tea = new Items { name = "Tea", group_Id = 1, unit = 1 };
-            DBHelper.Instance.DbConnection.Insert(tea);
+            var tea = AddItem("Tea");
             var vm = new DiscountViewModel();
             vm.onLoad();
             vm.SelectedItem = new Discount_Coupon { coupon_can_be_used = -1, coupon_can_be_used_by_user = -1, claim_Count = 0 };

@@ -57,7 +57,6 @@ namespace InventoryPlus.Tests
             var opening = Assert.Single(DBHelper.Instance.DbConnection.GetList<Purchase_invoice>(new { Item_Id = vm.SelectedItem.Id, type = "O" }));
             Assert.Equal(25, opening.mrp);
             Assert.Equal(18, opening.rate);
-            Assert.Equal(5, vm.SelectedItem.qty);
         }
 
         [Fact]

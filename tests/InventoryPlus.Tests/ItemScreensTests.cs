@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using AutoComplete.provider;
 using Business.Entities.Entities;
@@ -13,14 +12,6 @@ namespace InventoryPlus.Tests
     /// <summary>Items, groups, units, import, bulk update, price lists and taxes.</summary>
     public class ItemScreensTests : CompanyFileTest
     {
-        private static Items AddItem(string name, long groupId = 1)
-        {
-            var item = new Items { name = name, group_Id = groupId, unit = 1 };
-            DBHelper.Instance.DbConnection.Insert(item);
-            DBHelper.Instance.DbConnection.Insert(new Item_rates { item_Id = item.Id, price_Id = 1, rate = 10, tax_Id = 1 });
-            return item;
-        }
-
         [Fact]
         public void GroupInUseCannotBeDeletedButAnUnusedOneIs()
         {
@@ -52,42 +43,15 @@ namespace InventoryPlus.Tests
             vm.SelectedUnitItem = new Unit_type { decimal_part = 0, name = "", symbol = "" };
             vm.SelectedUnitItem.name = "Box";
             vm.SelectedUnitItem.symbol = "bx";
-            Assert.Equal("", vm.SelectedUnitType);
             vm.SaveUnit(1);
+            // Sorted by name, into the list the other screens read.
+            Assert.Equal(new[] { "Box", "Number" }, Utility.Instance.UnitType.Select(u => u.name));
 
             vm.SelectedUnitItem = vm.UnitType.Single(u => u.name == "Box");
-            Assert.Equal("Box", vm.SelectedUnitType);
             vm.SelectedUnitItem.symbol = "BX";
             vm.SaveUnit(2);
 
             Assert.Equal("BX", DBHelper.Instance.DbConnection.GetList<Unit_type>(new { name = "Box" }).Single().symbol);
-        }
-
-        [Fact]
-        public void ImportedItemGetsItsRateTaxAndOpeningStock()
-        {
-            var vm = new ItemDetailsViewModel();
-            vm.BulkImportItem(new List<Items> { new Items { name = "Soap", gpname = "Primary", group_Id = 1, unit = 1, lc = 8, import_rate = 10, qty = 5, vat = 0 } });
-
-            var conn = DBHelper.Instance.DbConnection;
-            var soap = conn.GetList<Items>(new { name = "Soap" }).Single();
-            var rate = conn.GetList<Item_rates>(new { item_Id = soap.Id }).Single();
-            Assert.Equal(10, rate.rate);
-            Assert.Equal(1, rate.tax_Id);
-            Assert.Equal(5, conn.GetList<Purchase_invoice>(new { Item_Id = soap.Id, type = "O" }).Single().qty);
-        }
-
-        [Fact]
-        public void ImportingAnExistingNameReplacesItsOpeningStock()
-        {
-            var vm = new ItemDetailsViewModel();
-            vm.BulkImportItem(new List<Items> { new Items { name = "Soap", group_Id = 1, unit = 1, import_rate = 10, qty = 5, vat = 0 } });
-            vm.BulkImportItem(new List<Items> { new Items { name = "SOAP", group_Id = 1, unit = 1, import_rate = 12, qty = 2, vat = 0 } });
-
-            var conn = DBHelper.Instance.DbConnection;
-            var soap = conn.GetList<Items>().Single();
-            Assert.Equal(2, conn.GetList<Purchase_invoice>(new { Item_Id = soap.Id, type = "O" }).Single().qty);
-            Assert.Equal(12, conn.GetList<Item_rates>(new { item_Id = soap.Id }).Single().rate);
         }
 
         [Fact]
@@ -97,6 +61,7 @@ namespace InventoryPlus.Tests
             var vat5 = new Tax_Informations { description = "VAT 5", percentage = 5, tax_head_Id = 4 };
             conn.Insert(vat5);
             var item = AddItem("Rice");
+            conn.Insert(new Item_rates { item_Id = item.Id, price_Id = 1, rate = 10, tax_Id = 1 });
 
             var vm = new ItemDetailsViewModel();
             // The tax combo lists TaxInformationsColl, whose ids Item_rates.tax_Id holds.

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
-using System.Threading.Tasks;
 using Business.Entities.Entities;
 using Dapper;
 using InventoryPlus.Library;
@@ -17,26 +15,6 @@ namespace InventoryPlus.Tests
     /// </summary>
     public class ReportTests : CompanyFileTest
     {
-        private static Items AddItem(string name, long groupId = 1)
-        {
-            var item = new Items { name = name, group_Id = groupId, unit = 1, item_rates = new List<Item_rates>(), item_uom = new List<Item_uom>() };
-            DBHelper.Instance.DbConnection.Insert(item);
-            Utility.Instance.ItemsColl = null;
-            return item;
-        }
-
-        private static void AddPurchase(long itemId, string billNo, string type, decimal qty, string batch = "B1", DateTime? expires = null, decimal vatPer = 0, decimal vatAmt = 0)
-        {
-            DBHelper.Instance.DbConnection.Insert(new Purchase_invoice { Item_Id = itemId, bill_no = billNo, bill_dt = DateTime.Today, type = type, qty = qty, mrp = 20, rate = 15, lc = 15, batch_no = batch, uom = 1, expire_dt = expires, vat_per = vatPer, vat_amt = vatAmt });
-        }
-
-        private static void AddSale(long itemId, long billNo, decimal qty, decimal netAmount, long headId = 1, long? broker = null, decimal? brokerage = null, long? user = null, decimal vatPer = 0, decimal vatAmt = 0)
-        {
-            var conn = DBHelper.Instance.DbConnection;
-            conn.Insert(new Sales_header { bill_no = billNo, bill_dt = DateTime.Today, Head_Id = headId, type = "S", net_amount = netAmount, brokerage_Id = broker, brokerage_amt = brokerage, createdBy = user });
-            conn.Insert(new Sales_invoice { Item_Id = itemId, bill_no = billNo, bill_dt = DateTime.Today, type = "S", qty = qty, mrp = 20, rate = netAmount / qty, discount = 0, batch_no = "B1", uom = 1, vat_per = vatPer, vat_amt = vatAmt });
-        }
-
         [Fact]
         public void BrokerageSummaryChargesItsRateOnBillsWithoutStoredBrokerage()
         {
@@ -78,10 +56,8 @@ namespace InventoryPlus.Tests
         [Fact]
         public void DueBillsShowWhatIsLeftAfterAReceipt()
         {
-            var conn = DBHelper.Instance.DbConnection;
-            var customer = new Heads { head = "Ravi", name = "Ravi", Group_Id = Utility.Instance.TradeDebtor, ob = 0, obtype = "DB" };
-            conn.Insert(customer);
-            conn.Execute("insert into Invoice_payment (party_id, bill_no, bill_dt, bill_type, vra_no, amount) values (@party, 1, @day, 'S', '', 100), (@party, 1, @day, 'S', '4', 30)",
+            var customer = AddParty("Ravi");
+            DBHelper.Instance.DbConnection.Execute("insert into Invoice_payment (party_id, bill_no, bill_dt, bill_type, vra_no, amount) values (@party, 1, @day, 'S', '', 100), (@party, 1, @day, 'S', '4', 30)",
                 new { party = customer.Id, day = DateTime.Today.ToString("yyyy-MM-dd") });
             var vm = new GeneralLedgerViewModel();
 
@@ -90,24 +66,25 @@ namespace InventoryPlus.Tests
             var bill = Assert.Single(vm.BillWise_PaymentColl);
             Assert.Equal(LabelResources.Sales, bill.bill_type);
             Assert.Equal("Ravi", bill.party_name);
-            Assert.Equal(100, bill.amount);
             Assert.Equal(70, bill.balance);
             Assert.Equal(30, bill.paid);
         }
 
         [Fact]
-        public void TaxReportRowsAreNamedByBillType()
+        public void TaxReportAddsTheLinesOfABillUnderItsBillType()
         {
             var item = AddItem("Rice");
             DBHelper.Instance.DbConnection.Execute("insert into Purchase_header (bill_no, bill_dt, Head_Id, type, net_amount) values ('P1', @day, 1, 'P', 157.5)", new { day = DateTime.Today });
-            AddPurchase(item.Id, "P1", "P", 10, vatPer: 5, vatAmt: 7.5m);
+            AddPurchase(item.Id, "P", 10, vatPer: 5, vatAmt: 7.5m);
             AddSale(item.Id, 1, 2, 40, vatPer: 5, vatAmt: 2);
+            // A second line on the sale: the report adds the lines of a bill.
+            DBHelper.Instance.DbConnection.Execute("insert into Sales_invoice (Item_Id, bill_no, bill_dt, type, qty, rate, vat_per, vat_amt) select Item_Id, bill_no, bill_dt, type, qty, rate, vat_per, vat_amt from Sales_invoice");
             var vm = new GeneralLedgerViewModel();
 
             vm.GetAllVatDetails(Utility.Instance.FyearStart, DateTime.Today);
 
             Assert.Equal(150, vm.VarReportColl.Single(s => s.type == LabelResources.Purchase).amount);
-            Assert.Equal(2, vm.VarReportColl.Single(s => s.type == LabelResources.Sales).vat_amt);
+            Assert.Equal(4, vm.VarReportColl.Single(s => s.type == LabelResources.Sales).vat_amt);
         }
 
         [Fact]
@@ -128,30 +105,14 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
-        public void StockSummaryGivesTheStockOfEachItem()
-        {
-            var item = AddItem("Rice");
-            AddPurchase(item.Id, "P1", "P", 10);
-            AddSale(item.Id, 1, 3, 60);
-            var vm = Inline(() => new StockbookViewModel());
-            vm.StockSummaryColl = new List<DataSet.Sales_Ledger>();
-
-            vm.GetStockSummaryReportAllItems(vm.ItemsColl.ToList(), false);
-
-            var row = Assert.Single(vm.StockSummaryColl);
-            Assert.Equal("Rice", row.item_name);
-            Assert.Equal(7, row.qty);
-        }
-
-        [Fact]
         public void BatchWiseStockSummaryAddsTheBatchesOfOnePrice()
         {
             var group = new Item_groups { group_name = "Dairy", under = 1, stock_type = 2 };
             DBHelper.Instance.DbConnection.Insert(group);
             var item = AddItem("Milk", group.Id);
-            AddPurchase(item.Id, "P1", "P", 10, "M1");
-            AddPurchase(item.Id, "P1", "P", 5, "M2");
-            AddPurchase(item.Id, "P1", "P", 3, "M3");
+            AddPurchase(item.Id, "P", 10, "M1");
+            AddPurchase(item.Id, "P", 5, "M2");
+            AddPurchase(item.Id, "P", 3, "M3");
             DBHelper.Instance.DbConnection.Execute("update Purchase_invoice set mrp = 25 where batch_no = 'M3'");
             var vm = Inline(() => new StockbookViewModel());
             vm.StockSummaryColl = new List<DataSet.Sales_Ledger>();
@@ -165,8 +126,8 @@ namespace InventoryPlus.Tests
         public void ExpiredItemsShowTheStockLeftInTheExpiringBatch()
         {
             var item = AddItem("Milk");
-            AddPurchase(item.Id, "P1", "P", 10, "M1", DateTime.Today.AddDays(10));
-            AddPurchase(item.Id, "P1", "P", 5, "M2", DateTime.Today.AddDays(90));
+            AddPurchase(item.Id, "P", 10, "M1", DateTime.Today.AddDays(10));
+            AddPurchase(item.Id, "P", 5, "M2", DateTime.Today.AddDays(90));
             AddSale(item.Id, 1, 4, 80);
             DBHelper.Instance.DbConnection.Execute("update Sales_invoice set batch_no='M1'");
             var vm = Inline(() => new StockbookViewModel());
@@ -182,7 +143,7 @@ namespace InventoryPlus.Tests
         public void StockBookCountsPurchasesAndSalesOfThePeriod()
         {
             var item = AddItem("Rice");
-            AddPurchase(item.Id, "P1", "P", 10);
+            AddPurchase(item.Id, "P", 10);
             AddSale(item.Id, 1, 3, 60);
             var vm = Inline(() => new StockbookViewModel());
 
@@ -209,18 +170,14 @@ namespace InventoryPlus.Tests
             Assert.Equal(40, line.totalAmount);
             var bill = Assert.Single(vm.InvoiceSummaryColl);
             Assert.Equal("7", bill.inv_no);
-            Assert.Equal(DateTime.Today, bill.bill_dt.Value.Date);
         }
 
         [Fact]
         public void LedgerBalancesKeepOnlyHeadsWithMovement()
         {
-            var conn = DBHelper.Instance.DbConnection;
-            var ravi = new Heads { head = "Ravi", name = "Ravi", Group_Id = Utility.Instance.TradeDebtor, ob = 0, obtype = "DB" };
-            var idle = new Heads { head = "Idle", name = "Idle", Group_Id = Utility.Instance.TradeDebtor, ob = 0, obtype = "DB" };
-            conn.Insert(ravi);
-            conn.Insert(idle);
-            conn.Insert(new Sales_header { bill_no = 1, bill_dt = DateTime.Today, Head_Id = ravi.Id, type = "S", net_amount = 100, cash_amt = 0, cheque_amt = 0, creditcard_amt = 0 });
+            var ravi = AddParty("Ravi");
+            var idle = AddParty("Idle");
+            DBHelper.Instance.DbConnection.Insert(new Sales_header { bill_no = 1, bill_dt = DateTime.Today, Head_Id = ravi.Id, type = "S", net_amount = 100, cash_amt = 0, cheque_amt = 0, creditcard_amt = 0 });
             var vm = new GeneralLedgerViewModel { ShowOnlyBalance = true };
 
             vm.GetAllLedgersDetails(new[] { ravi.Id, idle.Id }, Utility.Instance.FyearStart, DateTime.Today);

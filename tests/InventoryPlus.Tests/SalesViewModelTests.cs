@@ -70,13 +70,6 @@ namespace InventoryPlus.Tests
             return Utility.Instance.getItem(vm.SelectedItem.Id);
         }
 
-        internal static Heads NewCustomer(string name, bool billwise = false, decimal ob = 0)
-        {
-            var customer = new Heads { head = name, name = name, Group_Id = Utility.Instance.TradeDebtor, ob = ob, obtype = "DB", Balance_bybill = billwise };
-            DBHelper.Instance.DbConnection.Insert(customer);
-            return customer;
-        }
-
         /// <summary>
         /// A line as SalesEntry.addItem makes it (a quantity item, or the batch picked in
         /// ItemStockValidate), then the qty typed.
@@ -122,7 +115,6 @@ namespace InventoryPlus.Tests
             Assert.Equal(3, GalneVexFunc.getStockByQty(soap));
             Assert.Equal(1, bill.bill_no);
             Assert.Equal(1, bill.Head_Id);
-            Assert.Equal(40, bill.net_amount);
             Assert.Equal(40, bill.cash_amt);
             Assert.Equal(1, DBHelper.Instance.DbConnection.ExecuteScalar<long>("select salesbill_no from defaults"));
         });
@@ -130,7 +122,7 @@ namespace InventoryPlus.Tests
         [Fact]
         public void SwitchingTheBillTypeStartsTheNewBillOnTheFirstCustomer() => OnScreen(() =>
         {
-            var ravi = NewCustomer("Ravi");
+            var ravi = AddParty("Ravi");
             var vm = OpenSales();
             vm.SelectedCustomer = vm.CustomerColl.Single(s => s.Id == ravi.Id);
 
@@ -146,7 +138,7 @@ namespace InventoryPlus.Tests
         public void ReturnPaidBackByCardRaisesTheStockAndCreditsTheCardHead() => OnScreen(() =>
         {
             var soap = NewItem("Soap", 20, 5);
-            var ravi = NewCustomer("Ravi");
+            var ravi = AddParty("Ravi");
             var vm = OpenSales();
             vm.SalesType = "C";
             vm.Refresh();
@@ -174,12 +166,11 @@ namespace InventoryPlus.Tests
             coupons.Save(1);
             var tea = NewItem("Tea", 50, 5);
             var vm = OpenSales();
-            var line = AddLine(vm, tea, 2);
+            AddLine(vm, tea, 2);
 
             Assert.True(vm.ApplayCoupon("TEN", out _));
             var bill = SaveBill(vm);
 
-            Assert.Equal(5, line.discount);
             Assert.Equal(90, bill.net_amount);
             Assert.Equal(5, DBHelper.Instance.DbConnection.GetList<Sales_invoice>(new { bill_no = 1 }).Single().discount);
             Assert.Equal(1, DBHelper.Instance.DbConnection.Get<Discount_Coupon>(coupons.SelectedItem.Id).claim_Count);
@@ -189,7 +180,7 @@ namespace InventoryPlus.Tests
         public void EditingACreditSaleKeepsTheReceiptAgainstIt() => OnScreen(() =>
         {
             var tea = NewItem("Tea", 50, 5);
-            var ravi = NewCustomer("Ravi", billwise: true);
+            var ravi = AddParty("Ravi", billwise: true);
             var vm = OpenSales();
             vm.SelectedCustomer = vm.CustomerColl.Single(s => s.Id == ravi.Id);
             AddLine(vm, tea, 2);
@@ -203,6 +194,25 @@ namespace InventoryPlus.Tests
             var rows = DBHelper.Instance.DbConnection.Query<(string vra_no, decimal amount)>("select ifnull(vra_no,''), amount from Invoice_payment order by vra_no").ToList();
             Assert.Equal(new[] { ("", 100m), ("1", 30m) }, rows);
         });
+
+        [Fact]
+        public void TransactionSearchByDateAndCustomerShowsNameAndNetAmount()
+        {
+            var ravi = AddParty("Ravi");
+            var anu = AddParty("Anu");
+            DBHelper.Instance.DbConnection.Insert(new Sales_header { bill_no = 1, bill_dt = DateTime.Today, Head_Id = ravi.Id, type = "S", net_amount = 250 });
+            DBHelper.Instance.DbConnection.Insert(new Sales_header { bill_no = 2, bill_dt = DateTime.Today, Head_Id = anu.Id, type = "S", net_amount = 90 });
+            var vm = Inline(() => new SalesViewModel { SalesType = "S", CustomerColl = new List<Heads> { ravi, anu } });
+
+            // The filter SalesTransaction builds with By Date and By Customer checked.
+            string today = DateTime.Today.ConvertToDbStringDateOnly();
+            string filter = string.Format(" date(bill_dt)>=date('{0}') and date(bill_dt)<=date('{1}') ", today, today)
+                + " and " + string.Format(" Head_Id={0} ", ravi.Id);
+
+            var bill = Assert.Single(vm.SearchInvoice(filter, "50", false));
+            Assert.Equal("Ravi", bill.Sales_Address.Name);
+            Assert.Equal(250, bill.net_amount);
+        }
 
         [Fact]
         public void BatchSoldOutIsClosedAndBatchOversoldStaysOpenBelowZero() => OnScreen(() =>

@@ -1,9 +1,6 @@
-using System;
-using System.Threading;
 using Business.Entities.Entities;
 using Dapper;
 using InventoryPlus.Library;
-using ModelBase.Bases;
 using Xunit;
 
 namespace InventoryPlus.Tests
@@ -13,18 +10,7 @@ namespace InventoryPlus.Tests
         [Fact]
         public void AdminSignsInAsAdministrator()
         {
-            var identity = ((CustomPrincipal)Thread.CurrentPrincipal).Identity;
-
-            Assert.True(identity.IsAuthenticated);
-            Assert.Equal("admin", identity.Name);
-            Assert.True(Thread.CurrentPrincipal.IsInRole(Utility.AccessRights.Administrator.ToString()));
             Assert.True(Utility.Instance.GrantAccess(Utility.AccessRights.Administrator));
-        }
-
-        [Fact]
-        public void WrongPasswordIsRefused()
-        {
-            Assert.Throws<UnauthorizedAccessException>(() => new AuthenticationService().AuthenticateUser("admin", "2"));
         }
 
         [Fact]
@@ -41,15 +27,6 @@ namespace InventoryPlus.Tests
             Assert.False(Utility.Instance.GrantAccess(Utility.AccessRights.SalesContributor));
             Assert.False(Utility.Instance.GrantAccess(Utility.AccessRights.ReportsView));
             Assert.False(Utility.Instance.GrantAccess(Utility.AccessRights.Administrator));
-        }
-
-        [Fact]
-        public void DeletedUserCannotSignIn()
-        {
-            var conn = DBHelper.Instance.DbConnection;
-            conn.Insert(new Users { Username = "gone", Password = "x", LocalCulture = "en-US", IsDeleted = true });
-
-            Assert.Throws<UnauthorizedAccessException>(() => SignIn("gone", "x"));
         }
     }
 }

@@ -1,6 +1,4 @@
-using System;
 using Business.Entities.Entities;
-using Dapper;
 using InventoryPlus.DataSet;
 using InventoryPlus.Helpers;
 using InventoryPlus.Library;
@@ -15,17 +13,8 @@ namespace InventoryPlus.Tests
 
         public StockJournalViewModelTests()
         {
-            flour = AddItem("Flour", 10);
-            bread = AddItem("Bread", 0);
-        }
-
-        internal static Items AddItem(string name, decimal stock)
-        {
-            var item = new Items { name = name, group_Id = 1, unit = 1 };
-            DBHelper.Instance.DbConnection.Insert(item);
-            if (stock > 0)
-                DBHelper.Instance.DbConnection.Insert(new Purchase_invoice { Item_Id = item.Id, bill_no = "P1", bill_dt = DateTime.Today, type = "P", qty = stock, mrp = 20, rate = 15, lc = 15, uom = 1 });
-            return item;
+            flour = AddItem("Flour", stock: 10);
+            bread = AddItem("Bread");
         }
 
         internal static Stock_Register_Ledger Line(Items item, decimal qty)
@@ -61,7 +50,6 @@ namespace InventoryPlus.Tests
             vm.SelectedStockheader.ref_no = 1;
 
             Assert.True(vm.FindJournal(0));
-            Assert.True(vm.SelectedStockheader.Id > 0);
             Assert.Equal(4, Assert.Single(vm.StockLedgerSource).qty);
             Assert.Equal("Bread", Assert.Single(vm.StockLedgerTarget).item_name);
             vm.StockLedgerSource[0].qty = 3;

@@ -11,11 +11,11 @@ namespace InventoryPlus.Tests
     public class StockVerificationViewModelTests : CompanyFileTest
     {
         [Fact]
-        public void CountAboveOrBelowTheStockPostsTheDifference()
+        public void CountAboveOrBelowTheStockPostsTheDifferenceAndIsFoundByItsNumber()
         {
-            var tea = StockJournalViewModelTests.AddItem("Tea", 10);
-            var salt = StockJournalViewModelTests.AddItem("Salt", 10);
-            var rice = StockJournalViewModelTests.AddItem("Rice", 10);
+            var tea = AddItem("Tea", stock: 10);
+            var salt = AddItem("Salt", stock: 10);
+            var rice = AddItem("Rice", stock: 10);
             var vm = new StockVerificationViewModel();
             vm.RefreshJournal();
             vm.StockLedger.Add(Counted(tea, 13));
@@ -29,6 +29,12 @@ namespace InventoryPlus.Tests
             Assert.Equal(7, GalneVexFunc.getStockByQty(salt));
             Assert.Equal(10, GalneVexFunc.getStockByQty(rice));
             Assert.Equal(2, Utility.Instance.DefaultSettings.physicalStock_no);
+
+            // The number box writes the header's ref_no; leaving it looks the count up.
+            vm.RefreshJournal();
+            vm.SelectedStockheader.ref_no = 1;
+            Assert.True(vm.FindJournal(1));
+            Assert.Equal(new[] { "Salt", "Tea" }, vm.StockLedger.Select(s => s.item_name).OrderBy(s => s));
         }
 
         private static Stock_Register_Ledger Counted(Business.Entities.Entities.Items item, decimal qty)

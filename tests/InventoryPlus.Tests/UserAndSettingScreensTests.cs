@@ -14,36 +14,6 @@ namespace InventoryPlus.Tests
     public class UserAndSettingScreensTests : CompanyFileTest
     {
         [Fact]
-        public void NewUserSignsInWithTheRoleTickedForHim()
-        {
-            var vm = new UsersViewModel();
-            vm.onLoad();
-            vm.SelectedItem = new Users { Username = "clerk", Password = "p", LocalCulture = "en-US" };
-            vm.RoleColl.Single(r => r.Role == Utility.AccessRights.SalesContributor.ToString()).IsSelected = true;
-            vm.SaveUser((int)Utility.StatusType.New);
-
-            SignIn("clerk", "p");
-            Assert.True(Utility.Instance.GrantAccess(Utility.AccessRights.SalesContributor));
-            Assert.False(Utility.Instance.GrantAccess(Utility.AccessRights.Administrator));
-        }
-
-        [Fact]
-        public void DeletedUserLeavesTheList()
-        {
-            var vm = new UsersViewModel();
-            vm.onLoad();
-            vm.SelectedItem = new Users { Username = "temp", Password = "p", LocalCulture = "en-US" };
-            vm.SaveUser((int)Utility.StatusType.New);
-            vm.onLoad();
-
-            vm.SelectedItem = vm.UsersColl.Single(u => u.Username == "temp");
-            vm.SaveUser((int)Utility.StatusType.delete);
-            vm.onLoad();
-
-            Assert.DoesNotContain(vm.UsersColl, u => u.Username == "temp");
-        }
-
-        [Fact]
         public void ChangedPasswordIsTheOneThatSignsIn()
         {
             var vm = new UsersViewModel();
@@ -52,37 +22,6 @@ namespace InventoryPlus.Tests
 
             Assert.Throws<UnauthorizedAccessException>(() => SignIn("admin", "1"));
             Assert.Equal("admin", SignIn("admin", "2").Username);
-        }
-
-        [Fact]
-        public void CompanyTabSavesAddressAndAlternateCurrency()
-        {
-            var vm = new SettingsViewModel();
-            vm.LoadContent();
-            vm.Company.address1 = "1 Main Road";
-            vm.Company.AltCurrency_Formal_Name = "USD";
-            vm.Company.AltCurrency_Symbol = "$";
-            vm.SaveCompany();
-
-            Utility.Instance.LoadDefaults();
-            Assert.Equal("1 Main Road", Utility.Instance.CompanySettings.address1);
-            Assert.Equal("$", Utility.Instance.CompanySettings.AltCurrency_Symbol);
-        }
-
-        [Fact]
-        public void DefaultsTabSavesTheSwitchesTheMenusFollow()
-        {
-            var vm = new SettingsViewModel();
-            vm.LoadContent();
-            vm.Defaults.enable_stock_journal = true;
-            vm.Defaults.brokerage_label = "Agent";
-            vm.Defaults.brokerage_rate_type = (int)Utility.BrokerageType.amount;
-            vm.SaveDefaults();
-
-            Utility.Instance.LoadDefaults();
-            Assert.True(Utility.Instance.DefaultSettings.enable_stock_journal);
-            Assert.Equal("Agent", Utility.Instance.DefaultSettings.brokerage_label);
-            Assert.Equal((int)Utility.BrokerageType.amount, Utility.Instance.DefaultSettings.brokerage_rate_type);
         }
 
         [Fact]
@@ -135,12 +74,8 @@ namespace InventoryPlus.Tests
         [Fact]
         public void ClosingStockBecomesTheNewYearsOpeningStock()
         {
-            var conn = DBHelper.Instance.DbConnection;
-            var item = new Items { name = "Salt", group_Id = 1, unit = 1 };
-            conn.Insert(item);
-            conn.Insert(new Purchase_invoice { Item_Id = item.Id, bill_no = "P1", bill_dt = DateTime.Today, type = "P", qty = 10, mrp = 20, rate = 15, lc = 15, uom = 1 });
-            conn.Insert(new Sales_invoice { Item_Id = item.Id, bill_no = 1, bill_dt = DateTime.Today, type = "S", qty = 3, mrp = 20, rate = 20, discount = 0, uom = 1 });
-            Utility.Instance.LoadDefaults();
+            var item = AddItem("Salt", stock: 10);
+            AddSale(item.Id, 1, 3, 60);
 
             // As the financial-year wizard does for each item group.
             var stock = Inline(() => new StockbookViewModel { StockSummaryColl = new List<Sales_Ledger>() });

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Business.Entities.Entities;
 using InventoryPlus.Library;
 using InventoryPlus.ViewModel;
-using ModelBase.Bases;
 using Xunit;
 
 namespace InventoryPlus.Tests
@@ -34,7 +32,7 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
-        public void EditedUserHasOnlyItsNewRolesAndADeletedUserCannotSignIn()
+        public void EditedUserHasOnlyItsNewRolesAndADeletedUserLeavesTheListAndCannotSignIn()
         {
             var vm = AddUser("clerk", "pw", Utility.AccessRights.SalesContributor);
             vm.onLoad();
@@ -49,20 +47,9 @@ namespace InventoryPlus.Tests
 
             vm.SaveUser(3);
             Assert.Throws<UnauthorizedAccessException>(() => SignIn("clerk", "pw"));
-        }
-
-        [Fact]
-        public void ChangedPasswordSignsIn()
-        {
-            var vm = new UsersViewModel();
-            vm.GetCurrentLoggedInUser(((CustomPrincipal)Thread.CurrentPrincipal).Identity.Id);
-            Assert.Equal("1", vm.SelectedItem.Password);
-
-            Assert.True(vm.UpdatePassword(vm.SelectedItem.Id, "secret"));
-            new AuthenticationService().ResetUsers();
-
-            Assert.Equal("admin", SignIn("admin", "secret").Username);
-            Assert.Throws<UnauthorizedAccessException>(() => new AuthenticationService().AuthenticateUser("admin", "1"));
+            SignIn("admin", "1");
+            vm.onLoad();
+            Assert.DoesNotContain(vm.UsersColl, s => s.Username == "clerk");
         }
     }
 }

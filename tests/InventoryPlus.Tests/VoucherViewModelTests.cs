@@ -52,7 +52,7 @@ namespace InventoryPlus.Tests
         [Fact]
         public void ReceiptFromACustomerLowersHisBalanceAndTakesTheNextNumber()
         {
-            var ravi = SalesViewModelTests.NewCustomer("Ravi", ob: 100);
+            var ravi = AddParty("Ravi", ob: 100);
 
             Save(Receipt((ravi, 60)));
 
@@ -68,7 +68,7 @@ namespace InventoryPlus.Tests
         [Fact]
         public void ReceiptPayingABillInFullMarksItNilBalance()
         {
-            var ravi = SalesViewModelTests.NewCustomer("Ravi", billwise: true);
+            var ravi = AddParty("Ravi", billwise: true);
             AddBill(ravi, 1, 100);
 
             Save(Receipt((ravi, 100)));
@@ -79,8 +79,8 @@ namespace InventoryPlus.Tests
         [Fact]
         public void ReloadedReceiptGivesEachPartyOnlyItsOwnBills()
         {
-            var ravi = SalesViewModelTests.NewCustomer("Ravi", billwise: true);
-            var mala = SalesViewModelTests.NewCustomer("Mala", billwise: true);
+            var ravi = AddParty("Ravi", billwise: true);
+            var mala = AddParty("Mala", billwise: true);
             AddBill(ravi, 1, 100);
             AddBill(mala, 2, 50);
             Save(Receipt((ravi, 100), (mala, 50)));
