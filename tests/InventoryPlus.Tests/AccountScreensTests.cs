@@ -31,7 +31,7 @@ namespace InventoryPlus.Tests
             var vm = new AccountInfoViewModel();
             // "DB" is the debit choice of the ledger screen; the ledger query knows only DB and CR.
             vm.SelectedItem = new Heads { name = "Rent", Group_Id = 11, ob = 500, obtype = "DB", interstate_party = false };
-            vm.Save(SaveMode.Add);
+            vm.Save((int)Utility.StatusType.New);
 
             var rent = DBHelper.Instance.DbConnection.GetList<Heads>(new { head = "Rent" }).Single();
             var balance = GalneVexFunc.getLedgerBalance(rent);
