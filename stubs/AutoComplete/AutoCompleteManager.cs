@@ -1,9 +1,8 @@
 // Stand-in for the WPF text-box autocomplete library (AutoComplete.core.AutoCompleteManager).
 // A plain stand-in written for this project from its callers: while text is typed into the
 // TextBox, the DataProvider is asked for suggestions (on a worker thread when Asynchronous),
-// which are listed in a popup under the box. Up and Down pick one, Enter or Tab puts the picked
-// one into the box (the key still reaches the box's own handlers), a click does the same,
-// Escape closes the list.
+// which are listed in a popup under the box. A click on one puts it into the box; the list
+// closes when the box loses focus.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,29 +27,15 @@ namespace AutoComplete.core
         {
             _textBox = textBox ?? throw new ArgumentNullException(nameof(textBox));
 
+            // Items that take no focus, so a click does not take it from the box (and close the list).
             var itemStyle = new Style(typeof(ListBoxItem));
             itemStyle.Setters.Add(new Setter(UIElement.FocusableProperty, false));
-            _list = new ListBox
-            {
-                Focusable = false,
-                MaxHeight = 240,
-                ItemContainerStyle = itemStyle,
-            };
+            _list = new ListBox { Focusable = false, MaxHeight = 240, ItemContainerStyle = itemStyle };
             _list.PreviewMouseLeftButtonUp += List_PreviewMouseLeftButtonUp;
-
-            _popup = new Popup
-            {
-                Child = _list,
-                PlacementTarget = _textBox,
-                Placement = PlacementMode.Bottom,
-                StaysOpen = true,
-                Focusable = false,
-            };
+            _popup = new Popup { Child = _list, PlacementTarget = _textBox, Placement = PlacementMode.Bottom, Focusable = false };
 
             _textBox.TextChanged += TextBox_TextChanged;
-            _textBox.PreviewKeyDown += TextBox_PreviewKeyDown;
-            _textBox.LostKeyboardFocus += (s, e) => Close();
-            _textBox.Unloaded += (s, e) => Close();
+            _textBox.LostKeyboardFocus += (s, e) => Show(null);
         }
 
         /// <summary>Where the suggestions come from; without one nothing is suggested.</summary>
@@ -67,35 +52,23 @@ namespace AutoComplete.core
             IAutoCompleteDataProvider provider = DataProvider;
             int queryNumber = ++_queryNumber;
             if (provider == null || string.IsNullOrEmpty(text) || !_textBox.IsKeyboardFocusWithin)
-            {
-                Close();
-                return;
-            }
-
-            if (!Asynchronous)
-            {
+                Show(null);
+            else if (!Asynchronous)
                 Show(GetItems(provider, text));
-                return;
-            }
-
-            Task.Run(() => GetItems(provider, text)).ContinueWith(task =>
-            {
-                List<string> items = task.Result;
-                _textBox.Dispatcher.BeginInvoke(new Action(() =>
+            else
+                Task.Run(() => GetItems(provider, text)).ContinueWith(task => _textBox.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     // Only the answer to the latest text counts.
                     if (queryNumber == _queryNumber)
-                        Show(items);
-                }));
-            }, TaskScheduler.Default);
+                        Show(task.Result);
+                })));
         }
 
         private static List<string> GetItems(IAutoCompleteDataProvider provider, string text)
         {
             try
             {
-                IEnumerable<string> items = provider.GetItems(text);
-                return items == null ? new List<string>() : items.ToList();
+                return (provider.GetItems(text) ?? Enumerable.Empty<string>()).ToList();
             }
             catch (Exception)
             {
@@ -104,65 +77,13 @@ namespace AutoComplete.core
             }
         }
 
+        /// <summary>Lists the suggestions under the box; none (or null) closes the list.</summary>
         private void Show(List<string> items)
         {
-            if (items.Count == 0 || !_textBox.IsKeyboardFocusWithin)
-            {
-                Close();
-                return;
-            }
-            _list.ItemsSource = items;
-            _list.SelectedIndex = -1;
+            bool open = items != null && items.Count > 0 && _textBox.IsKeyboardFocusWithin;
+            _list.ItemsSource = open ? items : null;
             _list.MinWidth = _textBox.ActualWidth;
-            _popup.IsOpen = true;
-        }
-
-        private void Close()
-        {
-            _popup.IsOpen = false;
-            _list.ItemsSource = null;
-        }
-
-        private void TextBox_PreviewKeyDown(object sender, KeyEventArgs e)
-        {
-            if (!_popup.IsOpen)
-                return;
-            switch (e.Key)
-            {
-                case Key.Down:
-                    Move(1);
-                    e.Handled = true;
-                    break;
-                case Key.Up:
-                    Move(-1);
-                    e.Handled = true;
-                    break;
-                case Key.Escape:
-                    Close();
-                    e.Handled = true;
-                    break;
-                case Key.Enter:
-                case Key.Tab:
-                    if (_list.SelectedItem != null)
-                        Accept((string)_list.SelectedItem);
-                    else
-                        Close();
-                    break;
-            }
-        }
-
-        private void Move(int step)
-        {
-            int count = _list.Items.Count;
-            if (count == 0)
-                return;
-            int index = _list.SelectedIndex + step;
-            if (index < 0)
-                index = count - 1;
-            else if (index >= count)
-                index = 0;
-            _list.SelectedIndex = index;
-            _list.ScrollIntoView(_list.SelectedItem);
+            _popup.IsOpen = open;
         }
 
         private void List_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
@@ -171,24 +92,13 @@ namespace AutoComplete.core
             var container = element == null ? null : ItemsControl.ContainerFromElement(_list, element) as ListBoxItem;
             if (container == null)
                 return;
-            Accept((string)container.Content);
-            _textBox.Focus();
-            e.Handled = true;
-        }
-
-        private void Accept(string suggestion)
-        {
-            Close();
+            string suggestion = (string)container.Content;
+            Show(null);
             _settingText = true;
-            try
-            {
-                _textBox.Text = suggestion;
-                _textBox.CaretIndex = _textBox.Text.Length;
-            }
-            finally
-            {
-                _settingText = false;
-            }
+            _textBox.Text = suggestion;
+            _textBox.CaretIndex = suggestion.Length;
+            _settingText = false;
+            e.Handled = true;
         }
     }
 }

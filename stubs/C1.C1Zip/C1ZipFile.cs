@@ -11,24 +11,19 @@ namespace C1.C1Zip
 {
     public class C1ZipFile
     {
-        private readonly C1ZipEntryCollection _entries;
+        /// <summary>The zip file worked on, or null before Create or Open.</summary>
+        private string _fileName;
 
         public C1ZipFile()
         {
-            _entries = new C1ZipEntryCollection(this);
+            Entries = new C1ZipEntryCollection(this);
         }
-
-        /// <summary>The zip file worked on, or null before Create or Open.</summary>
-        public string FileName { get; private set; }
 
         /// <summary>Password of the entries added from now on; null or empty for none.</summary>
         public string Password { get; set; }
 
         /// <summary>The entries of the zip file.</summary>
-        public C1ZipEntryCollection Entries
-        {
-            get { return _entries; }
-        }
+        public C1ZipEntryCollection Entries { get; }
 
         /// <summary>Makes an empty zip file (replacing any file of that name) and works on it.</summary>
         public void Create(string fileName)
@@ -40,7 +35,7 @@ namespace C1.C1Zip
             {
                 zip.Finish();
             }
-            FileName = fileName;
+            _fileName = fileName;
         }
 
         /// <summary>Works on an existing zip file.</summary>
@@ -50,25 +45,25 @@ namespace C1.C1Zip
                 throw new ArgumentNullException(nameof(fileName));
             if (!File.Exists(fileName))
                 throw new FileNotFoundException("Zip file not found.", fileName);
-            FileName = fileName;
+            _fileName = fileName;
         }
 
         /// <summary>Ends the work on the zip file; every entry has been written already.</summary>
         public void Close()
         {
-            FileName = null;
+            _fileName = null;
         }
 
         internal void AddFile(string sourceFile, string entryName)
         {
-            if (FileName == null)
+            if (_fileName == null)
                 throw new InvalidOperationException("No zip file is open: call Create or Open first.");
             if (string.IsNullOrEmpty(sourceFile))
                 throw new ArgumentNullException(nameof(sourceFile));
             if (!File.Exists(sourceFile))
                 throw new FileNotFoundException("File to add not found.", sourceFile);
 
-            using (var zip = new ZipFile(FileName))
+            using (var zip = new ZipFile(_fileName))
             {
                 if (!string.IsNullOrEmpty(Password))
                     zip.Password = Password;

@@ -6,9 +6,8 @@
 // How an entity class maps onto its table:
 // - Table: [Table("x")] on the class (inherited by subclasses), else the class name.
 // - Columns: public instance properties, not indexers, with a public getter and a public setter,
-//   whose type is simple (primitives, enums, string, decimal, DateTime, DateTimeOffset, Guid,
-//   TimeSpan, byte[] and their nullables). Collections and other classes are skipped, and so is
-//   a property with no setter (such as Items.selling_rate): it is never written nor read.
+//   whose type is simple (primitives, string, decimal, DateTime, byte[] and their nullables).
+//   Collections and other classes are skipped, and so is a property with no setter (such as Items.selling_rate): it is never written nor read.
 // - [Column("name")] maps the property to that column; selects say "[name] as [Property]" so
 //   Dapper maps the value back (e.g. [Column("rowid")] on Id).
 // - Editable(false), from Dapper or from System.ComponentModel.DataAnnotations (Items and
@@ -25,7 +24,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 
 namespace Dapper
 {
@@ -39,19 +37,17 @@ namespace Dapper
 
         private static readonly ConcurrentDictionary<Type, EntityMap> Maps = new ConcurrentDictionary<Type, EntityMap>();
 
-        /// <summary>Chooses the SQL dialect. Only SQLite is supported.</summary>
+        /// <summary>Chooses the SQL dialect; SQLite is the only one.</summary>
         public static void SetDialect(Dialect dialect)
         {
-            if (dialect != Dialect.SQLite)
-                throw new NotSupportedException("This Dapper.SimpleCRUD stand-in only builds SQL for SQLite.");
         }
 
         /// <summary>Returns the row whose key equals id, or null (default) when there is none.</summary>
-        public static T Get<T>(this IDbConnection connection, object id, IDbTransaction transaction = null, int? commandTimeout = null)
+        public static T Get<T>(this IDbConnection connection, object id, IDbTransaction transaction = null)
         {
             EntityMap map = MapOf(typeof(T));
             string sql = SelectSql(map) + " where " + Quote(map.RequireKey().Column) + " = @id";
-            return connection.Query<T>(sql, new { id }, transaction, true, commandTimeout).FirstOrDefault();
+            return connection.Query<T>(sql, new { id }, transaction, true).FirstOrDefault();
         }
 
         /// <summary>Returns every row of the table.</summary>
@@ -65,12 +61,12 @@ namespace Dapper
         /// "where [Group_Id] = @Group_Id and [type] = @type"; a null value gives "[col] is null".
         /// A name that matches a property of T (any case) uses that property's column name.
         /// </summary>
-        public static IEnumerable<T> GetList<T>(this IDbConnection connection, object whereConditions, IDbTransaction transaction = null, int? commandTimeout = null)
+        public static IEnumerable<T> GetList<T>(this IDbConnection connection, object whereConditions)
         {
             EntityMap map = MapOf(typeof(T));
             DynamicParameters parameters = new DynamicParameters();
             string sql = SelectSql(map) + WhereSql(map, whereConditions, parameters);
-            return connection.Query<T>(sql, parameters, transaction, true, commandTimeout);
+            return connection.Query<T>(sql, parameters);
         }
 
         /// <summary>
@@ -85,10 +81,10 @@ namespace Dapper
         }
 
         /// <summary>Counts the rows matching conditions (as in GetList; empty counts all rows).</summary>
-        public static int RecordCount<T>(this IDbConnection connection, string conditions = "", object parameters = null, IDbTransaction transaction = null, int? commandTimeout = null)
+        public static int RecordCount<T>(this IDbConnection connection, string conditions = "", object parameters = null)
         {
             string sql = "select count(1) from " + Quote(MapOf(typeof(T)).Table) + " " + (conditions ?? "");
-            return connection.ExecuteScalar<int>(sql, parameters, transaction, commandTimeout);
+            return connection.ExecuteScalar<int>(sql, parameters);
         }
 
         /// <summary>
@@ -96,22 +92,19 @@ namespace Dapper
         /// (select last_insert_rowid()). An integer key is left out of the insert and set to
         /// that id on the entity.
         /// </summary>
-        public static long? Insert<TEntity>(this IDbConnection connection, TEntity entityToInsert, IDbTransaction transaction = null, int? commandTimeout = null)
+        public static long? Insert<TEntity>(this IDbConnection connection, TEntity entityToInsert, IDbTransaction transaction = null)
         {
             if (entityToInsert == null) throw new ArgumentNullException(nameof(entityToInsert));
             EntityMap map = MapOf(entityToInsert.GetType());
             bool autoKey = map.Key != null && IsInteger(map.Key.Property.PropertyType);
             List<ColumnMap> columns = map.Columns.Where(c => !(autoKey && c == map.Key)).ToList();
 
-            StringBuilder sql = new StringBuilder("insert into ").Append(Quote(map.Table));
-            if (columns.Count == 0)
-                sql.Append(" default values");
-            else
-                sql.Append(" (").Append(string.Join(", ", columns.Select(c => Quote(c.Column))))
-                   .Append(") values (").Append(string.Join(", ", columns.Select(c => "@" + c.Property.Name))).Append(")");
-            sql.Append("; select last_insert_rowid()");
+            string sql = "insert into " + Quote(map.Table)
+                + " (" + string.Join(", ", columns.Select(c => Quote(c.Column)))
+                + ") values (" + string.Join(", ", columns.Select(c => "@" + c.Property.Name))
+                + "); select last_insert_rowid()";
 
-            long id = connection.ExecuteScalar<long>(sql.ToString(), ParametersOf(entityToInsert, columns), transaction, commandTimeout);
+            long id = connection.ExecuteScalar<long>(sql, ParametersOf(entityToInsert, columns), transaction);
             if (autoKey)
             {
                 Type keyType = Nullable.GetUnderlyingType(map.Key.Property.PropertyType) ?? map.Key.Property.PropertyType;
@@ -121,37 +114,33 @@ namespace Dapper
         }
 
         /// <summary>Writes every column but the key to the row with the entity's key; returns rows affected.</summary>
-        public static int Update<TEntity>(this IDbConnection connection, TEntity entityToUpdate, IDbTransaction transaction = null, int? commandTimeout = null)
+        public static int Update<TEntity>(this IDbConnection connection, TEntity entityToUpdate)
         {
             if (entityToUpdate == null) throw new ArgumentNullException(nameof(entityToUpdate));
             EntityMap map = MapOf(entityToUpdate.GetType());
             ColumnMap key = map.RequireKey();
             List<ColumnMap> columns = map.Columns.Where(c => c != key).ToList();
-            if (columns.Count == 0) return 0;
 
             string sql = "update " + Quote(map.Table) + " set "
                 + string.Join(", ", columns.Select(c => Quote(c.Column) + " = @" + c.Property.Name))
                 + " where " + Quote(key.Column) + " = @" + key.Property.Name;
             columns.Add(key);
-            return connection.Execute(sql, ParametersOf(entityToUpdate, columns), transaction, commandTimeout);
+            return connection.Execute(sql, ParametersOf(entityToUpdate, columns));
         }
 
         /// <summary>Deletes the row with the entity's key; returns rows affected.</summary>
-        public static int Delete<T>(this IDbConnection connection, T entityToDelete, IDbTransaction transaction = null, int? commandTimeout = null)
+        public static int Delete<T>(this IDbConnection connection, T entityToDelete)
         {
             if (entityToDelete == null) throw new ArgumentNullException(nameof(entityToDelete));
-            EntityMap map = MapOf(entityToDelete.GetType());
-            ColumnMap key = map.RequireKey();
-            string sql = "delete from " + Quote(map.Table) + " where " + Quote(key.Column) + " = @id";
-            return connection.Execute(sql, new { id = key.Property.GetValue(entityToDelete) }, transaction, commandTimeout);
+            return connection.Delete<T>(MapOf(typeof(T)).RequireKey().Property.GetValue(entityToDelete));
         }
 
         /// <summary>Deletes the row of table T whose key equals id; returns rows affected.</summary>
-        public static int Delete<T>(this IDbConnection connection, object id, IDbTransaction transaction = null, int? commandTimeout = null)
+        public static int Delete<T>(this IDbConnection connection, object id)
         {
             EntityMap map = MapOf(typeof(T));
             string sql = "delete from " + Quote(map.Table) + " where " + Quote(map.RequireKey().Column) + " = @id";
-            return connection.Execute(sql, new { id }, transaction, commandTimeout);
+            return connection.Execute(sql, new { id });
         }
 
         // ---- mapping ------------------------------------------------------------------------
@@ -201,9 +190,6 @@ namespace Dapper
                 ColumnAttribute column = p.GetCustomAttribute<ColumnAttribute>(true);
                 map.Columns.Add(new ColumnMap { Property = p, Column = column != null ? column.Name : p.Name });
             }
-            // Columns in declaration order (base class first) reads better in the generated SQL.
-            map.Columns = map.Columns.OrderBy(c => Depth(c.Property.DeclaringType)).ThenBy(c => c.Property.MetadataToken).ToList();
-
             map.Key = map.Columns.FirstOrDefault(c => c.Property.IsDefined(typeof(KeyAttribute), true))
                    ?? map.Columns.FirstOrDefault(c => string.Equals(c.Property.Name, "Id", StringComparison.OrdinalIgnoreCase));
             return map;
@@ -228,16 +214,13 @@ namespace Dapper
         private static bool IsSimple(Type type)
         {
             Type t = Nullable.GetUnderlyingType(type) ?? type;
-            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal)
-                || t == typeof(DateTime) || t == typeof(DateTimeOffset) || t == typeof(Guid)
-                || t == typeof(TimeSpan) || t == typeof(byte[]);
+            return t.IsPrimitive || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime) || t == typeof(byte[]);
         }
 
         private static bool IsInteger(Type type)
         {
-            Type t = Nullable.GetUnderlyingType(type) ?? type;
-            return t == typeof(long) || t == typeof(int) || t == typeof(short) || t == typeof(byte)
-                || t == typeof(ulong) || t == typeof(uint) || t == typeof(ushort) || t == typeof(sbyte);
+            TypeCode code = Type.GetTypeCode(Nullable.GetUnderlyingType(type) ?? type);
+            return code >= TypeCode.SByte && code <= TypeCode.UInt64;
         }
 
         // ---- SQL pieces ---------------------------------------------------------------------
@@ -251,7 +234,7 @@ namespace Dapper
         {
             IEnumerable<string> columns = map.Columns.Select(c =>
                 c.Column == c.Property.Name ? Quote(c.Column) : Quote(c.Column) + " as " + Quote(c.Property.Name));
-            return "select " + (map.Columns.Count == 0 ? "*" : string.Join(", ", columns)) + " from " + Quote(map.Table);
+            return "select " + string.Join(", ", columns) + " from " + Quote(map.Table);
         }
 
         private static string WhereSql(EntityMap map, object whereConditions, DynamicParameters parameters)

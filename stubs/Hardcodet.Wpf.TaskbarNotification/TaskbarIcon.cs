@@ -17,7 +17,6 @@ namespace Hardcodet.Wpf.TaskbarNotification
     public class TaskbarIcon : FrameworkElement
     {
         private Popup _balloonPopup;
-        private UIElement _balloon;
         private DispatcherTimer _balloonTimer;
 
         public static readonly DependencyProperty IconProperty =
@@ -26,10 +25,9 @@ namespace Hardcodet.Wpf.TaskbarNotification
         public static readonly DependencyProperty ToolTipTextProperty =
             DependencyProperty.Register(nameof(ToolTipText), typeof(string), typeof(TaskbarIcon), new PropertyMetadata(string.Empty));
 
-        /// <summary>The TaskbarIcon that shows a balloon; set on the balloon and inherited by its children.</summary>
+        /// <summary>The TaskbarIcon that shows a balloon, set on the balloon.</summary>
         public static readonly DependencyProperty ParentTaskbarIconProperty =
-            DependencyProperty.RegisterAttached("ParentTaskbarIcon", typeof(TaskbarIcon), typeof(TaskbarIcon),
-                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
+            DependencyProperty.RegisterAttached("ParentTaskbarIcon", typeof(TaskbarIcon), typeof(TaskbarIcon));
 
         public static readonly RoutedEvent TrayLeftMouseDownEvent =
             EventManager.RegisterRoutedEvent("TrayLeftMouseDown", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
@@ -85,11 +83,6 @@ namespace Hardcodet.Wpf.TaskbarNotification
             return (TaskbarIcon)element.GetValue(ParentTaskbarIconProperty);
         }
 
-        internal static void SetParentTaskbarIcon(DependencyObject element, TaskbarIcon value)
-        {
-            element.SetValue(ParentTaskbarIconProperty, value);
-        }
-
         public static void AddBalloonClosingHandler(DependencyObject element, RoutedEventHandler handler)
         {
             ((UIElement)element).AddHandler(BalloonClosingEvent, handler);
@@ -111,16 +104,13 @@ namespace Hardcodet.Wpf.TaskbarNotification
             {
                 AllowsTransparency = true,
                 PopupAnimation = animation,
-                StaysOpen = true,
                 Placement = PlacementMode.AbsolutePoint,
                 HorizontalOffset = Math.Max(workArea.Left, workArea.Right - balloon.DesiredSize.Width - 1),
                 VerticalOffset = Math.Max(workArea.Top, workArea.Bottom - balloon.DesiredSize.Height - 1),
                 Child = balloon,
             };
-            SetParentTaskbarIcon(balloon, this);
-            popup.Closed += Popup_Closed;
+            balloon.SetValue(ParentTaskbarIconProperty, this);
             _balloonPopup = popup;
-            _balloon = balloon;
             popup.IsOpen = true;
             balloon.RaiseEvent(new RoutedEventArgs(BalloonShowingEvent, this));
 
@@ -139,7 +129,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
         public void CloseBalloon()
         {
             StopTimer();
-            UIElement balloon = _balloon;
+            UIElement balloon = _balloonPopup?.Child;
             if (balloon == null)
                 return;
             var args = new RoutedEventArgs(BalloonClosingEvent, this);
@@ -151,26 +141,12 @@ namespace Hardcodet.Wpf.TaskbarNotification
         private void CloseBalloonNow()
         {
             StopTimer();
-            Popup popup = _balloonPopup;
+            if (_balloonPopup != null)
+            {
+                _balloonPopup.IsOpen = false;
+                _balloonPopup.Child = null;
+            }
             _balloonPopup = null;
-            _balloon = null;
-            if (popup != null)
-            {
-                popup.Closed -= Popup_Closed;
-                popup.IsOpen = false;
-                popup.Child = null;
-            }
-        }
-
-        private void Popup_Closed(object sender, EventArgs e)
-        {
-            // The balloon closed its popup itself (after its own fade-out).
-            if (ReferenceEquals(sender, _balloonPopup))
-            {
-                StopTimer();
-                _balloonPopup = null;
-                _balloon = null;
-            }
         }
 
         private void StopTimer()

@@ -1,8 +1,8 @@
 // Stand-in for the report viewer's local report (Microsoft.Reporting.WinForms.LocalReport,
 // ReportDataSource, ReportDataSourceCollection, ReportParameter, SubreportProcessingEventArgs).
-// A plain stand-in written for this project from its callers: it keeps the report definition,
-// subreport definitions, parameters and data sources that the program hands it; nothing is
-// rendered, so SubreportProcessing is never raised.
+// A plain stand-in written for this project from its callers: it keeps the parameters and data
+// sources that the program hands it; report definitions are not read, nothing is rendered, so
+// SubreportProcessing is never raised.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -12,10 +12,7 @@ namespace Microsoft.Reporting.WinForms
 {
     public class LocalReport
     {
-        private readonly ReportDataSourceCollection _dataSources = new ReportDataSourceCollection();
-        private readonly Dictionary<string, string> _subreportDefinitions = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, ReportParameter> _parameters = new Dictionary<string, ReportParameter>(StringComparer.OrdinalIgnoreCase);
-        private string _reportDefinition;
 
         /// <summary>Would be raised for each subreport while rendering, to ask for its data (never, here).</summary>
 #pragma warning disable CS0067
@@ -23,49 +20,28 @@ namespace Microsoft.Reporting.WinForms
 #pragma warning restore CS0067
 
         /// <summary>The data sets of the report, by name.</summary>
-        public ReportDataSourceCollection DataSources
-        {
-            get { return _dataSources; }
-        }
+        public ReportDataSourceCollection DataSources { get; } = new ReportDataSourceCollection();
 
-        /// <summary>Keeps the report definition (RDLC) read from the stream. A null stream leaves none.</summary>
+        /// <summary>Would read the report definition (RDLC); the stand-in renders nothing, so it is not read.</summary>
         public void LoadReportDefinition(Stream definition)
         {
-            _reportDefinition = ReadDefinition(definition);
         }
 
-        /// <summary>Keeps the definition of the subreport of the given name.</summary>
+        /// <summary>Would read the definition of the named subreport; not read, as above.</summary>
         public void LoadSubreportDefinition(string reportName, Stream definition)
         {
-            if (reportName == null)
-                throw new ArgumentNullException(nameof(reportName));
-            _subreportDefinitions[reportName] = ReadDefinition(definition);
         }
 
         /// <summary>Keeps the parameter values (a parameter given again replaces the earlier value).</summary>
         public void SetParameters(IEnumerable<ReportParameter> parameters)
         {
-            if (parameters == null)
-                throw new ArgumentNullException(nameof(parameters));
             foreach (ReportParameter parameter in parameters)
-            {
-                if (parameter == null || parameter.Name == null)
-                    throw new ArgumentException("A report parameter has no name.", nameof(parameters));
                 _parameters[parameter.Name] = parameter;
-            }
         }
 
         /// <summary>Would process the report again; the stand-in has nothing to process.</summary>
         public void Refresh()
         {
-        }
-
-        private static string ReadDefinition(Stream definition)
-        {
-            if (definition == null)
-                return null;
-            using (var reader = new StreamReader(definition))
-                return reader.ReadToEnd();
         }
     }
 
@@ -78,9 +54,9 @@ namespace Microsoft.Reporting.WinForms
             Value = value;
         }
 
-        public string Name { get; set; }
+        public string Name { get; }
 
-        public object Value { get; set; }
+        public object Value { get; }
     }
 
     public class ReportDataSourceCollection : Collection<ReportDataSource>
@@ -96,9 +72,9 @@ namespace Microsoft.Reporting.WinForms
             Values = new List<string> { value };
         }
 
-        public string Name { get; set; }
+        public string Name { get; }
 
-        public IList<string> Values { get; private set; }
+        public IList<string> Values { get; }
     }
 
     public delegate void SubreportProcessingEventHandler(object sender, SubreportProcessingEventArgs e);
@@ -108,12 +84,11 @@ namespace Microsoft.Reporting.WinForms
     {
         public SubreportProcessingEventArgs(IList<ReportParameter> parameters)
         {
-            Parameters = new ReadOnlyCollection<ReportParameter>(parameters ?? new List<ReportParameter>());
-            DataSources = new ReportDataSourceCollection();
+            Parameters = parameters;
         }
 
-        public IList<ReportParameter> Parameters { get; private set; }
+        public IList<ReportParameter> Parameters { get; }
 
-        public ReportDataSourceCollection DataSources { get; private set; }
+        public ReportDataSourceCollection DataSources { get; } = new ReportDataSourceCollection();
     }
 }

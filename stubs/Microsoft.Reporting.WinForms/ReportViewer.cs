@@ -7,13 +7,8 @@ namespace Microsoft.Reporting.WinForms
 {
     public class ReportViewer : UserControl
     {
-        private readonly LocalReport _localReport = new LocalReport();
-
-        /// <summary>The report shown: its definition, parameters and data sources.</summary>
-        public LocalReport LocalReport
-        {
-            get { return _localReport; }
-        }
+        /// <summary>The report shown: its parameters and data sources.</summary>
+        public LocalReport LocalReport { get; } = new LocalReport();
 
         /// <summary>Would render the report again; the stand-in has nothing to render.</summary>
         public void RefreshReport()
