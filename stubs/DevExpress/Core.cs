@@ -9,20 +9,10 @@ namespace DevExpress.Xpf.Core
     /// <summary>Data of <see cref="DXTabControl.SelectionChanged"/>.</summary>
     public class TabControlSelectionChangedEventArgs : RoutedEventArgs
     {
-        public TabControlSelectionChangedEventArgs(RoutedEvent routedEvent, int oldSelectedIndex, int newSelectedIndex,
-            object oldSelectedItem, object newSelectedItem)
+        public TabControlSelectionChangedEventArgs(RoutedEvent routedEvent)
             : base(routedEvent)
         {
-            OldSelectedIndex = oldSelectedIndex;
-            NewSelectedIndex = newSelectedIndex;
-            OldSelectedItem = oldSelectedItem;
-            NewSelectedItem = newSelectedItem;
         }
-
-        public int OldSelectedIndex { get; private set; }
-        public int NewSelectedIndex { get; private set; }
-        public object OldSelectedItem { get; private set; }
-        public object NewSelectedItem { get; private set; }
     }
 
     public delegate void TabControlSelectionChangedEventHandler(object sender, TabControlSelectionChangedEventArgs e);
@@ -37,9 +27,6 @@ namespace DevExpress.Xpf.Core
         public static readonly new RoutedEvent SelectionChangedEvent = EventManager.RegisterRoutedEvent(
             "SelectionChanged", RoutingStrategy.Direct, typeof(TabControlSelectionChangedEventHandler), typeof(DXTabControl));
 
-        private int lastSelectedIndex = -1;
-        private object lastSelectedItem;
-
         public new event TabControlSelectionChangedEventHandler SelectionChanged
         {
             add { AddHandler(SelectionChangedEvent, value); }
@@ -49,15 +36,7 @@ namespace DevExpress.Xpf.Core
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
             base.OnSelectionChanged(e);
-            int oldIndex = lastSelectedIndex;
-            object oldItem = lastSelectedItem;
-            lastSelectedIndex = SelectedIndex;
-            lastSelectedItem = SelectedItem;
-            if (oldIndex == lastSelectedIndex && ReferenceEquals(oldItem, lastSelectedItem))
-            {
-                return;
-            }
-            RaiseEvent(new TabControlSelectionChangedEventArgs(SelectionChangedEvent, oldIndex, lastSelectedIndex, oldItem, lastSelectedItem));
+            RaiseEvent(new TabControlSelectionChangedEventArgs(SelectionChangedEvent));
         }
     }
 

@@ -8,11 +8,6 @@ namespace DevExpress.Data
     public enum SummaryItemType
     {
         Sum,
-        Min,
-        Max,
-        Count,
-        Average,
-        Custom,
-        None
+        Count
     }
 }

@@ -1,12 +1,11 @@
 // Plain stand-in for the DevExpress reporting libraries (not served by any package registry
 // here), written for InventoryPlus from how its code and XAML use them. It holds data and raises
 // events; it draws nothing new and prints nothing: a report keeps its layout (as loaded, to save
-// it unchanged) and its data source, and the designer and the preview keep the report they are
-// given.
+// it unchanged) and its data source, the preview keeps the document it is given, and the
+// designer shows nothing.
 using System;
 using System.ComponentModel;
 using System.IO;
-using System.Windows;
 using System.Windows.Controls;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraReports.UI;
@@ -26,53 +25,32 @@ namespace DevExpress.XtraReports.UI
 {
     /// <summary>
     /// A report: its layout (the bytes LoadLayout read, written back by SaveLayout), DataSource
-    /// and print settings. CreateDocument marks it built; Print throws, as the stand-in cannot
+    /// and print settings. CreateDocument builds nothing; Print throws, as the stand-in cannot
     /// lay out or print a report.
     /// </summary>
     public class XtraReport : Component
     {
-        private readonly PrinterSettingsUsing defaultPrinterSettingsUsing = new PrinterSettingsUsing();
         private byte[] layout;
-
-        public XtraReport()
-        {
-            ShowPrintMarginsWarning = true;
-        }
 
         public object DataSource { get; set; }
 
         public bool ShowPrintMarginsWarning { get; set; }
 
-        public PrinterSettingsUsing DefaultPrinterSettingsUsing
-        {
-            get { return defaultPrinterSettingsUsing; }
-        }
-
-        /// <summary>True once CreateDocument ran.</summary>
-        public bool IsDocumentCreated { get; private set; }
+        public PrinterSettingsUsing DefaultPrinterSettingsUsing { get; } = new PrinterSettingsUsing();
 
         /// <summary>Reads the layout (a REPX file) from the stream's current position to its end.</summary>
         public void LoadLayout(Stream stream)
         {
-            if (stream == null)
-            {
-                throw new ArgumentNullException("stream");
-            }
             using (MemoryStream copy = new MemoryStream())
             {
                 stream.CopyTo(copy);
                 layout = copy.ToArray();
             }
-            IsDocumentCreated = false;
         }
 
         /// <summary>Writes the layout last loaded (nothing for a report that loaded none).</summary>
         public void SaveLayout(Stream stream)
         {
-            if (stream == null)
-            {
-                throw new ArgumentNullException("stream");
-            }
             if (layout != null)
             {
                 stream.Write(layout, 0, layout.Length);
@@ -81,12 +59,10 @@ namespace DevExpress.XtraReports.UI
 
         public void CreateDocument()
         {
-            IsDocumentCreated = true;
         }
 
         public void CreateDocument(bool buildPagesInBackground)
         {
-            CreateDocument();
         }
 
         /// <summary>Not available in the stand-in: throws NotSupportedException.</summary>
@@ -94,47 +70,25 @@ namespace DevExpress.XtraReports.UI
         {
             throw new NotSupportedException("The DevExpress stand-in cannot print reports.");
         }
-
-        public void Print()
-        {
-            Print(null);
-        }
     }
 }
 
 namespace DevExpress.Xpf.Reports.UserDesigner
 {
-    /// <summary>The report designer: keeps the report it opens (DocumentSource); it shows no designer.</summary>
+    /// <summary>The report designer; it shows no designer.</summary>
     public class ReportDesigner : Control
     {
-        public static readonly DependencyProperty DocumentSourceProperty = DependencyProperty.Register(
-            "DocumentSource", typeof(object), typeof(ReportDesigner), new PropertyMetadata(null));
-
-        public object DocumentSource
-        {
-            get { return GetValue(DocumentSourceProperty); }
-            set { SetValue(DocumentSourceProperty, value); }
-        }
-
         public void OpenDocument(XtraReport report)
         {
-            DocumentSource = report;
         }
     }
 }
 
 namespace DevExpress.Xpf.Printing
 {
-    /// <summary>The document preview: keeps its DocumentSource (a report); it shows no pages.</summary>
+    /// <summary>The document preview: keeps its DocumentSource (a report or a grid view); it shows no pages.</summary>
     public class DocumentPreviewControl : Control
     {
-        public static readonly DependencyProperty DocumentSourceProperty = DependencyProperty.Register(
-            "DocumentSource", typeof(object), typeof(DocumentPreviewControl), new PropertyMetadata(null));
-
-        public object DocumentSource
-        {
-            get { return GetValue(DocumentSourceProperty); }
-            set { SetValue(DocumentSourceProperty, value); }
-        }
+        public object DocumentSource { get; set; }
     }
 }

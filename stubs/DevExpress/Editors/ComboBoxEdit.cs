@@ -28,51 +28,12 @@ namespace DevExpress.Xpf.Editors
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
                 (d, e) => ((ComboBoxEdit)d).OnEditValueChanged(e.OldValue, e.NewValue)));
 
-        public static readonly DependencyProperty DisplayMemberProperty = DependencyProperty.Register(
-            "DisplayMember", typeof(string), typeof(ComboBoxEdit),
-            new PropertyMetadata(null, (d, e) => ((ComboBoxEdit)d).DisplayMemberPath = (string)e.NewValue));
-
-        public static readonly DependencyProperty ValueMemberProperty = DependencyProperty.Register(
-            "ValueMember", typeof(string), typeof(ComboBoxEdit),
-            new PropertyMetadata(null, (d, e) => ((ComboBoxEdit)d).OnValueMemberChanged()));
-
-        public static readonly DependencyProperty IsTextEditableProperty = DependencyProperty.Register(
-            "IsTextEditable", typeof(bool), typeof(ComboBoxEdit),
-            new PropertyMetadata(true, (d, e) => ((ComboBoxEdit)d).IsEditable = (bool)e.NewValue));
-
-        public static readonly DependencyProperty AutoCompleteProperty = Hold("AutoComplete", typeof(bool), false);
-        public static readonly DependencyProperty ImmediatePopupProperty = Hold("ImmediatePopup", typeof(bool), false);
-        public static readonly DependencyProperty IncrementalFilteringProperty = Hold("IncrementalFiltering", typeof(bool?), null);
-        public static readonly DependencyProperty IncrementalSearchProperty = Hold("IncrementalSearch", typeof(bool), false);
-        public static readonly DependencyProperty IsPopupAutoWidthProperty = Hold("IsPopupAutoWidth", typeof(bool), true);
-        public static readonly DependencyProperty ShowSizeGripProperty = Hold("ShowSizeGrip", typeof(bool), false);
-        public static readonly DependencyProperty AllowLiveDataShapingProperty = Hold("AllowLiveDataShaping", typeof(bool), false);
-        public static readonly DependencyProperty AcceptsReturnProperty = Hold("AcceptsReturn", typeof(bool), false);
-        public static readonly DependencyProperty PopupMinWidthProperty = Hold("PopupMinWidth", typeof(double), 0d);
-        public static readonly DependencyProperty PopupMaxWidthProperty = Hold("PopupMaxWidth", typeof(double), double.PositiveInfinity);
-
-        public static readonly DependencyProperty PopupHeightProperty = DependencyProperty.Register(
-            "PopupHeight", typeof(double), typeof(ComboBoxEdit),
-            new PropertyMetadata(double.NaN, (d, e) =>
-            {
-                double height = (double)e.NewValue;
-                if (!double.IsNaN(height) && height > 0)
-                {
-                    ((ComboBoxEdit)d).MaxDropDownHeight = height;
-                }
-            }));
-
-        private bool syncing;
+        private readonly SyncGuard sync = new SyncGuard();
         private bool itemsChanging;
 
         public ComboBoxEdit()
         {
             IsEditable = true;
-        }
-
-        private static DependencyProperty Hold(string name, System.Type type, object defaultValue)
-        {
-            return DependencyProperty.Register(name, type, typeof(ComboBoxEdit), new PropertyMetadata(defaultValue));
         }
 
         public event EditValueChangedEventHandler EditValueChanged
@@ -93,89 +54,55 @@ namespace DevExpress.Xpf.Editors
             set { SetValue(EditValueProperty, value); }
         }
 
+        /// <summary>The member of the items shown (the DisplayMemberPath).</summary>
         public string DisplayMember
         {
-            get { return (string)GetValue(DisplayMemberProperty); }
-            set { SetValue(DisplayMemberProperty, value); }
+            get { return DisplayMemberPath; }
+            set { DisplayMemberPath = value; }
         }
 
+        /// <summary>The member of the items that is the EditValue (the SelectedValuePath).</summary>
         public string ValueMember
         {
-            get { return (string)GetValue(ValueMemberProperty); }
-            set { SetValue(ValueMemberProperty, value); }
+            get { return SelectedValuePath; }
+            set
+            {
+                SelectedValuePath = value;
+                if (EditValue != null)
+                {
+                    sync.Run(SelectFromEditValue);
+                }
+            }
         }
 
+        /// <summary>Whether text can be typed into the box (the IsEditable).</summary>
         public bool IsTextEditable
         {
-            get { return (bool)GetValue(IsTextEditableProperty); }
-            set { SetValue(IsTextEditableProperty, value); }
+            get { return IsEditable; }
+            set { IsEditable = value; }
         }
 
-        public bool AutoComplete
-        {
-            get { return (bool)GetValue(AutoCompleteProperty); }
-            set { SetValue(AutoCompleteProperty, value); }
-        }
+        public bool AutoComplete { get; set; }
 
-        public bool ImmediatePopup
-        {
-            get { return (bool)GetValue(ImmediatePopupProperty); }
-            set { SetValue(ImmediatePopupProperty, value); }
-        }
+        public bool ImmediatePopup { get; set; }
 
-        public bool? IncrementalFiltering
-        {
-            get { return (bool?)GetValue(IncrementalFilteringProperty); }
-            set { SetValue(IncrementalFilteringProperty, value); }
-        }
+        public bool IncrementalFiltering { get; set; }
 
-        public bool IncrementalSearch
-        {
-            get { return (bool)GetValue(IncrementalSearchProperty); }
-            set { SetValue(IncrementalSearchProperty, value); }
-        }
+        public bool IncrementalSearch { get; set; }
 
-        public bool IsPopupAutoWidth
-        {
-            get { return (bool)GetValue(IsPopupAutoWidthProperty); }
-            set { SetValue(IsPopupAutoWidthProperty, value); }
-        }
+        public bool IsPopupAutoWidth { get; set; }
 
-        public bool ShowSizeGrip
-        {
-            get { return (bool)GetValue(ShowSizeGripProperty); }
-            set { SetValue(ShowSizeGripProperty, value); }
-        }
+        public bool ShowSizeGrip { get; set; }
 
-        public bool AllowLiveDataShaping
-        {
-            get { return (bool)GetValue(AllowLiveDataShapingProperty); }
-            set { SetValue(AllowLiveDataShapingProperty, value); }
-        }
+        public bool AllowLiveDataShaping { get; set; }
 
-        public bool AcceptsReturn
-        {
-            get { return (bool)GetValue(AcceptsReturnProperty); }
-            set { SetValue(AcceptsReturnProperty, value); }
-        }
+        public bool AcceptsReturn { get; set; }
 
-        public double PopupMinWidth
-        {
-            get { return (double)GetValue(PopupMinWidthProperty); }
-            set { SetValue(PopupMinWidthProperty, value); }
-        }
+        public double PopupMinWidth { get; set; }
 
-        public double PopupMaxWidth
-        {
-            get { return (double)GetValue(PopupMaxWidthProperty); }
-            set { SetValue(PopupMaxWidthProperty, value); }
-        }
+        public double PopupMaxWidth { get; set; }
 
-        public double PopupHeight
-        {
-            get { return (double)GetValue(PopupHeightProperty); }
-            set { SetValue(PopupHeightProperty, value); }
-        }
+        public double PopupHeight { get; set; }
 
         /// <summary>The ValueMember of the selected item, or the item itself when ValueMember is empty.</summary>
         public object SelectedItemValue
@@ -197,35 +124,9 @@ namespace DevExpress.Xpf.Editors
             return EditorHelper.GetMemberValue(item, ValueMember);
         }
 
-        private void Sync(System.Action update)
+        private void OnEditValueChanged(object oldValue, object newValue)
         {
-            if (syncing)
-            {
-                return;
-            }
-            syncing = true;
-            try
-            {
-                update();
-            }
-            finally
-            {
-                syncing = false;
-            }
-        }
-
-        private void OnValueMemberChanged()
-        {
-            SelectedValuePath = ValueMember ?? string.Empty;
-            if (EditValue != null)
-            {
-                Sync(SelectFromEditValue);
-            }
-        }
-
-        protected virtual void OnEditValueChanged(object oldValue, object newValue)
-        {
-            Sync(SelectFromEditValue);
+            sync.Run(SelectFromEditValue);
             RaiseEvent(new EditValueChangedEventArgs(EditValueChangedEvent, oldValue, newValue));
         }
 
@@ -270,7 +171,7 @@ namespace DevExpress.Xpf.Editors
             bool typing = SelectedItem == null && IsEditable && IsKeyboardFocusWithin;
             if (!itemsChanging && !typing)
             {
-                Sync(() =>
+                sync.Run(() =>
                 {
                     object value = ValueOf(SelectedItem);
                     if (!EditorHelper.ValuesEqual(EditValue, value))
@@ -284,37 +185,30 @@ namespace DevExpress.Xpf.Editors
 
         protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
         {
-            bool wasChanging = itemsChanging;
-            itemsChanging = true;
-            try
-            {
-                base.OnItemsChanged(e);
-            }
-            finally
-            {
-                itemsChanging = wasChanging;
-            }
-            if (!itemsChanging && EditValue != null && SelectedItem == null)
-            {
-                Sync(SelectFromEditValue);
-            }
+            WhileItemsChange(() => base.OnItemsChanged(e), false);
         }
 
         protected override void OnItemsSourceChanged(System.Collections.IEnumerable oldValue, System.Collections.IEnumerable newValue)
+        {
+            WhileItemsChange(() => base.OnItemsSourceChanged(oldValue, newValue), true);
+        }
+
+        /// <summary>Runs a change of the items, then selects EditValue's item again (when none is selected, or always).</summary>
+        private void WhileItemsChange(System.Action change, bool always)
         {
             bool wasChanging = itemsChanging;
             itemsChanging = true;
             try
             {
-                base.OnItemsSourceChanged(oldValue, newValue);
+                change();
             }
             finally
             {
                 itemsChanging = wasChanging;
             }
-            if (!itemsChanging && EditValue != null)
+            if (!itemsChanging && EditValue != null && (always || SelectedItem == null))
             {
-                Sync(SelectFromEditValue);
+                sync.Run(SelectFromEditValue);
             }
         }
 
@@ -334,7 +228,7 @@ namespace DevExpress.Xpf.Editors
             object value = string.IsNullOrEmpty(text) ? null : text;
             if (!Equals(EditValue, value))
             {
-                Sync(() => SetCurrentValue(EditValueProperty, value));
+                sync.Run(() => SetCurrentValue(EditValueProperty, value));
             }
         }
     }

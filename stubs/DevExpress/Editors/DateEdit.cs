@@ -2,6 +2,7 @@
 // here), written for InventoryPlus from how its code and XAML use it. It holds data and raises
 // events; it draws nothing new: the date editor is WPF's own DatePicker.
 using System;
+using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -10,8 +11,9 @@ namespace DevExpress.Xpf.Editors
     /// <summary>
     /// A WPF DatePicker with the DevExpress date properties. EditValue (a DateTime, or null),
     /// DateTime and the picker's SelectedDate follow each other; EditValueChanged fires whenever
-    /// EditValue changes. MinValue and MaxValue are kept (not enforced); Mask is kept (the
-    /// picker shows the culture's short date).
+    /// EditValue changes. IsReadOnly keeps the date from being changed. MinValue and MaxValue are
+    /// kept (not enforced), and so are the display settings (the picker shows the culture's
+    /// short date).
     /// </summary>
     public class DateEdit : DatePicker
     {
@@ -27,33 +29,7 @@ namespace DevExpress.Xpf.Editors
             new FrameworkPropertyMetadata(DateTime.MinValue, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
                 (d, e) => ((DateEdit)d).OnDateTimeChanged()));
 
-        public static readonly DependencyProperty MinValueProperty = DependencyProperty.Register(
-            "MinValue", typeof(DateTime?), typeof(DateEdit), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty MaxValueProperty = DependencyProperty.Register(
-            "MaxValue", typeof(DateTime?), typeof(DateEdit), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty MaskProperty = DependencyProperty.Register(
-            "Mask", typeof(string), typeof(DateEdit), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty MaskUseAsDisplayFormatProperty = DependencyProperty.Register(
-            "MaskUseAsDisplayFormat", typeof(bool), typeof(DateEdit), new PropertyMetadata(false));
-
-        public static readonly DependencyProperty ShowToolTipForTrimmedTextProperty = DependencyProperty.Register(
-            "ShowToolTipForTrimmedText", typeof(bool), typeof(DateEdit), new PropertyMetadata(false));
-
-        public static readonly DependencyProperty TextAlignmentProperty = DependencyProperty.Register(
-            "TextAlignment", typeof(TextAlignment), typeof(DateEdit),
-            new PropertyMetadata(TextAlignment.Left, (d, e) => ((DateEdit)d).ApplyToParts()));
-
-        public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register(
-            "IsReadOnly", typeof(bool), typeof(DateEdit),
-            new PropertyMetadata(false, (d, e) => ((DateEdit)d).ApplyToParts()));
-
-        private readonly ButtonInfoCollection buttons = new ButtonInfoCollection();
-        private bool syncing;
-        private TextBox textPart;
-        private Button buttonPart;
+        private readonly SyncGuard sync = new SyncGuard();
 
         public DateEdit()
         {
@@ -78,96 +54,38 @@ namespace DevExpress.Xpf.Editors
             set { SetValue(DateTimeProperty, value); }
         }
 
-        public DateTime? MinValue
-        {
-            get { return (DateTime?)GetValue(MinValueProperty); }
-            set { SetValue(MinValueProperty, value); }
-        }
+        public DateTime? MinValue { get; set; }
 
-        public DateTime? MaxValue
-        {
-            get { return (DateTime?)GetValue(MaxValueProperty); }
-            set { SetValue(MaxValueProperty, value); }
-        }
+        public DateTime? MaxValue { get; set; }
 
-        public string Mask
-        {
-            get { return (string)GetValue(MaskProperty); }
-            set { SetValue(MaskProperty, value); }
-        }
+        public string Mask { get; set; }
 
-        public bool MaskUseAsDisplayFormat
-        {
-            get { return (bool)GetValue(MaskUseAsDisplayFormatProperty); }
-            set { SetValue(MaskUseAsDisplayFormatProperty, value); }
-        }
+        public bool MaskUseAsDisplayFormat { get; set; }
 
-        public bool ShowToolTipForTrimmedText
-        {
-            get { return (bool)GetValue(ShowToolTipForTrimmedTextProperty); }
-            set { SetValue(ShowToolTipForTrimmedTextProperty, value); }
-        }
+        public bool ShowToolTipForTrimmedText { get; set; }
 
-        public TextAlignment TextAlignment
-        {
-            get { return (TextAlignment)GetValue(TextAlignmentProperty); }
-            set { SetValue(TextAlignmentProperty, value); }
-        }
+        public TextAlignment TextAlignment { get; set; }
 
-        public bool IsReadOnly
-        {
-            get { return (bool)GetValue(IsReadOnlyProperty); }
-            set { SetValue(IsReadOnlyProperty, value); }
-        }
+        /// <summary>Read when the template is applied: the text box is made read-only and the drop-down button disabled.</summary>
+        public bool IsReadOnly { get; set; }
 
-        public ButtonInfoCollection Buttons
-        {
-            get { return buttons; }
-        }
+        public Collection<SpinButtonInfo> Buttons { get; } = new Collection<SpinButtonInfo>();
 
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            textPart = GetTemplateChild("PART_TextBox") as TextBox;
-            buttonPart = GetTemplateChild("PART_Button") as Button;
-            ApplyToParts();
-        }
-
-        private void ApplyToParts()
-        {
-            if (textPart != null)
+            if (IsReadOnly && GetTemplateChild("PART_TextBox") is TextBox text && GetTemplateChild("PART_Button") is Button button)
             {
-                textPart.IsReadOnly = IsReadOnly;
-                textPart.TextAlignment = TextAlignment;
-            }
-            if (buttonPart != null)
-            {
-                buttonPart.IsEnabled = !IsReadOnly;
+                text.IsReadOnly = true;
+                button.IsEnabled = false;
             }
         }
 
-        private void Sync(Action update)
+        private void OnEditValueChanged(object oldValue, object newValue)
         {
-            if (syncing)
+            sync.Run(() =>
             {
-                return;
-            }
-            syncing = true;
-            try
-            {
-                update();
-            }
-            finally
-            {
-                syncing = false;
-            }
-        }
-
-        protected virtual void OnEditValueChanged(object oldValue, object newValue)
-        {
-            Sync(() =>
-            {
-                DateTime? date = EditorHelper.ToDateTime(newValue, EditorHelper.CultureOf(this));
+                DateTime? date = newValue as DateTime?;
                 SetCurrentValue(SelectedDateProperty, date);
                 // A cleared editor leaves DateTime as it was rather than writing a default date
                 // back through a DateTime binding.
@@ -181,21 +99,20 @@ namespace DevExpress.Xpf.Editors
 
         private void OnDateTimeChanged()
         {
-            Sync(() =>
+            sync.Run(() =>
             {
-                DateTime value = DateTime;
-                SetCurrentValue(EditValueProperty, value);
-                SetCurrentValue(SelectedDateProperty, value);
+                SetCurrentValue(EditValueProperty, DateTime);
+                SetCurrentValue(SelectedDateProperty, DateTime);
             });
         }
 
         private void OnPickerSelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
-            Sync(() =>
+            sync.Run(() =>
             {
                 DateTime? picked = SelectedDate;
-                DateTime? current = EditorHelper.ToDateTime(EditValue, EditorHelper.CultureOf(this));
-                if (picked.HasValue == current.HasValue && (!picked.HasValue || picked.Value.Date == current.Value.Date))
+                DateTime? current = EditValue as DateTime?;
+                if (picked?.Date == current?.Date)
                 {
                     return;
                 }

@@ -11,12 +11,6 @@ namespace DevExpress.Xpf.Editors
     /// <summary>Data of the editors' EditValueChanged event.</summary>
     public class EditValueChangedEventArgs : RoutedEventArgs
     {
-        public EditValueChangedEventArgs(object oldValue, object newValue)
-        {
-            OldValue = oldValue;
-            NewValue = newValue;
-        }
-
         public EditValueChangedEventArgs(RoutedEvent routedEvent, object oldValue, object newValue)
             : base(routedEvent)
         {
@@ -24,8 +18,8 @@ namespace DevExpress.Xpf.Editors
             NewValue = newValue;
         }
 
-        public object OldValue { get; private set; }
-        public object NewValue { get; private set; }
+        public object OldValue { get; }
+        public object NewValue { get; }
     }
 
     public delegate void EditValueChangedEventHandler(object sender, EditValueChangedEventArgs e);
@@ -33,14 +27,31 @@ namespace DevExpress.Xpf.Editors
     /// <summary>How an editor's Mask is read. The stand-in keeps it and does not mask input.</summary>
     public enum MaskType
     {
-        None,
-        Simple,
         Regular,
-        RegEx,
-        Numeric,
-        DateTime,
-        DateTimeAdvancingCaret,
-        TimeSpan
+        Numeric
+    }
+
+    /// <summary>Runs an editor's update of its own values without the update echoing back.</summary>
+    internal sealed class SyncGuard
+    {
+        private bool running;
+
+        public void Run(Action update)
+        {
+            if (running)
+            {
+                return;
+            }
+            running = true;
+            try
+            {
+                update();
+            }
+            finally
+            {
+                running = false;
+            }
+        }
     }
 
     /// <summary>Helpers shared by the editors.</summary>
@@ -54,155 +65,61 @@ namespace DevExpress.Xpf.Editors
         {
             try
             {
-                if (element != null && element.Language != null)
-                {
-                    return element.Language.GetSpecificCulture();
-                }
+                return element.Language.GetSpecificCulture();
             }
             catch (InvalidOperationException)
             {
+                return CultureInfo.CurrentCulture;
             }
-            return CultureInfo.CurrentCulture;
         }
 
-        /// <summary>Formats a value with a DevExpress display format ("n2" or "{0:n2}").</summary>
-        public static string Format(object value, string format, CultureInfo culture)
+        /// <summary>Formats a number with a DevExpress display format ("n2" or "{0:n2}").</summary>
+        public static string Format(decimal value, string format, CultureInfo culture)
         {
-            if (value == null)
+            try
             {
-                return string.Empty;
+                return format != null && format.IndexOf('{') >= 0 ? string.Format(culture, format, value) : value.ToString(format, culture);
             }
-            if (!string.IsNullOrEmpty(format))
+            catch (FormatException)
             {
-                try
-                {
-                    if (format.IndexOf('{') >= 0)
-                    {
-                        return string.Format(culture, format, value);
-                    }
-                    IFormattable formattable = value as IFormattable;
-                    if (formattable != null)
-                    {
-                        return formattable.ToString(format, culture);
-                    }
-                }
-                catch (FormatException)
-                {
-                }
+                return value.ToString(culture);
             }
-            return Convert.ToString(value, culture);
         }
 
         /// <summary>Reads a number typed by a user ("1,234.50", "12 %", "$ 3").</summary>
         public static bool TryParseDecimal(string text, CultureInfo culture, out decimal value)
         {
-            value = 0m;
-            if (text == null)
-            {
-                return false;
-            }
-            string trimmed = text.Replace("%", string.Empty).Trim();
-            if (trimmed.Length == 0)
-            {
-                return false;
-            }
+            string trimmed = (text ?? string.Empty).Replace("%", string.Empty).Trim();
             return decimal.TryParse(trimmed, NumberStyles.Number | NumberStyles.AllowCurrencySymbol, culture, out value)
                 || decimal.TryParse(trimmed, NumberStyles.Number, CultureInfo.InvariantCulture, out value);
         }
 
-        /// <summary>Turns an edit value into a decimal, or null when it holds no number.</summary>
+        /// <summary>Turns an edit value (a number, or a number as text) into a decimal, or null when it holds no number.</summary>
         public static decimal? ToDecimal(object value, CultureInfo culture)
         {
-            if (value == null)
+            decimal parsed;
+            if (value is string text)
             {
-                return null;
-            }
-            if (value is decimal)
-            {
-                return (decimal)value;
-            }
-            string text = value as string;
-            if (text != null)
-            {
-                decimal parsed;
                 return TryParseDecimal(text, culture, out parsed) ? parsed : (decimal?)null;
             }
-            if (value is IConvertible)
+            try
             {
-                try
-                {
-                    return Convert.ToDecimal(value, culture);
-                }
-                catch (FormatException)
-                {
-                }
-                catch (InvalidCastException)
-                {
-                }
-                catch (OverflowException)
-                {
-                }
+                return IsNumber(value) ? Convert.ToDecimal(value, CultureInfo.InvariantCulture) : (decimal?)null;
             }
-            return null;
-        }
-
-        /// <summary>Turns an edit value into a date, or null when it holds none.</summary>
-        public static DateTime? ToDateTime(object value, CultureInfo culture)
-        {
-            if (value == null)
+            catch (OverflowException)
             {
                 return null;
             }
-            if (value is DateTime)
-            {
-                return (DateTime)value;
-            }
-            if (value is DateTimeOffset)
-            {
-                return ((DateTimeOffset)value).DateTime;
-            }
-            string text = value as string;
-            if (text != null)
-            {
-                DateTime parsed;
-                return DateTime.TryParse(text, culture, DateTimeStyles.None, out parsed) ? parsed : (DateTime?)null;
-            }
-            if (value is IConvertible)
-            {
-                try
-                {
-                    return Convert.ToDateTime(value, culture);
-                }
-                catch (FormatException)
-                {
-                }
-                catch (InvalidCastException)
-                {
-                }
-            }
-            return null;
         }
 
         /// <summary>Reads a property (or a dotted path of properties) of an item.</summary>
         public static object GetMemberValue(object item, string member)
         {
-            if (item == null || string.IsNullOrEmpty(member))
-            {
-                return item;
-            }
             object current = item;
             foreach (string part in member.Split('.'))
             {
-                if (current == null)
-                {
-                    return null;
-                }
-                PropertyDescriptor property = TypeDescriptor.GetProperties(current).Find(part, false);
-                if (property == null)
-                {
-                    return null;
-                }
-                current = property.GetValue(current);
+                PropertyDescriptor property = current == null ? null : TypeDescriptor.GetProperties(current).Find(part, false);
+                current = property?.GetValue(current);
             }
             return current;
         }
@@ -213,47 +130,13 @@ namespace DevExpress.Xpf.Editors
         /// </summary>
         public static bool ValuesEqual(object a, object b)
         {
-            if (Equals(a, b))
-            {
-                return true;
-            }
-            if (a == null || b == null || a is string || b is string || !(a is IConvertible) || !(b is IConvertible))
-            {
-                return false;
-            }
-            if (!IsNumber(a) || !IsNumber(b))
-            {
-                return false;
-            }
-            try
-            {
-                return Convert.ToDecimal(a, CultureInfo.InvariantCulture) == Convert.ToDecimal(b, CultureInfo.InvariantCulture);
-            }
-            catch (OverflowException)
-            {
-                return false;
-            }
+            return Equals(a, b) || IsNumber(a) && IsNumber(b) && ToDecimal(a, null) == ToDecimal(b, null);
         }
 
         private static bool IsNumber(object value)
         {
-            switch (Type.GetTypeCode(value.GetType()))
-            {
-                case TypeCode.SByte:
-                case TypeCode.Byte:
-                case TypeCode.Int16:
-                case TypeCode.UInt16:
-                case TypeCode.Int32:
-                case TypeCode.UInt32:
-                case TypeCode.Int64:
-                case TypeCode.UInt64:
-                case TypeCode.Single:
-                case TypeCode.Double:
-                case TypeCode.Decimal:
-                    return true;
-                default:
-                    return false;
-            }
+            return value is sbyte || value is byte || value is short || value is ushort || value is int || value is uint
+                || value is long || value is ulong || value is float || value is double || value is decimal;
         }
     }
 }

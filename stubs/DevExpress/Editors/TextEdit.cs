@@ -1,6 +1,7 @@
 // Plain stand-in for the DevExpress WPF editors library (not served by any package registry
 // here), written for InventoryPlus from how its code and XAML use it. It holds data and raises
 // events; it draws nothing new: the editors are WPF's own TextBox.
+using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -11,9 +12,8 @@ namespace DevExpress.Xpf.Editors
 {
     /// <summary>
     /// A WPF TextBox with an EditValue. EditValue follows the text the user types (as a string)
-    /// and a value set in code or bound shows as the text (through DisplayFormatString when
-    /// set); EditValueChanged fires whenever EditValue changes. Mask and MaskType are kept but
-    /// do not restrict input.
+    /// and a value set in code or bound shows as the text; EditValueChanged fires whenever
+    /// EditValue changes.
     /// </summary>
     public class TextEdit : TextBox
     {
@@ -25,21 +25,8 @@ namespace DevExpress.Xpf.Editors
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
                 (d, e) => ((TextEdit)d).OnEditValueChanged(e.OldValue, e.NewValue)));
 
-        public static readonly DependencyProperty MaskProperty = DependencyProperty.Register(
-            "Mask", typeof(string), typeof(TextEdit), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty MaskTypeProperty = DependencyProperty.Register(
-            "MaskType", typeof(MaskType), typeof(TextEdit), new PropertyMetadata(MaskType.None));
-
-        public static readonly DependencyProperty MaskUseAsDisplayFormatProperty = DependencyProperty.Register(
-            "MaskUseAsDisplayFormat", typeof(bool), typeof(TextEdit), new PropertyMetadata(false));
-
-        public static readonly DependencyProperty DisplayFormatStringProperty = DependencyProperty.Register(
-            "DisplayFormatString", typeof(string), typeof(TextEdit),
-            new PropertyMetadata(null, (d, e) => ((TextEdit)d).RefreshText()));
-
-        /// <summary>True while the editor itself is bringing EditValue, Value and Text in line.</summary>
-        private bool syncing;
+        /// <summary>Keeps the editor's own updates of EditValue and Text from echoing back.</summary>
+        private protected readonly SyncGuard sync = new SyncGuard();
 
         public event EditValueChangedEventHandler EditValueChanged
         {
@@ -53,148 +40,49 @@ namespace DevExpress.Xpf.Editors
             set { SetValue(EditValueProperty, value); }
         }
 
-        public string Mask
+        private void OnEditValueChanged(object oldValue, object newValue)
         {
-            get { return (string)GetValue(MaskProperty); }
-            set { SetValue(MaskProperty, value); }
-        }
-
-        public MaskType MaskType
-        {
-            get { return (MaskType)GetValue(MaskTypeProperty); }
-            set { SetValue(MaskTypeProperty, value); }
-        }
-
-        public bool MaskUseAsDisplayFormat
-        {
-            get { return (bool)GetValue(MaskUseAsDisplayFormatProperty); }
-            set { SetValue(MaskUseAsDisplayFormatProperty, value); }
-        }
-
-        public string DisplayFormatString
-        {
-            get { return (string)GetValue(DisplayFormatStringProperty); }
-            set { SetValue(DisplayFormatStringProperty, value); }
-        }
-
-        protected bool IsSyncing
-        {
-            get { return syncing; }
-        }
-
-        /// <summary>Runs an update of EditValue, Value or Text without it echoing back.</summary>
-        protected void Sync(System.Action update)
-        {
-            if (syncing)
-            {
-                return;
-            }
-            syncing = true;
-            try
-            {
-                update();
-            }
-            finally
-            {
-                syncing = false;
-            }
-        }
-
-        protected virtual void OnEditValueChanged(object oldValue, object newValue)
-        {
-            Sync(SyncFromEditValue);
+            sync.Run(SyncFromEditValue);
             RaiseEvent(new EditValueChangedEventArgs(EditValueChangedEvent, oldValue, newValue));
         }
 
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
             base.OnTextChanged(e);
-            Sync(SyncFromText);
+            sync.Run(SyncFromText);
         }
 
         /// <summary>EditValue changed from outside: show it as the text.</summary>
         protected virtual void SyncFromEditValue()
         {
-            string text = EditorHelper.Format(EditValue, DisplayFormatString, EditorHelper.CultureOf(this));
-            if (Text != text)
-            {
-                SetCurrentValue(TextProperty, text);
-            }
+            SetCurrentValue(TextProperty, Convert.ToString(EditValue, EditorHelper.CultureOf(this)));
         }
 
         /// <summary>The text changed (typed or bound): it becomes the EditValue.</summary>
         protected virtual void SyncFromText()
         {
-            string shown = EditorHelper.Format(EditValue, DisplayFormatString, EditorHelper.CultureOf(this));
-            if (Text != shown && Text != System.Convert.ToString(EditValue, EditorHelper.CultureOf(this)))
+            if (Text != Convert.ToString(EditValue, EditorHelper.CultureOf(this)))
             {
                 SetCurrentValue(EditValueProperty, Text);
             }
         }
-
-        private void RefreshText()
-        {
-            if (EditValue != null)
-            {
-                Sync(SyncFromEditValue);
-            }
-        }
     }
 
-    /// <summary>Base of the buttons an editor's Buttons collection holds; kept, not drawn.</summary>
-    public abstract class ButtonInfoBase : DependencyObject
+    /// <summary>The spin (up and down) button of an editor; kept, not drawn.</summary>
+    public class SpinButtonInfo
     {
-    }
-
-    /// <summary>The spin (up and down) button of an editor.</summary>
-    public class SpinButtonInfo : ButtonInfoBase
-    {
-    }
-
-    public class ButtonInfoCollection : ObservableCollection<ButtonInfoBase>
-    {
-    }
-
-    /// <summary>A TextEdit with a Buttons collection (kept, not drawn).</summary>
-    public class ButtonEdit : TextEdit
-    {
-        public static readonly DependencyProperty AllowDefaultButtonProperty = DependencyProperty.Register(
-            "AllowDefaultButton", typeof(bool), typeof(ButtonEdit), new PropertyMetadata(true));
-
-        private readonly ButtonInfoCollection buttons = new ButtonInfoCollection();
-
-        public ButtonInfoCollection Buttons
-        {
-            get { return buttons; }
-        }
-
-        public bool AllowDefaultButton
-        {
-            get { return (bool)GetValue(AllowDefaultButtonProperty); }
-            set { SetValue(AllowDefaultButtonProperty, value); }
-        }
     }
 
     /// <summary>
-    /// A number editor. Value (decimal), EditValue (a decimal, or null when the text is empty)
-    /// and Text follow each other; MinValue and MaxValue clip the value; the Up and Down keys
-    /// add or take Increment.
+    /// A number editor. EditValue (a decimal, or null when the text is empty), Value and Text
+    /// follow each other; MinValue and MaxValue clip the value. The mask and button settings are
+    /// kept, not used.
     /// </summary>
-    public class SpinEdit : ButtonEdit
+    public class SpinEdit : TextEdit
     {
-        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
-            "Value", typeof(decimal), typeof(SpinEdit),
-            new FrameworkPropertyMetadata(0m, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
-                (d, e) => ((SpinEdit)d).OnValueChanged(), (d, v) => ((SpinEdit)d).ClipToRange((decimal)v)));
-
-        public static readonly DependencyProperty MinValueProperty = DependencyProperty.Register(
-            "MinValue", typeof(decimal?), typeof(SpinEdit), new PropertyMetadata(null, OnRangeChanged));
-
-        public static readonly DependencyProperty MaxValueProperty = DependencyProperty.Register(
-            "MaxValue", typeof(decimal?), typeof(SpinEdit), new PropertyMetadata(null, OnRangeChanged));
-
-        public static readonly DependencyProperty IncrementProperty = DependencyProperty.Register(
-            "Increment", typeof(decimal), typeof(SpinEdit), new PropertyMetadata(1m));
+        private decimal? minValue;
+        private decimal? maxValue;
+        private string displayFormatString;
 
         static SpinEdit()
         {
@@ -202,34 +90,55 @@ namespace DevExpress.Xpf.Editors
                 null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, null, CoerceEditValue));
         }
 
+        public Collection<SpinButtonInfo> Buttons { get; } = new Collection<SpinButtonInfo>();
+
+        public bool AllowDefaultButton { get; set; }
+
+        public string Mask { get; set; }
+
+        public MaskType MaskType { get; set; }
+
+        public bool MaskUseAsDisplayFormat { get; set; }
+
+        /// <summary>The number, 0 when the box is empty.</summary>
         public decimal Value
         {
-            get { return (decimal)GetValue(ValueProperty); }
-            set { SetValue(ValueProperty, value); }
+            get { return EditorHelper.ToDecimal(EditValue, EditorHelper.CultureOf(this)) ?? 0m; }
+            set { SetCurrentValue(EditValueProperty, value); }
         }
 
         public decimal? MinValue
         {
-            get { return (decimal?)GetValue(MinValueProperty); }
-            set { SetValue(MinValueProperty, value); }
+            get { return minValue; }
+            set
+            {
+                minValue = value;
+                CoerceValue(EditValueProperty);
+            }
         }
 
         public decimal? MaxValue
         {
-            get { return (decimal?)GetValue(MaxValueProperty); }
-            set { SetValue(MaxValueProperty, value); }
+            get { return maxValue; }
+            set
+            {
+                maxValue = value;
+                CoerceValue(EditValueProperty);
+            }
         }
 
-        public decimal Increment
+        /// <summary>How the number is shown (e.g. "N2", "p"), unless Text is bound.</summary>
+        public string DisplayFormatString
         {
-            get { return (decimal)GetValue(IncrementProperty); }
-            set { SetValue(IncrementProperty, value); }
-        }
-
-        private static void OnRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            d.CoerceValue(EditValueProperty);
-            d.CoerceValue(ValueProperty);
+            get { return displayFormatString; }
+            set
+            {
+                displayFormatString = value;
+                if (EditValue != null)
+                {
+                    sync.Run(ShowValue);
+                }
+            }
         }
 
         /// <summary>A number (or a number typed as text) becomes a clipped decimal.</summary>
@@ -241,61 +150,35 @@ namespace DevExpress.Xpf.Editors
             {
                 return value;
             }
-            return edit.ClipToRange(number.Value);
-        }
-
-        private decimal ClipToRange(decimal value)
-        {
-            decimal? min = MinValue;
-            decimal? max = MaxValue;
-            if (max.HasValue && value > max.Value)
+            decimal clipped = number.Value;
+            if (edit.maxValue.HasValue && clipped > edit.maxValue.Value)
             {
-                value = max.Value;
+                clipped = edit.maxValue.Value;
             }
-            if (min.HasValue && value < min.Value)
+            if (edit.minValue.HasValue && clipped < edit.minValue.Value)
             {
-                value = min.Value;
+                clipped = edit.minValue.Value;
             }
-            return value;
-        }
-
-        private void OnValueChanged()
-        {
-            Sync(() =>
-            {
-                SetCurrentValue(EditValueProperty, Value);
-                ShowValue(false);
-            });
+            return clipped;
         }
 
         protected override void SyncFromEditValue()
         {
-            decimal? number = EditorHelper.ToDecimal(EditValue, EditorHelper.CultureOf(this));
-            SetCurrentValue(ValueProperty, number ?? 0m);
-            ShowValue(false);
+            ShowValue();
         }
 
         protected override void SyncFromText()
         {
             if (string.IsNullOrWhiteSpace(Text))
             {
-                if (EditValue != null)
-                {
-                    SetCurrentValue(EditValueProperty, null);
-                    SetCurrentValue(ValueProperty, 0m);
-                }
+                SetCurrentValue(EditValueProperty, null);
                 return;
             }
             decimal typed;
-            if (!EditorHelper.TryParseDecimal(Text, EditorHelper.CultureOf(this), out typed))
-            {
-                return;
-            }
-            decimal? current = EditorHelper.ToDecimal(EditValue, EditorHelper.CultureOf(this));
-            if (current != typed)
+            if (EditorHelper.TryParseDecimal(Text, EditorHelper.CultureOf(this), out typed)
+                && EditorHelper.ToDecimal(EditValue, EditorHelper.CultureOf(this)) != typed)
             {
                 SetCurrentValue(EditValueProperty, typed);
-                SetCurrentValue(ValueProperty, EditorHelper.ToDecimal(EditValue, EditorHelper.CultureOf(this)) ?? 0m);
             }
         }
 
@@ -305,42 +188,22 @@ namespace DevExpress.Xpf.Editors
         /// because a bound Text is converted back by the binding, which does not read group
         /// separators.
         /// </summary>
-        private void ShowValue(bool force)
+        private void ShowValue()
         {
             var culture = EditorHelper.CultureOf(this);
             decimal? number = EditorHelper.ToDecimal(EditValue, culture);
+            decimal shown;
             if (!number.HasValue)
             {
-                if (EditValue == null && !string.IsNullOrEmpty(Text))
+                if (EditValue == null)
                 {
                     SetCurrentValue(TextProperty, string.Empty);
                 }
-                return;
             }
-            decimal shown;
-            if (!force && EditorHelper.TryParseDecimal(Text, culture, out shown) && shown == number.Value)
+            else if (!EditorHelper.TryParseDecimal(Text, culture, out shown) || shown != number.Value)
             {
-                return;
-            }
-            string format = BindingOperations.IsDataBound(this, TextProperty) ? null : DisplayFormatString;
-            string text = EditorHelper.Format(number.Value, format, culture);
-            if (Text != text)
-            {
-                SetCurrentValue(TextProperty, text);
-            }
-        }
-
-        protected override void OnPreviewKeyDown(KeyEventArgs e)
-        {
-            base.OnPreviewKeyDown(e);
-            if (e.Handled || IsReadOnly || !IsEnabled)
-            {
-                return;
-            }
-            if (e.Key == Key.Up || e.Key == Key.Down)
-            {
-                SetCurrentValue(ValueProperty, Value + (e.Key == Key.Up ? Increment : -Increment));
-                e.Handled = true;
+                string format = BindingOperations.IsDataBound(this, TextProperty) ? null : DisplayFormatString;
+                SetCurrentValue(TextProperty, EditorHelper.Format(number.Value, format, culture));
             }
         }
 
@@ -348,7 +211,7 @@ namespace DevExpress.Xpf.Editors
         {
             base.OnLostKeyboardFocus(e);
             // A typed number above MaxValue was clipped in EditValue; show the clipped value.
-            Sync(() => ShowValue(false));
+            sync.Run(ShowValue);
         }
     }
 }

@@ -10,7 +10,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -30,7 +29,7 @@ namespace DevExpress.Xpf.Grid
     public class DataControlBase : DataGrid
     {
         /// <summary>The row handle of no row.</summary>
-        public const int InvalidRowHandle = int.MinValue + 1;
+        internal const int InvalidRowHandle = int.MinValue + 1;
 
         public static readonly RoutedEvent CurrentItemChangedEvent = EventManager.RegisterRoutedEvent(
             "CurrentItemChanged", RoutingStrategy.Direct, typeof(CurrentItemChangedEventHandler), typeof(DataControlBase));
@@ -41,22 +40,17 @@ namespace DevExpress.Xpf.Grid
         public static readonly RoutedEvent FilterChangedEvent = EventManager.RegisterRoutedEvent(
             "FilterChanged", RoutingStrategy.Direct, typeof(RoutedEventHandler), typeof(DataControlBase));
 
+        // These two hide the WPF DataGrid's dependency properties of the same names (of other
+        // types), so they stay dependency properties for XAML to find them first.
         public static readonly new DependencyProperty AutoGenerateColumnsProperty = DependencyProperty.Register(
-            "AutoGenerateColumns", typeof(AutoGenerateColumnsMode), typeof(DataControlBase),
-            new PropertyMetadata(AutoGenerateColumnsMode.None, (d, e) => ((DataControlBase)d).GenerateColumns(((DataControlBase)d).ItemsSource)));
+            "AutoGenerateColumns", typeof(AutoGenerateColumnsMode), typeof(DataControlBase), new PropertyMetadata(AutoGenerateColumnsMode.None));
 
         public static readonly new DependencyProperty SelectionModeProperty = DependencyProperty.Register(
             "SelectionMode", typeof(MultiSelectMode), typeof(DataControlBase),
             new PropertyMetadata(MultiSelectMode.None, (d, e) => ((DataControlBase)d).ApplySelectionMode()));
 
-        public static readonly DependencyProperty EnableSmartColumnsGenerationProperty = DependencyProperty.Register(
-            "EnableSmartColumnsGeneration", typeof(bool), typeof(DataControlBase), new PropertyMetadata(false));
-
-        public static readonly DependencyProperty ViewProperty = DependencyProperty.Register(
-            "View", typeof(DataViewBase), typeof(DataControlBase),
-            new PropertyMetadata(null, (d, e) => ((DataControlBase)d).OnViewChanged((DataViewBase)e.OldValue, (DataViewBase)e.NewValue)));
-
         private readonly GridColumnCollection columns;
+        private DataViewBase view;
         private bool syncingSelection;
         private bool generated;
         private object editRow;
@@ -112,16 +106,19 @@ namespace DevExpress.Xpf.Grid
             set { SetValue(SelectionModeProperty, value); }
         }
 
-        public bool EnableSmartColumnsGeneration
-        {
-            get { return (bool)GetValue(EnableSmartColumnsGenerationProperty); }
-            set { SetValue(EnableSmartColumnsGenerationProperty, value); }
-        }
+        /// <summary>Kept, not used.</summary>
+        public bool EnableSmartColumnsGeneration { get; set; }
 
+        /// <summary>The view: its settings (AllowEditing makes the grid editable) and events.</summary>
         public DataViewBase View
         {
-            get { return (DataViewBase)GetValue(ViewProperty); }
-            set { SetValue(ViewProperty, value); }
+            get { return view; }
+            set
+            {
+                view = value;
+                view.Attach(this);
+                IsReadOnly = !view.AllowEditing;
+            }
         }
 
         public new GridColumnCollection Columns
@@ -132,8 +129,8 @@ namespace DevExpress.Xpf.Grid
         /// <summary>The focused column; while no cell is focused, the first column shown (DevExpress always focuses one).</summary>
         public new GridColumn CurrentColumn
         {
-            get { return ColumnOf(base.CurrentColumn ?? base.Columns.Where(c => c.Visibility == Visibility.Visible).OrderBy(c => c.DisplayIndex).FirstOrDefault()); }
-            set { base.CurrentColumn = value == null ? null : value.DataGridColumn; }
+            get { return ColumnOf(base.CurrentColumn ?? FirstShownColumn()); }
+            set { base.CurrentColumn = value?.DataGridColumn; }
         }
 
         /// <summary>The number of rows shown.</summary>
@@ -174,22 +171,12 @@ namespace DevExpress.Xpf.Grid
         public void RefreshData()
         {
             CommitEdits();
-            try
-            {
-                Items.Refresh();
-            }
-            catch (InvalidOperationException)
-            {
-            }
+            Items.Refresh();
         }
 
         internal int RowHandleOf(object row)
         {
-            if (row == null || row == CollectionView.NewItemPlaceholder)
-            {
-                return InvalidRowHandle;
-            }
-            int index = Items.IndexOf(row);
+            int index = row == null ? -1 : Items.IndexOf(row);
             return index >= 0 ? index : InvalidRowHandle;
         }
 
@@ -200,20 +187,13 @@ namespace DevExpress.Xpf.Grid
             {
                 return;
             }
-            if (!Equals(CurrentItem, row))
-            {
-                SetCurrentValue(CurrentItemProperty, row);
-            }
+            SetCurrentValue(CurrentItemProperty, row);
             ScrollIntoView(row);
         }
 
         internal static object FieldValue(object row, string fieldName)
         {
-            if (row == null || string.IsNullOrEmpty(fieldName) || row == CollectionView.NewItemPlaceholder)
-            {
-                return null;
-            }
-            return EditorHelper.GetMemberValue(row, fieldName);
+            return row == null || string.IsNullOrEmpty(fieldName) ? null : EditorHelper.GetMemberValue(row, fieldName);
         }
 
         internal void CommitEdits()
@@ -231,35 +211,20 @@ namespace DevExpress.Xpf.Grid
 
         internal void AttachColumn(GridColumn column)
         {
-            if (column.OwnerControl != null && column.OwnerControl != this)
-            {
-                throw new InvalidOperationException("The column already belongs to another grid.");
-            }
             column.OwnerControl = this;
             AddLogicalChild(column);
-        }
-
-        internal void DetachColumn(GridColumn column)
-        {
-            column.OwnerControl = null;
-            column.DataGridColumn = null;
-            RemoveLogicalChild(column);
         }
 
         protected override IEnumerator LogicalChildren
         {
             get
             {
-                List<object> children = new List<object>();
+                List<object> children = new List<object>(columns);
                 IEnumerator inherited = base.LogicalChildren;
-                if (inherited != null)
+                while (inherited != null && inherited.MoveNext())
                 {
-                    while (inherited.MoveNext())
-                    {
-                        children.Add(inherited.Current);
-                    }
+                    children.Add(inherited.Current);
                 }
-                children.AddRange(columns);
                 return children.GetEnumerator();
             }
         }
@@ -300,17 +265,15 @@ namespace DevExpress.Xpf.Grid
             GridColumn current = CurrentColumn;
             CommitEdits();
             base.Columns.Clear();
-            List<GridColumn> ordered = columns
-                .Select((column, index) => new { column, index, key = column.RequestedVisibleIndex >= 0 ? column.RequestedVisibleIndex : index })
+            IEnumerable<GridColumn> ordered = columns
+                .Select((column, index) => new { column, key = column.RequestedVisibleIndex >= 0 ? column.RequestedVisibleIndex : index })
                 .OrderBy(x => x.key)
-                .ThenBy(x => x.index)
                 .Select(x => x.column)
                 .ToList();
             foreach (GridColumn column in ordered)
             {
-                DataGridColumn made = MakeColumn(column);
-                column.DataGridColumn = made;
-                base.Columns.Add(made);
+                column.DataGridColumn = MakeColumn(column);
+                base.Columns.Add(column.DataGridColumn);
             }
             if (current != null && current.DataGridColumn != null)
             {
@@ -321,26 +284,31 @@ namespace DevExpress.Xpf.Grid
         private DataGridColumn MakeColumn(GridColumn column)
         {
             DataGridColumn made;
-            string field = column.FieldName;
             BindingBase cellBinding = column.Binding;
-            if (cellBinding == null && !string.IsNullOrEmpty(field))
+            if (cellBinding == null && !string.IsNullOrEmpty(column.FieldName))
             {
-                cellBinding = new Binding(field);
+                cellBinding = new Binding(column.FieldName);
             }
-            LookUpEditSettingsBase lookup = column.EditSettings as LookUpEditSettingsBase;
+            LookUpEditSettings lookup = column.EditSettings as LookUpEditSettings;
             if (column.CellTemplate != null)
             {
-                DataGridTemplateColumn templated = new DataGridTemplateColumn();
-                templated.CellTemplate = CellTemplateFor(column);
-                made = templated;
+                // The template's content sees a GridCellData (Row, RowData.Row) as its DataContext,
+                // as DevExpress cell templates expect, instead of the row itself.
+                FrameworkElementFactory presenter = new FrameworkElementFactory(typeof(ContentPresenter));
+                presenter.SetBinding(ContentPresenter.ContentProperty, new Binding { Converter = CellDataConverter.Instance });
+                presenter.SetValue(ContentPresenter.ContentTemplateProperty, column.CellTemplate);
+                made = new DataGridTemplateColumn { CellTemplate = new DataTemplate { VisualTree = presenter } };
             }
             else if (lookup != null && lookup.ItemsSource != null && cellBinding != null)
             {
                 // A lookup whose ItemsSource binding found no list stays a text column below, so
                 // its cells still show the value.
-                DataGridComboBoxColumn combo = new DataGridComboBoxColumn();
-                combo.DisplayMemberPath = lookup.DisplayMember ?? string.Empty;
-                combo.SelectedValuePath = lookup.ValueMember ?? string.Empty;
+                DataGridComboBoxColumn combo = new DataGridComboBoxColumn
+                {
+                    ItemsSource = lookup.ItemsSource,
+                    DisplayMemberPath = lookup.DisplayMember ?? string.Empty,
+                    SelectedValuePath = lookup.ValueMember ?? string.Empty,
+                };
                 if (string.IsNullOrEmpty(lookup.ValueMember))
                 {
                     combo.SelectedItemBinding = cellBinding;
@@ -349,53 +317,28 @@ namespace DevExpress.Xpf.Grid
                 {
                     combo.SelectedValueBinding = cellBinding;
                 }
-                BindingOperations.SetBinding(combo, DataGridComboBoxColumn.ItemsSourceProperty,
-                    new Binding("ItemsSource") { Source = lookup });
                 made = combo;
             }
             else
             {
-                DataGridTextColumn text = new DataGridTextColumn();
-                if (cellBinding != null)
-                {
-                    text.Binding = cellBinding;
-                }
-                made = text;
+                made = new DataGridTextColumn { Binding = cellBinding };
             }
-            made.SortMemberPath = field;
+            made.SortMemberPath = column.FieldName;
+            made.IsReadOnly = column.ReadOnly || !column.AllowEditing;
+            made.CanUserSort = column.AllowSorting && !string.IsNullOrEmpty(column.FieldName);
+            made.CanUserReorder = column.AllowDragging;
+            made.Width = double.IsNaN(column.Width) || column.Width <= 0 ? DataGridLength.Auto : new DataGridLength(column.Width);
             ApplyColumnProperties(column, made);
             return made;
         }
 
-        /// <summary>
-        /// A cell template whose content sees a GridCellData (Row, RowData.Row, Value) as its
-        /// DataContext, as DevExpress cell templates expect, instead of the row itself.
-        /// </summary>
-        private DataTemplate CellTemplateFor(GridColumn column)
-        {
-            FrameworkElementFactory presenter = new FrameworkElementFactory(typeof(ContentPresenter));
-            presenter.SetBinding(ContentPresenter.ContentProperty, new Binding { Converter = new CellDataConverter(this, column) });
-            presenter.SetValue(ContentPresenter.ContentTemplateProperty, column.CellTemplate);
-            DataTemplate template = new DataTemplate();
-            template.VisualTree = presenter;
-            template.Seal();
-            return template;
-        }
-
         private sealed class CellDataConverter : IValueConverter
         {
-            private readonly DataControlBase grid;
-            private readonly GridColumn column;
-
-            public CellDataConverter(DataControlBase grid, GridColumn column)
-            {
-                this.grid = grid;
-                this.column = column;
-            }
+            public static readonly CellDataConverter Instance = new CellDataConverter();
 
             public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
             {
-                return new GridCellData(value, grid.RowHandleOf(value), column, FieldValue(value, column.FieldName), grid.View);
+                return new GridCellData(value);
             }
 
             public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
@@ -404,45 +347,21 @@ namespace DevExpress.Xpf.Grid
             }
         }
 
-        private void ApplyColumnProperties(GridColumn column, DataGridColumn made)
+        /// <summary>Shows the column's Header and Visible in the WPF column.</summary>
+        private static void ApplyColumnProperties(GridColumn column, DataGridColumn made)
         {
             made.Header = column.Header ?? column.FieldName;
             made.Visibility = column.Visible ? Visibility.Visible : Visibility.Collapsed;
-            made.IsReadOnly = column.ReadOnly || !column.AllowEditing;
-            made.CanUserSort = column.AllowSorting && !string.IsNullOrEmpty(column.FieldName);
-            made.CanUserReorder = column.AllowDragging;
-            made.CanUserResize = !column.FixedWidth;
-            if (column.MinWidth > 0)
-            {
-                made.MinWidth = column.MinWidth;
-            }
-            TableView table = View as TableView;
-            bool fill = table != null && table.AutoWidth && !column.FixedWidth;
-            double width = column.Width;
-            if (double.IsNaN(width) || width <= 0)
-            {
-                made.Width = fill ? new DataGridLength(1, DataGridLengthUnitType.Star) : DataGridLength.Auto;
-            }
-            else
-            {
-                made.Width = fill ? new DataGridLength(width, DataGridLengthUnitType.Star) : new DataGridLength(width);
-            }
         }
 
         private GridColumn ColumnOf(DataGridColumn made)
         {
-            if (made == null)
-            {
-                return null;
-            }
-            foreach (GridColumn column in columns)
-            {
-                if (column.DataGridColumn == made)
-                {
-                    return column;
-                }
-            }
-            return null;
+            return made == null ? null : columns.FirstOrDefault(c => c.DataGridColumn == made);
+        }
+
+        private DataGridColumn FirstShownColumn()
+        {
+            return base.Columns.Where(c => c.Visibility == Visibility.Visible).OrderBy(c => c.DisplayIndex).FirstOrDefault();
         }
 
         /// <summary>The visible columns in the order shown.</summary>
@@ -466,11 +385,7 @@ namespace DevExpress.Xpf.Grid
                 return;
             }
             IList<GridColumn> visible = VisibleColumnList();
-            int target = visibleIndex < visible.Count ? visible[visibleIndex].DataGridColumn.DisplayIndex : base.Columns.Count - 1;
-            if (column.DataGridColumn.DisplayIndex != target)
-            {
-                column.DataGridColumn.DisplayIndex = target;
-            }
+            column.DataGridColumn.DisplayIndex = visibleIndex < visible.Count ? visible[visibleIndex].DataGridColumn.DisplayIndex : base.Columns.Count - 1;
         }
 
         // ---- columns made from the items ----
@@ -478,94 +393,29 @@ namespace DevExpress.Xpf.Grid
         protected override void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
         {
             base.OnItemsSourceChanged(oldValue, newValue);
-            GenerateColumns(newValue);
+            generated = false;
+            GenerateColumns();
         }
 
         protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
         {
             base.OnItemsChanged(e);
-            if (!generated && AutoGenerateColumns != AutoGenerateColumnsMode.None && Items.Count > 0)
-            {
-                GenerateColumns(ItemsSource);
-            }
+            GenerateColumns();
         }
 
-        private void GenerateColumns(IEnumerable source)
+        /// <summary>With AddNew, adds a column for each property of the items that no column shows yet.</summary>
+        private void GenerateColumns()
         {
-            if (source == null || AutoGenerateColumns == AutoGenerateColumnsMode.None)
-            {
-                return;
-            }
-            PropertyDescriptorCollection properties = null;
-            ITypedList typed = source as ITypedList;
-            if (typed != null)
-            {
-                properties = typed.GetItemProperties(null);
-            }
-            else
-            {
-                Type itemType = ItemTypeOf(source);
-                if (itemType != null && itemType != typeof(object))
-                {
-                    properties = TypeDescriptor.GetProperties(itemType);
-                }
-                else
-                {
-                    object first = source.Cast<object>().FirstOrDefault();
-                    if (first != null)
-                    {
-                        properties = TypeDescriptor.GetProperties(first);
-                    }
-                }
-            }
-            if (properties == null)
+            object first = Items.Count > 0 ? Items[0] : null;
+            if (generated || first == null || AutoGenerateColumns == AutoGenerateColumnsMode.None)
             {
                 return;
             }
             generated = true;
-            if (AutoGenerateColumns == AutoGenerateColumnsMode.RemoveOld)
-            {
-                columns.Clear();
-            }
-            List<GridColumn> added = new List<GridColumn>();
-            foreach (PropertyDescriptor property in properties)
-            {
-                if (!property.IsBrowsable || columns[property.Name] != null && columns[property.Name].FieldName == property.Name)
-                {
-                    continue;
-                }
-                GridColumn column = new GridColumn();
-                column.FieldName = property.Name;
-                column.Header = property.DisplayName;
-                column.ReadOnly = property.IsReadOnly;
-                column.IsAutoGenerated = true;
-                added.Add(column);
-            }
-            if (added.Count > 0)
-            {
-                columns.AddRange(added);
-            }
-        }
-
-        private static Type ItemTypeOf(IEnumerable source)
-        {
-            Type type = source.GetType();
-            if (type.IsArray)
-            {
-                return type.GetElementType();
-            }
-            foreach (Type candidate in new[] { type }.Concat(type.GetInterfaces()))
-            {
-                if (candidate.IsGenericType && candidate.GetGenericTypeDefinition() == typeof(IEnumerable<>))
-                {
-                    Type item = candidate.GetGenericArguments()[0];
-                    if (item != typeof(object))
-                    {
-                        return item;
-                    }
-                }
-            }
-            return null;
+            columns.AddRange(TypeDescriptor.GetProperties(first).Cast<PropertyDescriptor>()
+                .Where(p => p.IsBrowsable && columns[p.Name] == null)
+                .Select(p => new GridColumn { FieldName = p.Name, Header = p.DisplayName, ReadOnly = p.IsReadOnly })
+                .ToList());
         }
 
         // ---- focused row and selection ----
@@ -577,47 +427,38 @@ namespace DevExpress.Xpf.Grid
                 return;
             }
             // The selection follows first, so the handlers below read the new row as SelectedItem.
-            if (!syncingSelection && base.SelectionMode == DataGridSelectionMode.Single && newItem != null && !Equals(SelectedItem, newItem))
+            if (base.SelectionMode == DataGridSelectionMode.Single && newItem != null)
             {
-                syncingSelection = true;
-                try
-                {
-                    SetCurrentValue(SelectedItemProperty, newItem);
-                }
-                finally
-                {
-                    syncingSelection = false;
-                }
+                SyncSelection(SelectedItemProperty, newItem);
             }
-            RaiseEvent(new CurrentItemChangedEventArgs(CurrentItemChangedEvent, this, oldItem, newItem));
-            DataViewBase view = View;
-            if (view != null)
-            {
-                view.OnFocusedRowChanged(oldItem, newItem);
-            }
+            RaiseEvent(new CurrentItemChangedEventArgs(CurrentItemChangedEvent, this, oldItem));
+            view?.RaiseEvent(new FocusedRowChangedEventArgs(DataViewBase.FocusedRowChangedEvent, view, newItem));
         }
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
             base.OnSelectionChanged(e);
             object oldItem = e.RemovedItems.Count > 0 ? e.RemovedItems[0] : null;
-            object newItem = SelectedItem;
-            if (!Equals(oldItem, newItem))
+            if (!Equals(oldItem, SelectedItem))
             {
-                RaiseEvent(new SelectedItemChangedEventArgs(SelectedItemChangedEvent, this, oldItem, newItem));
+                RaiseEvent(new SelectedItemChangedEventArgs(SelectedItemChangedEvent, this));
             }
-            if (!syncingSelection && base.SelectionMode == DataGridSelectionMode.Single && newItem != null && !Equals(CurrentItem, newItem))
+            if (base.SelectionMode == DataGridSelectionMode.Single && SelectedItem != null)
             {
-                syncingSelection = true;
-                try
-                {
-                    SetCurrentValue(CurrentItemProperty, newItem);
-                }
-                finally
-                {
-                    syncingSelection = false;
-                }
+                SyncSelection(CurrentItemProperty, SelectedItem);
             }
+        }
+
+        /// <summary>Sets CurrentItem or SelectedItem to follow the other (not while the other follows this one).</summary>
+        private void SyncSelection(DependencyProperty property, object item)
+        {
+            if (syncingSelection || Equals(GetValue(property), item))
+            {
+                return;
+            }
+            syncingSelection = true;
+            SetCurrentValue(property, item);
+            syncingSelection = false;
         }
 
         private void ApplySelectionMode()
@@ -625,79 +466,32 @@ namespace DevExpress.Xpf.Grid
             base.SelectionMode = SelectionMode == MultiSelectMode.None ? DataGridSelectionMode.Single : DataGridSelectionMode.Extended;
         }
 
-        // ---- view ----
-
-        private void OnViewChanged(DataViewBase oldView, DataViewBase newView)
-        {
-            if (oldView != null)
-            {
-                oldView.Detach(this);
-            }
-            if (newView != null)
-            {
-                newView.Attach(this);
-            }
-            ApplyViewSettings();
-        }
-
-        /// <summary>Applies the view's settings (editing, row height and style, column widths) to the grid.</summary>
-        internal void ApplyViewSettings()
-        {
-            DataViewBase view = View;
-            IsReadOnly = view != null && !view.AllowEditing;
-            VirtualizingPanel.SetScrollUnit(this, view != null && view.AllowPerPixelScrolling ? ScrollUnit.Pixel : ScrollUnit.Item);
-            TableView table = view as TableView;
-            if (table != null)
-            {
-                MinRowHeight = table.RowMinHeight > 0 ? table.RowMinHeight : 0;
-                if (table.RowStyle != null)
-                {
-                    RowStyle = RowStyleConverter.ToDataGridRowStyle(table.RowStyle);
-                }
-            }
-            foreach (GridColumn column in columns)
-            {
-                if (column.DataGridColumn != null)
-                {
-                    ApplyColumnProperties(column, column.DataGridColumn);
-                }
-            }
-        }
+        // ---- view events ----
 
         protected override void OnPreviewKeyDown(KeyEventArgs e)
         {
             base.OnPreviewKeyDown(e);
-            DataViewBase view = View;
             if (view == null || e.Handled || e.InputSource == null)
             {
                 return;
             }
             // The view is not in the visual tree; its PreviewKeyDown handlers get the grid's keys
             // (the search box's too, as it sits in the grid).
-            KeyEventArgs copy = new KeyEventArgs(e.KeyboardDevice, e.InputSource, e.Timestamp, e.Key);
-            copy.RoutedEvent = Keyboard.PreviewKeyDownEvent;
+            KeyEventArgs copy = new KeyEventArgs(e.KeyboardDevice, e.InputSource, e.Timestamp, e.Key) { RoutedEvent = Keyboard.PreviewKeyDownEvent };
             view.RaiseEvent(copy);
-            if (copy.Handled)
-            {
-                e.Handled = true;
-            }
+            e.Handled = copy.Handled;
         }
 
         protected override void OnMouseDoubleClick(MouseButtonEventArgs e)
         {
             base.OnMouseDoubleClick(e);
-            DataViewBase view = View;
             if (view == null)
             {
                 return;
             }
-            MouseButtonEventArgs copy = new MouseButtonEventArgs(e.MouseDevice, e.Timestamp, e.ChangedButton, e.StylusDevice);
-            copy.RoutedEvent = MouseDoubleClickEvent;
+            MouseButtonEventArgs copy = new MouseButtonEventArgs(e.MouseDevice, e.Timestamp, e.ChangedButton, e.StylusDevice) { RoutedEvent = MouseDoubleClickEvent };
             view.RaiseEvent(copy);
-            if (copy.Handled)
-            {
-                e.Handled = true;
-            }
+            e.Handled = copy.Handled;
         }
 
         // ---- editing ----
@@ -705,12 +499,8 @@ namespace DevExpress.Xpf.Grid
         internal void ShowEditor()
         {
             object row = CurrentItem;
-            if (row == null || IsReadOnly)
-            {
-                return;
-            }
-            DataGridColumn column = base.CurrentColumn ?? base.Columns.Where(c => c.Visibility == Visibility.Visible).OrderBy(c => c.DisplayIndex).FirstOrDefault();
-            if (column == null)
+            DataGridColumn column = base.CurrentColumn ?? FirstShownColumn();
+            if (row == null || column == null || IsReadOnly)
             {
                 return;
             }
@@ -734,20 +524,13 @@ namespace DevExpress.Xpf.Grid
         protected override void OnBeginningEdit(DataGridBeginningEditEventArgs e)
         {
             base.OnBeginningEdit(e);
-            GridViewBase view = View as GridViewBase;
-            GridColumn column = ColumnOf(e.Column);
-            if (e.Cancel || view == null || column == null)
+            if (e.Cancel || view == null)
             {
                 return;
             }
-            object row = e.Row.Item;
-            ShowingEditorEventArgs args = new ShowingEditorEventArgs(GridViewBase.ShowingEditorEvent, view, row, RowHandleOf(row),
-                column, FieldValue(row, column.FieldName));
+            ShowingEditorEventArgs args = new ShowingEditorEventArgs(TableView.ShowingEditorEvent, view);
             view.RaiseEvent(args);
-            if (args.Cancel)
-            {
-                e.Cancel = true;
-            }
+            e.Cancel = args.Cancel;
         }
 
         protected override void OnPreparingCellForEdit(DataGridPreparingCellForEditEventArgs e)
@@ -755,32 +538,26 @@ namespace DevExpress.Xpf.Grid
             base.OnPreparingCellForEdit(e);
             editRow = e.Row.Item;
             editColumn = ColumnOf(e.Column);
-            editOldValue = editColumn == null ? null : FieldValue(editRow, editColumn.FieldName);
+            editOldValue = FieldValue(editRow, editColumn?.FieldName);
         }
 
         protected override void OnCellEditEnding(DataGridCellEditEndingEventArgs e)
         {
             base.OnCellEditEnding(e);
             GridColumn column = ColumnOf(e.Column);
-            if (e.Cancel || e.EditAction != DataGridEditAction.Commit || column == null)
+            if (e.Cancel || e.EditAction != DataGridEditAction.Commit || column == null || view == null)
             {
                 return;
             }
-            object row = e.Row.Item;
-            GridViewBase view = View as GridViewBase;
-            if (view == null)
-            {
-                return;
-            }
-            GridCellValidationEventArgs validation = new GridCellValidationEventArgs(GridViewBase.ValidateCellEvent, view,
-                EditorValue(e.EditingElement), row, RowHandleOf(row), column);
+            GridCellValidationEventArgs validation = new GridCellValidationEventArgs(TableView.ValidateCellEvent, view, EditorValue(e.EditingElement), column);
             view.RaiseEvent(validation);
             if (!validation.IsValid)
             {
                 e.Cancel = true;
-                ShowCellError(e.EditingElement, validation.ErrorContent);
+                e.EditingElement.ToolTip = validation.ErrorContent ?? "Invalid value";
                 return;
             }
+            object row = e.Row.Item;
             object oldValue = ReferenceEquals(row, editRow) && column == editColumn ? editOldValue : FieldValue(row, column.FieldName);
             // The binding writes the value to the row after this event; CellValueChanged follows.
             Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
@@ -788,71 +565,26 @@ namespace DevExpress.Xpf.Grid
                 object value = FieldValue(row, column.FieldName);
                 if (!Equals(value, oldValue))
                 {
-                    view.RaiseEvent(new CellValueChangedEventArgs(GridViewBase.CellValueChangedEvent, view, row, RowHandleOf(row),
-                        column, value, oldValue));
+                    view.RaiseEvent(new CellValueChangedEventArgs(TableView.CellValueChangedEvent, view, row, column, value, oldValue));
                 }
             }));
         }
 
+        /// <summary>The value an editor holds: a text cell's text, a combo box cell's value.</summary>
         private static object EditorValue(FrameworkElement editor)
         {
-            TextBox text = editor as TextBox;
-            if (text != null)
+            if (editor is TextBox text)
             {
                 return text.Text;
             }
-            ComboBox combo = editor as ComboBox;
-            if (combo != null)
+            if (editor is ComboBox combo)
             {
                 return string.IsNullOrEmpty(combo.SelectedValuePath) ? combo.SelectedItem : combo.SelectedValue;
-            }
-            ToggleButton toggle = editor as ToggleButton;
-            if (toggle != null)
-            {
-                return toggle.IsChecked;
-            }
-            DatePicker picker = editor as DatePicker;
-            if (picker != null)
-            {
-                return picker.SelectedDate;
             }
             return null;
         }
 
-        private static void ShowCellError(FrameworkElement editor, object error)
-        {
-            if (editor == null)
-            {
-                return;
-            }
-            object content = error ?? "Invalid value";
-            BindingExpressionBase expression = null;
-            if (editor is TextBox)
-            {
-                expression = BindingOperations.GetBindingExpressionBase(editor, TextBox.TextProperty);
-            }
-            else if (editor is ComboBox)
-            {
-                expression = BindingOperations.GetBindingExpressionBase(editor, Selector.SelectedValueProperty)
-                    ?? BindingOperations.GetBindingExpressionBase(editor, Selector.SelectedItemProperty);
-            }
-            if (expression != null)
-            {
-                Validation.MarkInvalid(expression, new ValidationError(new ExceptionValidationRule(), expression, content, null));
-            }
-            editor.ToolTip = content;
-        }
-
         // ---- search panel ----
-
-        public override void OnApplyTemplate()
-        {
-            base.OnApplyTemplate();
-            if (View != null && View.SearchControl != null)
-            {
-                PlaceSearchControl(View.SearchControl);
-            }
-        }
 
         /// <summary>
         /// Puts the view's search box above the rows: the WPF DataGrid template is a Border
@@ -862,24 +594,13 @@ namespace DevExpress.Xpf.Grid
         {
             ApplyTemplate();
             Border root = VisualTreeHelper.GetChildrenCount(this) > 0 ? VisualTreeHelper.GetChild(this, 0) as Border : null;
-            if (root == null || root.Child == null)
+            if (root == null || root.Child == null || search.Parent != null)
             {
                 return;
-            }
-            DockPanel dock = root.Child as DockPanel;
-            if (dock != null && dock.Children.Contains(search))
-            {
-                return;
-            }
-            Panel previous = search.Parent as Panel;
-            if (previous != null)
-            {
-                previous.Children.Remove(search);
             }
             UIElement rows = root.Child;
             root.Child = null;
-            dock = new DockPanel();
-            dock.LastChildFill = true;
+            DockPanel dock = new DockPanel();
             DockPanel.SetDock(search, Dock.Top);
             dock.Children.Add(search);
             dock.Children.Add(rows);
@@ -890,54 +611,12 @@ namespace DevExpress.Xpf.Grid
         internal void ApplySearch(string text)
         {
             CommitEdits();
-            string[] words = (text ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] words = text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             List<GridColumn> searched = columns.Where(c => c.Visible && !string.IsNullOrEmpty(c.FieldName)).ToList();
-            try
-            {
-                if (words.Length == 0)
-                {
-                    Items.Filter = null;
-                }
-                else
-                {
-                    Items.Filter = row => words.All(word => Matches(row, word, searched));
-                }
-            }
-            catch (NotSupportedException)
-            {
-                return;
-            }
-            catch (InvalidOperationException)
-            {
-                return;
-            }
+            Items.Filter = words.Length == 0 ? null : new Predicate<object>(row => words.All(word => searched.Any(column =>
+                System.Convert.ToString(FieldValue(row, column.FieldName), CultureInfo.CurrentCulture)
+                    .IndexOf(word, StringComparison.CurrentCultureIgnoreCase) >= 0)));
             RaiseEvent(new RoutedEventArgs(FilterChangedEvent, this));
-        }
-
-        private static bool Matches(object row, string word, List<GridColumn> searched)
-        {
-            if (searched.Count == 0)
-            {
-                return Contains(row, word);
-            }
-            foreach (GridColumn column in searched)
-            {
-                if (Contains(FieldValue(row, column.FieldName), word))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        private static bool Contains(object value, string word)
-        {
-            if (value == null)
-            {
-                return false;
-            }
-            string text = System.Convert.ToString(value, CultureInfo.CurrentCulture);
-            return text != null && text.IndexOf(word, StringComparison.CurrentCultureIgnoreCase) >= 0;
         }
     }
 }

@@ -16,71 +16,42 @@ namespace DevExpress.Xpf.Grid
     /// </summary>
     public class GridControl : DataControlBase
     {
-        private readonly GridSummaryItemCollection totalSummary = new GridSummaryItemCollection();
-        private readonly GridSummaryItemCollection groupSummary = new GridSummaryItemCollection();
-
         public GridControl()
         {
             View = new TableView();
         }
 
-        public GridSummaryItemCollection TotalSummary
-        {
-            get { return totalSummary; }
-        }
+        public GridSummaryItemCollection TotalSummary { get; } = new GridSummaryItemCollection();
 
-        public GridSummaryItemCollection GroupSummary
-        {
-            get { return groupSummary; }
-        }
+        public GridSummaryItemCollection GroupSummary { get; } = new GridSummaryItemCollection();
 
         /// <summary>Groups the rows by the column's field (nothing happens if they already are).</summary>
         public void GroupBy(GridColumn column)
         {
-            if (column == null)
-            {
-                throw new ArgumentNullException("column");
-            }
             GroupBy(column.FieldName);
         }
 
         /// <summary>Groups the rows by the field, groups in ascending order of it.</summary>
         public void GroupBy(string fieldName)
         {
-            if (string.IsNullOrEmpty(fieldName)
-                || Items.GroupDescriptions.OfType<PropertyGroupDescription>().Any(g => g.PropertyName == fieldName))
+            if (Items.GroupDescriptions.OfType<PropertyGroupDescription>().Any(g => g.PropertyName == fieldName))
             {
                 return;
             }
             CommitEdits();
-            try
+            Items.GroupDescriptions.Add(new PropertyGroupDescription(fieldName));
+            if (!Items.SortDescriptions.Any(s => s.PropertyName == fieldName))
             {
-                Items.GroupDescriptions.Add(new PropertyGroupDescription(fieldName));
-                if (!Items.SortDescriptions.Any(s => s.PropertyName == fieldName))
-                {
-                    int position = Math.Min(Items.GroupDescriptions.Count - 1, Items.SortDescriptions.Count);
-                    Items.SortDescriptions.Insert(position, new SortDescription(fieldName, ListSortDirection.Ascending));
-                }
-            }
-            catch (InvalidOperationException)
-            {
-                return;
-            }
-            catch (NotSupportedException)
-            {
-                return;
+                int position = Math.Min(Items.GroupDescriptions.Count - 1, Items.SortDescriptions.Count);
+                Items.SortDescriptions.Insert(position, new SortDescription(fieldName, ListSortDirection.Ascending));
             }
             if (GroupStyle.Count == 0)
             {
+                // A group shows its value in bold above its rows.
                 FrameworkElementFactory header = new FrameworkElementFactory(typeof(TextBlock));
                 header.SetBinding(TextBlock.TextProperty, new Binding("Name"));
                 header.SetValue(TextBlock.FontWeightProperty, FontWeights.Bold);
-                header.SetValue(FrameworkElement.MarginProperty, new Thickness(4, 2, 4, 2));
-                DataTemplate headerTemplate = new DataTemplate();
-                headerTemplate.VisualTree = header;
-                GroupStyle style = new GroupStyle();
-                style.HeaderTemplate = headerTemplate;
-                GroupStyle.Add(style);
+                GroupStyle.Add(new GroupStyle { HeaderTemplate = new DataTemplate { VisualTree = header } });
             }
         }
 
@@ -89,46 +60,13 @@ namespace DevExpress.Xpf.Grid
         {
         }
 
-        /// <summary>Sorts the rows by the column's field, ascending.</summary>
+        /// <summary>Sorts the rows by the column's field, ascending (after the sorts already there).</summary>
         public void SortBy(GridColumn column)
         {
-            if (column == null)
-            {
-                throw new ArgumentNullException("column");
-            }
-            string fieldName = column.FieldName;
-            if (string.IsNullOrEmpty(fieldName))
-            {
-                return;
-            }
             CommitEdits();
-            try
+            if (!Items.SortDescriptions.Any(s => s.PropertyName == column.FieldName))
             {
-                SortDescriptionCollection sorts = Items.SortDescriptions;
-                bool grouped = Items.GroupDescriptions.OfType<PropertyGroupDescription>().Any(g => g.PropertyName == fieldName);
-                for (int i = sorts.Count - 1; i >= 0; i--)
-                {
-                    if (sorts[i].PropertyName == fieldName && !grouped)
-                    {
-                        sorts.RemoveAt(i);
-                    }
-                }
-                if (!sorts.Any(s => s.PropertyName == fieldName))
-                {
-                    sorts.Add(new SortDescription(fieldName, ListSortDirection.Ascending));
-                }
-            }
-            catch (InvalidOperationException)
-            {
-                return;
-            }
-            catch (NotSupportedException)
-            {
-                return;
-            }
-            if (column.DataGridColumn != null)
-            {
-                column.DataGridColumn.SortDirection = ListSortDirection.Ascending;
+                Items.SortDescriptions.Add(new SortDescription(column.FieldName, ListSortDirection.Ascending));
             }
         }
     }

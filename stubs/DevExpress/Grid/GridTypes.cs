@@ -5,13 +5,11 @@ using System.Windows;
 
 namespace DevExpress.Xpf.Grid
 {
-    /// <summary>Whether and how a grid makes columns from its items' properties.</summary>
+    /// <summary>Whether a grid makes columns from its items' properties (None by default).</summary>
     public enum AutoGenerateColumnsMode
     {
         None,
-        AddNew,
-        KeepOld,
-        RemoveOld
+        AddNew
     }
 
     /// <summary>How many rows (or cells) can be selected at once.</summary>
@@ -19,123 +17,89 @@ namespace DevExpress.Xpf.Grid
     {
         None,
         Row,
-        MultipleRow,
         Cell
     }
 
     public enum BestFitMode
     {
-        Default,
         AllRows,
-        VisibleRows,
-        DistinctValues,
-        Smart
+        VisibleRows
     }
 
     public enum ShowFilterPanelMode
     {
-        Default,
-        ShowAlways,
         Never
     }
 
     public enum GridViewNavigationStyle
     {
-        Row,
-        Cell,
-        None
+        Cell
     }
 
     /// <summary>A grid row as a cell template sees it: Row is the item.</summary>
     public class RowData
     {
-        public RowData(object row, int rowHandle)
+        public RowData(object row)
         {
             Row = row;
-            RowHandle = rowHandle;
         }
 
-        public object Row { get; private set; }
-        public int RowHandle { get; private set; }
+        public object Row { get; }
     }
 
-    /// <summary>
-    /// The DataContext of the content of a column's CellTemplate: the row (Row, RowData.Row),
-    /// the column and the cell's value.
-    /// </summary>
+    /// <summary>The DataContext of the content of a column's CellTemplate: the row (Row, RowData.Row).</summary>
     public class GridCellData
     {
-        public GridCellData(object row, int rowHandle, GridColumn column, object value, DataViewBase view)
+        public GridCellData(object row)
         {
-            RowData = new RowData(row, rowHandle);
-            Column = column;
-            Value = value;
-            View = view;
+            RowData = new RowData(row);
         }
 
-        public RowData RowData { get; private set; }
+        public RowData RowData { get; }
 
         public object Row
         {
             get { return RowData.Row; }
         }
-
-        public object Data
-        {
-            get { return RowData.Row; }
-        }
-
-        public GridColumn Column { get; private set; }
-        public object Value { get; private set; }
-        public DataViewBase View { get; private set; }
     }
 
-    /// <summary>The element a TableView.RowStyle targets; the stand-in grid applies such a style to its WPF rows.</summary>
+    /// <summary>The element a TableView.RowStyle targets (the style is kept, not applied).</summary>
     public class RowControl : System.Windows.Controls.Control
     {
     }
 
     public class CurrentItemChangedEventArgs : RoutedEventArgs
     {
-        public CurrentItemChangedEventArgs(RoutedEvent routedEvent, object source, object oldItem, object newItem)
+        public CurrentItemChangedEventArgs(RoutedEvent routedEvent, object source, object oldItem)
             : base(routedEvent, source)
         {
             OldItem = oldItem;
-            NewItem = newItem;
         }
 
-        public object OldItem { get; private set; }
-        public object NewItem { get; private set; }
+        public object OldItem { get; }
     }
 
     public delegate void CurrentItemChangedEventHandler(object sender, CurrentItemChangedEventArgs e);
 
     public class SelectedItemChangedEventArgs : RoutedEventArgs
     {
-        public SelectedItemChangedEventArgs(RoutedEvent routedEvent, object source, object oldItem, object newItem)
+        public SelectedItemChangedEventArgs(RoutedEvent routedEvent, object source)
             : base(routedEvent, source)
         {
-            OldItem = oldItem;
-            NewItem = newItem;
         }
-
-        public object OldItem { get; private set; }
-        public object NewItem { get; private set; }
     }
 
     public delegate void SelectedItemChangedEventHandler(object sender, SelectedItemChangedEventArgs e);
 
     public class FocusedRowChangedEventArgs : RoutedEventArgs
     {
-        public FocusedRowChangedEventArgs(RoutedEvent routedEvent, object source, object oldRow, object newRow)
+        public FocusedRowChangedEventArgs(RoutedEvent routedEvent, object source, object newRow)
             : base(routedEvent, source)
         {
-            OldRow = oldRow;
             NewRow = newRow;
         }
 
-        public object OldRow { get; private set; }
-        public object NewRow { get; private set; }
+        public object NewRow { get; }
     }
 
     public delegate void FocusedRowChangedEventHandler(object sender, FocusedRowChangedEventArgs e);
@@ -143,22 +107,19 @@ namespace DevExpress.Xpf.Grid
     /// <summary>A cell's value was edited and written to its row.</summary>
     public class CellValueChangedEventArgs : RoutedEventArgs
     {
-        public CellValueChangedEventArgs(RoutedEvent routedEvent, object source, object row, int rowHandle,
-            GridColumn column, object value, object oldValue)
+        public CellValueChangedEventArgs(RoutedEvent routedEvent, object source, object row, GridColumn column, object value, object oldValue)
             : base(routedEvent, source)
         {
             Row = row;
-            RowHandle = rowHandle;
             Column = column;
             Value = value;
             OldValue = oldValue;
         }
 
-        public object Row { get; private set; }
-        public int RowHandle { get; private set; }
-        public GridColumn Column { get; private set; }
-        public object Value { get; private set; }
-        public object OldValue { get; private set; }
+        public object Row { get; }
+        public GridColumn Column { get; }
+        public object Value { get; }
+        public object OldValue { get; }
     }
 
     public delegate void CellValueChangedEventHandler(object sender, CellValueChangedEventArgs e);
@@ -166,21 +127,12 @@ namespace DevExpress.Xpf.Grid
     /// <summary>A cell is about to be edited; Cancel keeps it from being edited.</summary>
     public class ShowingEditorEventArgs : RoutedEventArgs
     {
-        public ShowingEditorEventArgs(RoutedEvent routedEvent, object source, object row, int rowHandle,
-            GridColumn column, object value)
+        public ShowingEditorEventArgs(RoutedEvent routedEvent, object source)
             : base(routedEvent, source)
         {
-            Row = row;
-            RowHandle = rowHandle;
-            Column = column;
-            Value = value;
         }
 
         public bool Cancel { get; set; }
-        public object Row { get; private set; }
-        public int RowHandle { get; private set; }
-        public GridColumn Column { get; private set; }
-        public object Value { get; private set; }
     }
 
     public delegate void ShowingEditorEventHandler(object sender, ShowingEditorEventArgs e);
@@ -191,22 +143,16 @@ namespace DevExpress.Xpf.Grid
     /// </summary>
     public class GridCellValidationEventArgs : RoutedEventArgs
     {
-        public GridCellValidationEventArgs(RoutedEvent routedEvent, object source, object value, object row,
-            int rowHandle, GridColumn column)
+        public GridCellValidationEventArgs(RoutedEvent routedEvent, object source, object value, GridColumn column)
             : base(routedEvent, source)
         {
             Value = value;
-            Row = row;
-            RowHandle = rowHandle;
             Column = column;
-            IsValid = true;
         }
 
-        public object Value { get; private set; }
-        public object Row { get; private set; }
-        public int RowHandle { get; private set; }
-        public GridColumn Column { get; private set; }
-        public bool IsValid { get; set; }
+        public object Value { get; }
+        public GridColumn Column { get; }
+        public bool IsValid { get; set; } = true;
         public object ErrorContent { get; set; }
     }
 

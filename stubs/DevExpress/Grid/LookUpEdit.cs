@@ -1,7 +1,6 @@
 // Plain stand-in for the DevExpress WPF grid library (not served by any package registry here),
 // written for InventoryPlus from how its code and XAML use it. It holds data and raises events;
 // it draws nothing new: the lookup editor is WPF's own ComboBox.
-using System.Windows;
 using DevExpress.Xpf.Editors;
 
 namespace DevExpress.Xpf.Grid.LookUp
@@ -12,13 +11,6 @@ namespace DevExpress.Xpf.Grid.LookUp
     /// </summary>
     public class LookUpEdit : ComboBoxEdit
     {
-        public static readonly DependencyProperty AutoPopulateColumnsProperty = DependencyProperty.Register(
-            "AutoPopulateColumns", typeof(bool), typeof(LookUpEdit), new PropertyMetadata(true));
-
-        public bool AutoPopulateColumns
-        {
-            get { return (bool)GetValue(AutoPopulateColumnsProperty); }
-            set { SetValue(AutoPopulateColumnsProperty, value); }
-        }
+        public bool AutoPopulateColumns { get; set; }
     }
 }
