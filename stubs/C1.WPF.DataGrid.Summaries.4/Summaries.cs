@@ -13,35 +13,22 @@ namespace C1.WPF.DataGrid.Summaries
     }
 
     /// <summary>An aggregate function of a column; also owns the attached property AggregateFunctions.</summary>
-    public abstract class DataGridAggregate : DependencyObject
+    public abstract class DataGridAggregate
     {
         public static readonly DependencyProperty AggregateFunctionsProperty =
-            DependencyProperty.RegisterAttached("AggregateFunctions", typeof(DataGridAggregatesCollection), typeof(DataGridAggregate),
-                new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("AggregateFunctions", typeof(DataGridAggregatesCollection), typeof(DataGridAggregate));
 
-        public static readonly DependencyProperty ResultFormatProperty =
-            DependencyProperty.Register(nameof(ResultFormat), typeof(string), typeof(DataGridAggregate), new PropertyMetadata(null));
-
-        /// <summary>The aggregate functions of a column.</summary>
-        public static DataGridAggregatesCollection GetAggregateFunctions(DependencyObject column)
-        {
-            return (DataGridAggregatesCollection)column.GetValue(AggregateFunctionsProperty);
-        }
-
+        /// <summary>Gives a column its aggregate functions.</summary>
         public static void SetAggregateFunctions(DependencyObject column, DataGridAggregatesCollection value)
         {
             column.SetValue(AggregateFunctionsProperty, value);
         }
 
         /// <summary>Composite format of the result, {0} being the value (e.g. "Total {0}").</summary>
-        public string ResultFormat
-        {
-            get { return (string)GetValue(ResultFormatProperty); }
-            set { SetValue(ResultFormatProperty, value); }
-        }
+        public string ResultFormat { get; set; }
     }
 
-    public class DataGridAggregatesCollection : ObservableCollection<DataGridAggregate>
+    public class DataGridAggregatesCollection : Collection<DataGridAggregate>
     {
     }
 

@@ -13,18 +13,10 @@ namespace C1.WPF
             DefaultStyleKeyProperty.OverrideMetadata(typeof(C1ComboBox), new FrameworkPropertyMetadata(typeof(C1ComboBox)));
         }
 
-        public static readonly DependencyProperty ConditionProperty =
-            DependencyProperty.Register(nameof(Condition), typeof(Condition), typeof(C1ComboBox),
-                new FrameworkPropertyMetadata(Condition.StartsWith));
-
         /// <summary>
         /// How typed text is matched against the items. The stand-in only keeps the value: the
         /// text search of the WPF ComboBox underneath matches from the start of the text.
         /// </summary>
-        public Condition Condition
-        {
-            get { return (Condition)GetValue(ConditionProperty); }
-            set { SetValue(ConditionProperty, value); }
-        }
+        public Condition Condition { get; set; }
     }
 }

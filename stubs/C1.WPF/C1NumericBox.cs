@@ -5,7 +5,6 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 
 namespace C1.WPF
 {
@@ -16,6 +15,7 @@ namespace C1.WPF
 
         private C1TextBoxBase _textBox;
         private bool _updatingFromText;
+        private double _maximum = double.MaxValue;
 
         static C1NumericBox()
         {
@@ -29,22 +29,6 @@ namespace C1.WPF
                 new FrameworkPropertyMetadata(0d, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
                     OnValueChanged, CoerceValue));
 
-        public static readonly DependencyProperty IncrementProperty =
-            DependencyProperty.Register(nameof(Increment), typeof(double), typeof(C1NumericBox),
-                new FrameworkPropertyMetadata(1d));
-
-        /// <summary>
-        /// Upper bound of Value. The program sets it through DataGridNumericColumn.Maximum, which
-        /// the grid passes on to the box it edits with.
-        /// </summary>
-        public static readonly DependencyProperty MaximumProperty =
-            DependencyProperty.Register(nameof(Maximum), typeof(double), typeof(C1NumericBox),
-                new FrameworkPropertyMetadata(double.MaxValue, OnMaximumChanged));
-
-        public static readonly DependencyProperty SelectOnFocusProperty =
-            DependencyProperty.Register(nameof(SelectOnFocus), typeof(SelectOnFocusCondition), typeof(C1NumericBox),
-                new FrameworkPropertyMetadata(SelectOnFocusCondition.Default));
-
         /// <summary>Raised when Value changes.</summary>
         public event EventHandler<PropertyChangedEventArgs<double>> ValueChanged;
 
@@ -54,30 +38,26 @@ namespace C1.WPF
             set { SetValue(ValueProperty, value); }
         }
 
-        /// <summary>Step of the Up and Down keys; 0 turns them off.</summary>
-        public double Increment
+        /// <summary>Step of the Up and Down keys; kept (the stand-in does not step).</summary>
+        public double Increment { get; set; } = 1d;
+
+        /// <summary>Upper bound of Value, given by the grid's DataGridNumericColumn to the box it edits with.</summary>
+        internal double Maximum
         {
-            get { return (double)GetValue(IncrementProperty); }
-            set { SetValue(IncrementProperty, value); }
+            get { return _maximum; }
+            set
+            {
+                _maximum = value;
+                CoerceValue(ValueProperty);
+            }
         }
 
-        public double Maximum
-        {
-            get { return (double)GetValue(MaximumProperty); }
-            set { SetValue(MaximumProperty, value); }
-        }
-
-        public SelectOnFocusCondition SelectOnFocus
-        {
-            get { return (SelectOnFocusCondition)GetValue(SelectOnFocusProperty); }
-            set { SetValue(SelectOnFocusProperty, value); }
-        }
+        public SelectOnFocusCondition SelectOnFocus { get; set; }
 
         /// <summary>Moves keyboard focus to the text box inside.</summary>
         public new bool Focus()
         {
-            ApplyTemplate();
-            return _textBox != null ? _textBox.Focus() : base.Focus();
+            return TextBoxPart != null ? TextBoxPart.Focus() : base.Focus();
         }
 
         /// <summary>The text box of the template (after ApplyTemplate), for the grid's editing.</summary>
@@ -92,53 +72,36 @@ namespace C1.WPF
 
         public override void OnApplyTemplate()
         {
-            if (_textBox != null)
-            {
-                _textBox.TextChanged -= TextBox_TextChanged;
-                _textBox.LostKeyboardFocus -= TextBox_LostKeyboardFocus;
-                _textBox.GotKeyboardFocus -= TextBox_GotKeyboardFocus;
-                _textBox.PreviewKeyDown -= TextBox_PreviewKeyDown;
-            }
             base.OnApplyTemplate();
             _textBox = GetTemplateChild(TextBoxPartName) as C1TextBoxBase;
             if (_textBox != null)
             {
                 _textBox.Text = FormatValue(Value);
                 _textBox.TextChanged += TextBox_TextChanged;
-                _textBox.LostKeyboardFocus += TextBox_LostKeyboardFocus;
-                _textBox.GotKeyboardFocus += TextBox_GotKeyboardFocus;
-                _textBox.PreviewKeyDown += TextBox_PreviewKeyDown;
+                _textBox.LostKeyboardFocus += (s, e) => _textBox.Text = FormatValue(Value);
+                _textBox.GotKeyboardFocus += (s, e) =>
+                {
+                    if (SelectOnFocus == SelectOnFocusCondition.Always)
+                        _textBox.SelectAll();
+                };
             }
         }
 
         private static object CoerceValue(DependencyObject d, object baseValue)
         {
-            var box = (C1NumericBox)d;
             var value = (double)baseValue;
-            if (double.IsNaN(value))
-                return 0d;
-            return value > box.Maximum ? box.Maximum : value;
-        }
-
-        private static void OnMaximumChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            d.CoerceValue(ValueProperty);
+            return double.IsNaN(value) ? 0d : Math.Min(value, ((C1NumericBox)d)._maximum);
         }
 
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var box = (C1NumericBox)d;
             if (box._textBox != null && !box._updatingFromText)
-                box._textBox.Text = box.FormatValue((double)e.NewValue);
-            box.OnValueChanged(new PropertyChangedEventArgs<double>((double)e.OldValue, (double)e.NewValue));
+                box._textBox.Text = FormatValue((double)e.NewValue);
+            box.ValueChanged?.Invoke(box, new PropertyChangedEventArgs<double>());
         }
 
-        protected virtual void OnValueChanged(PropertyChangedEventArgs<double> e)
-        {
-            ValueChanged?.Invoke(this, e);
-        }
-
-        private string FormatValue(double value)
+        private static string FormatValue(double value)
         {
             return value.ToString(CultureInfo.CurrentCulture);
         }
@@ -154,46 +117,8 @@ namespace C1.WPF
             else if (!double.TryParse(text, NumberStyles.Number, CultureInfo.CurrentCulture, out parsed))
                 return; // not a number (yet): Value stays, the text is put right when focus leaves
             _updatingFromText = true;
-            try
-            {
-                Value = parsed;
-            }
-            finally
-            {
-                _updatingFromText = false;
-            }
-        }
-
-        private void TextBox_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
-        {
-            _textBox.Text = FormatValue(Value);
-        }
-
-        private void TextBox_GotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
-        {
-            if (SelectOnFocus == SelectOnFocusCondition.Always)
-                _textBox.SelectAll();
-        }
-
-        private void TextBox_PreviewKeyDown(object sender, KeyEventArgs e)
-        {
-            if (Increment == 0d || IsReadOnlyText())
-                return;
-            if (e.Key == Key.Up)
-            {
-                Value += Increment;
-                e.Handled = true;
-            }
-            else if (e.Key == Key.Down)
-            {
-                Value -= Increment;
-                e.Handled = true;
-            }
-        }
-
-        private bool IsReadOnlyText()
-        {
-            return _textBox == null || _textBox.IsReadOnly || !IsEnabled;
+            Value = parsed;
+            _updatingFromText = false;
         }
     }
 }

@@ -5,7 +5,6 @@ namespace C1.WPF
     /// <summary>How C1ComboBox matches typed text against its items.</summary>
     public enum Condition
     {
-        StartsWith,
         Contains,
     }
 

@@ -10,7 +10,6 @@ using System.Windows.Markup;
 using System.Windows.Threading;
 
 [assembly: XmlnsDefinition("http://www.hardcodet.net/taskbar", "Hardcodet.Wpf.TaskbarNotification")]
-[assembly: XmlnsPrefix("http://www.hardcodet.net/taskbar", "tb")]
 
 namespace Hardcodet.Wpf.TaskbarNotification
 {

@@ -15,13 +15,11 @@ namespace C1.WPF.DataGrid
 {
     public class C1DataGrid : WpfDataGrid
     {
-        private readonly DataGridColumnCollection _columns;
-        private readonly DataGridRowCollection _bottomRows = new DataGridRowCollection();
         private FrameworkElement _editingElement;
 
         public C1DataGrid()
         {
-            _columns = new DataGridColumnCollection(base.Columns);
+            Columns = new DataGridColumnCollection(base.Columns);
         }
 
         /// <summary>Raised before a cell goes into edit mode; setting Cancel keeps it from editing.</summary>
@@ -40,10 +38,7 @@ namespace C1.WPF.DataGrid
         public event EventHandler<DataGridCellEventArgs> UnloadedCellPresenter;
 
         /// <summary>The columns, by position or by name (DataGridColumn.Name).</summary>
-        public new DataGridColumnCollection Columns
-        {
-            get { return _columns; }
-        }
+        public new DataGridColumnCollection Columns { get; }
 
         /// <summary>One row per item, in the order of Items (a new collection on every call).</summary>
         public DataGridRowCollection Rows
@@ -54,17 +49,14 @@ namespace C1.WPF.DataGrid
                 foreach (object item in Items)
                 {
                     if (item != CollectionView.NewItemPlaceholder)
-                        rows.Add(new DataGridRow(this, item, null));
+                        rows.Add(new DataGridRow(this, item));
                 }
                 return rows;
             }
         }
 
         /// <summary>Rows shown under the items, such as a summary row. The stand-in keeps them only.</summary>
-        public DataGridRowCollection BottomRows
-        {
-            get { return _bottomRows; }
-        }
+        public DataGridRowCollection BottomRows { get; } = new DataGridRowCollection();
 
         /// <summary>The row of the current cell, or null.</summary>
         public DataGridRow CurrentRow
@@ -74,7 +66,7 @@ namespace C1.WPF.DataGrid
                 object item = CurrentItem;
                 if (item == null || item == CollectionView.NewItemPlaceholder)
                     return null;
-                return new DataGridRow(this, item, null);
+                return new DataGridRow(this, item);
             }
         }
 
@@ -82,7 +74,6 @@ namespace C1.WPF.DataGrid
         public new DataGridColumn CurrentColumn
         {
             get { return base.CurrentColumn as DataGridColumn; }
-            set { base.CurrentColumn = value; }
         }
 
         /// <summary>The current cell, or null; setting it scrolls to the cell and selects its row.</summary>
@@ -94,19 +85,13 @@ namespace C1.WPF.DataGrid
                 DataGridColumn column = CurrentColumn;
                 return row == null || column == null ? null : new DataGridCell(row, column);
             }
-            set
-            {
-                if (value == null)
-                    base.CurrentCell = new DataGridCellInfo();
-                else
-                    MoveTo(value.Row.DataItem, value.Column);
-            }
+            set { MoveTo(value.Row.DataItem, value.Column); }
         }
 
         /// <summary>The cell at a row index (as in Rows) and a column index (as in Columns).</summary>
         public DataGridCell this[int row, int column]
         {
-            get { return new DataGridCell(new DataGridRow(this, ItemAt(row), null), Columns[column]); }
+            get { return new DataGridCell(new DataGridRow(this, Items[row]), Columns[column]); }
         }
 
         /// <summary>Puts the current cell into edit mode.</summary>
@@ -119,7 +104,7 @@ namespace C1.WPF.DataGrid
         /// <summary>Makes the cell at the given row and column index current and puts it into edit mode.</summary>
         public bool BeginEdit(int row, int column)
         {
-            MoveTo(ItemAt(row), Columns[column]);
+            MoveTo(Items[row], Columns[column]);
             return base.BeginEdit();
         }
 
@@ -180,17 +165,14 @@ namespace C1.WPF.DataGrid
                 numericBox.Focus();
             else
                 editor.Focus();
-            if (textBox == null)
-                return;
-            var typed = editingEventArgs as TextCompositionEventArgs;
-            if (typed != null && !string.IsNullOrEmpty(typed.Text))
+            if (textBox != null && editingEventArgs is TextCompositionEventArgs typed && !string.IsNullOrEmpty(typed.Text))
             {
                 textBox.Text = typed.Text;
                 textBox.CaretIndex = textBox.Text.Length;
             }
             else
             {
-                textBox.SelectAll();
+                textBox?.SelectAll();
             }
         }
 
@@ -202,37 +184,20 @@ namespace C1.WPF.DataGrid
             CommittedEdit?.Invoke(this, new DataGridCellEventArgs(cell));
         }
 
-        internal void OnCellPresenterLoaded(DataGridColumn column, DataGridCellPresenter presenter)
+        /// <summary>Raises LoadedCellPresenter or UnloadedCellPresenter for a cell presenter of a shown row.</summary>
+        internal void OnCellPresenter(DataGridColumn column, DataGridCellPresenter presenter, bool loaded)
         {
-            WpfRow rowContainer = WpfRow.GetRowContainingElement(presenter);
-            var rowPresenter = rowContainer as DataGridRowPresenter;
-            presenter.RowPresenter = rowPresenter;
-            if (rowPresenter == null)
+            if (loaded)
+                presenter.RowPresenter = WpfRow.GetRowContainingElement(presenter) as DataGridRowPresenter;
+            DataGridRowPresenter row = presenter.RowPresenter;
+            if (row == null)
                 return;
-            var cell = new DataGridCell(new DataGridRow(this, rowPresenter.Item, rowPresenter), column, presenter);
-            LoadedCellPresenter?.Invoke(this, new DataGridCellEventArgs(cell));
-        }
-
-        internal void OnCellPresenterUnloaded(DataGridColumn column, DataGridCellPresenter presenter)
-        {
-            DataGridRowPresenter rowPresenter = presenter.RowPresenter;
-            if (rowPresenter == null)
-                return;
-            var cell = new DataGridCell(new DataGridRow(this, rowPresenter.Item, rowPresenter), column, presenter);
-            UnloadedCellPresenter?.Invoke(this, new DataGridCellEventArgs(cell));
-        }
-
-        private object ItemAt(int index)
-        {
-            if (index < 0 || index >= Items.Count)
-                throw new ArgumentOutOfRangeException(nameof(index));
-            return Items[index];
+            var args = new DataGridCellEventArgs(new DataGridCell(new DataGridRow(this, row.Item, row), column, presenter));
+            (loaded ? LoadedCellPresenter : UnloadedCellPresenter)?.Invoke(this, args);
         }
 
         private void MoveTo(object item, WpfColumn column)
         {
-            if (item == null || column == null)
-                return;
             // The cell being edited is committed while it is still the current cell, as the
             // CommittedEdit handlers read CurrentRow and CurrentColumn.
             if (_editingElement != null)

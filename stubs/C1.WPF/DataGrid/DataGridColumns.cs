@@ -17,21 +17,13 @@ namespace C1.WPF.DataGrid
 {
     public abstract class DataGridColumn : WpfColumn
     {
-        // Editor bindings stay out of the row's BindingGroup: they are written when the cell is committed.
-        private const string EditorBindingGroupName = "C1.WPF.DataGrid.CellEditor";
-
-        public static readonly DependencyProperty NameProperty =
-            DependencyProperty.Register(nameof(Name), typeof(string), typeof(DataGridColumn), new PropertyMetadata(null));
+        private string _name;
 
         /// <summary>The name the column is found by in C1DataGrid.Columns; by default the path of its Binding.</summary>
         public string Name
         {
-            get
-            {
-                var name = (string)GetValue(NameProperty);
-                return string.IsNullOrEmpty(name) ? DefaultName : name;
-            }
-            set { SetValue(NameProperty, value); }
+            get { return _name ?? DefaultName; }
+            set { _name = value; }
         }
 
         /// <summary>Position of the column in C1DataGrid.Columns, or -1.</summary>
@@ -65,52 +57,9 @@ namespace C1.WPF.DataGrid
         internal FrameworkElement CreatePresenter(UIElement content)
         {
             var presenter = new DataGridCellPresenter { Content = content };
-            presenter.Loaded += (s, e) =>
-            {
-                var grid = DataGridOwner as C1DataGrid;
-                if (grid != null)
-                    grid.OnCellPresenterLoaded(this, presenter);
-            };
-            presenter.Unloaded += (s, e) =>
-            {
-                var grid = DataGridOwner as C1DataGrid;
-                if (grid != null)
-                    grid.OnCellPresenterUnloaded(this, presenter);
-            };
+            presenter.Loaded += (s, e) => (DataGridOwner as C1DataGrid)?.OnCellPresenter(this, presenter, true);
+            presenter.Unloaded += (s, e) => (DataGridOwner as C1DataGrid)?.OnCellPresenter(this, presenter, false);
             return presenter;
-        }
-
-        /// <summary>A copy of a binding with another mode and update trigger.</summary>
-        internal static BindingBase CopyBinding(BindingBase binding, BindingMode mode, UpdateSourceTrigger trigger, bool forEditor)
-        {
-            var source = binding as Binding;
-            if (source == null)
-                return binding;
-            var copy = new Binding
-            {
-                Path = source.Path,
-                XPath = source.XPath,
-                Converter = source.Converter,
-                ConverterParameter = source.ConverterParameter,
-                ConverterCulture = source.ConverterCulture,
-                StringFormat = source.StringFormat,
-                TargetNullValue = source.TargetNullValue,
-                FallbackValue = source.FallbackValue,
-                ValidatesOnDataErrors = source.ValidatesOnDataErrors,
-                ValidatesOnExceptions = source.ValidatesOnExceptions,
-                NotifyOnValidationError = source.NotifyOnValidationError,
-                Mode = mode,
-                UpdateSourceTrigger = trigger,
-            };
-            if (source.ElementName != null)
-                copy.ElementName = source.ElementName;
-            else if (source.RelativeSource != null)
-                copy.RelativeSource = source.RelativeSource;
-            else if (source.Source != null)
-                copy.Source = source.Source;
-            if (forEditor)
-                copy.BindingGroupName = EditorBindingGroupName;
-            return copy;
         }
 
         protected override object PrepareCellForEdit(FrameworkElement editingElement, RoutedEventArgs editingEventArgs)
@@ -124,25 +73,17 @@ namespace C1.WPF.DataGrid
         {
             if (editingElement == null || EditingProperty == null)
                 return base.CommitCellEdit(editingElement);
-            BindingExpressionBase expression = BindingOperations.GetBindingExpressionBase(editingElement, EditingProperty);
-            if (expression != null)
-                expression.UpdateSource();
+            BindingOperations.GetBindingExpressionBase(editingElement, EditingProperty)?.UpdateSource();
             if (Validation.GetHasError(editingElement) || !base.CommitCellEdit(editingElement))
                 return false;
-            var grid = DataGridOwner as C1DataGrid;
-            if (grid != null)
-                grid.OnCellCommitted(this, editingElement);
+            (DataGridOwner as C1DataGrid)?.OnCellCommitted(this, editingElement);
             return true;
         }
 
         protected override void CancelCellEdit(FrameworkElement editingElement, object uneditedValue)
         {
             if (editingElement != null && EditingProperty != null)
-            {
-                BindingExpressionBase expression = BindingOperations.GetBindingExpressionBase(editingElement, EditingProperty);
-                if (expression != null)
-                    expression.UpdateTarget();
-            }
+                BindingOperations.GetBindingExpressionBase(editingElement, EditingProperty)?.UpdateTarget();
             base.CancelCellEdit(editingElement, uneditedValue);
         }
     }
@@ -150,56 +91,48 @@ namespace C1.WPF.DataGrid
     /// <summary>A column that shows one value of the item, named by Binding.</summary>
     public abstract class DataGridBoundColumn : DataGridColumn
     {
-        private BindingBase _binding;
+        // Editor bindings stay out of the row's BindingGroup: they are written when the cell is committed.
+        private const string EditorBindingGroupName = "C1.WPF.DataGrid.CellEditor";
+
+        private Binding _binding;
 
         /// <summary>The binding to the item's value (written in XAML as Binding="{Binding path}").</summary>
-        public BindingBase Binding
+        public Binding Binding
         {
             get { return _binding; }
             set
             {
                 _binding = value;
-                var binding = value as Binding;
-                if (string.IsNullOrEmpty(SortMemberPath) && binding != null && binding.Path != null)
-                    SortMemberPath = binding.Path.Path;
+                SortMemberPath = value.Path.Path;
             }
         }
 
         internal override string DefaultName
         {
-            get
-            {
-                var binding = _binding as Binding;
-                return binding != null && binding.Path != null ? binding.Path.Path : null;
-            }
+            get { return _binding?.Path.Path; }
         }
 
-        internal void BindDisplay(FrameworkElement element, DependencyProperty property)
+        /// <summary>Shows the item's value in the element (one way), with the given format if any.</summary>
+        internal void BindDisplay(FrameworkElement element, DependencyProperty property, string stringFormat = null)
         {
-            BindDisplay(element, property, null);
+            BindingOperations.SetBinding(element, property, new Binding(_binding.Path.Path) { Mode = BindingMode.OneWay, StringFormat = stringFormat });
         }
 
-        internal void BindDisplay(FrameworkElement element, DependencyProperty property, string defaultStringFormat)
-        {
-            if (_binding == null)
-                return;
-            BindingBase display = CopyBinding(_binding, BindingMode.OneWay, UpdateSourceTrigger.Default, false);
-            var plain = display as Binding;
-            if (plain != null && defaultStringFormat != null && string.IsNullOrEmpty(plain.StringFormat) && plain.Converter == null)
-                plain.StringFormat = defaultStringFormat;
-            BindingOperations.SetBinding(element, property, display);
-        }
-
+        /// <summary>Edits the item's value in the element; the value is written when the cell is committed.</summary>
         internal void BindEditor(FrameworkElement element, DependencyProperty property)
         {
-            if (_binding != null)
-                BindingOperations.SetBinding(element, property, CopyBinding(_binding, BindingMode.TwoWay, UpdateSourceTrigger.Explicit, true));
+            BindingOperations.SetBinding(element, property, new Binding(_binding.Path.Path)
+            {
+                Mode = BindingMode.TwoWay,
+                UpdateSourceTrigger = UpdateSourceTrigger.Explicit,
+                BindingGroupName = EditorBindingGroupName,
+            });
         }
 
-        internal FrameworkElement CreateTextPresenter(TextAlignment alignment, string defaultStringFormat)
+        internal FrameworkElement CreateTextPresenter(TextAlignment alignment, string stringFormat)
         {
             var text = new TextBlock { Margin = new Thickness(2, 0, 2, 0), TextAlignment = alignment, VerticalAlignment = VerticalAlignment.Center };
-            BindDisplay(text, TextBlock.TextProperty, defaultStringFormat);
+            BindDisplay(text, TextBlock.TextProperty, stringFormat);
             return CreatePresenter(text);
         }
     }
@@ -228,15 +161,8 @@ namespace C1.WPF.DataGrid
     /// <summary>A number; edited in a C1NumericBox, which takes Maximum from the column.</summary>
     public class DataGridNumericColumn : DataGridBoundColumn
     {
-        public static readonly DependencyProperty MaximumProperty =
-            DependencyProperty.Register(nameof(Maximum), typeof(double), typeof(DataGridNumericColumn),
-                new PropertyMetadata(double.MaxValue));
-
-        public double Maximum
-        {
-            get { return (double)GetValue(MaximumProperty); }
-            set { SetValue(MaximumProperty, value); }
-        }
+        /// <summary>Upper bound of the value typed; read when a cell is put into edit mode.</summary>
+        public double Maximum { get; set; } = double.MaxValue;
 
         internal override DependencyProperty EditingProperty
         {
@@ -250,9 +176,7 @@ namespace C1.WPF.DataGrid
 
         protected override FrameworkElement GenerateEditingElement(WpfCell cell, object dataItem)
         {
-            var editor = new C1NumericBox { BorderThickness = new Thickness(0) };
-            BindingOperations.SetBinding(editor, C1NumericBox.MaximumProperty,
-                new Binding { Source = this, Path = new PropertyPath(MaximumProperty), Mode = BindingMode.OneWay });
+            var editor = new C1NumericBox { BorderThickness = new Thickness(0), Maximum = Maximum };
             BindEditor(editor, C1NumericBox.ValueProperty);
             return editor;
         }
@@ -268,7 +192,7 @@ namespace C1.WPF.DataGrid
 
         protected override FrameworkElement GenerateElement(WpfCell cell, object dataItem)
         {
-            // Dates are shown without their time unless the binding gives a format.
+            // Dates are shown without their time.
             return CreateTextPresenter(TextAlignment.Left, "d");
         }
 
@@ -285,14 +209,9 @@ namespace C1.WPF.DataGrid
     {
         private static ControlTemplate _displayTemplate;
 
+        /// <summary>Set by the program after the grid is shown, so cells follow it through a binding.</summary>
         public static readonly DependencyProperty ItemsSourceProperty =
             DependencyProperty.Register(nameof(ItemsSource), typeof(IEnumerable), typeof(DataGridComboBoxColumn), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty DisplayMemberPathProperty =
-            DependencyProperty.Register(nameof(DisplayMemberPath), typeof(string), typeof(DataGridComboBoxColumn), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty SelectedValuePathProperty =
-            DependencyProperty.Register(nameof(SelectedValuePath), typeof(string), typeof(DataGridComboBoxColumn), new PropertyMetadata(null));
 
         public IEnumerable ItemsSource
         {
@@ -300,17 +219,9 @@ namespace C1.WPF.DataGrid
             set { SetValue(ItemsSourceProperty, value); }
         }
 
-        public string DisplayMemberPath
-        {
-            get { return (string)GetValue(DisplayMemberPathProperty); }
-            set { SetValue(DisplayMemberPathProperty, value); }
-        }
+        public string DisplayMemberPath { get; set; }
 
-        public string SelectedValuePath
-        {
-            get { return (string)GetValue(SelectedValuePathProperty); }
-            set { SetValue(SelectedValuePathProperty, value); }
-        }
+        public string SelectedValuePath { get; set; }
 
         internal override DependencyProperty EditingProperty
         {
@@ -336,12 +247,9 @@ namespace C1.WPF.DataGrid
 
         private void BindLists(ComboBox comboBox)
         {
-            BindingOperations.SetBinding(comboBox, ItemsControl.ItemsSourceProperty,
-                new Binding { Source = this, Path = new PropertyPath(ItemsSourceProperty) });
-            BindingOperations.SetBinding(comboBox, ItemsControl.DisplayMemberPathProperty,
-                new Binding { Source = this, Path = new PropertyPath(DisplayMemberPathProperty) });
-            BindingOperations.SetBinding(comboBox, Selector.SelectedValuePathProperty,
-                new Binding { Source = this, Path = new PropertyPath(SelectedValuePathProperty) });
+            BindingOperations.SetBinding(comboBox, ItemsControl.ItemsSourceProperty, new Binding { Source = this, Path = new PropertyPath(ItemsSourceProperty) });
+            comboBox.DisplayMemberPath = DisplayMemberPath;
+            comboBox.SelectedValuePath = SelectedValuePath;
         }
 
         private static ControlTemplate DisplayTemplate
@@ -367,14 +275,7 @@ namespace C1.WPF.DataGrid
     /// <summary>A column whose cells are made from CellTemplate, with the item as content. It does not edit.</summary>
     public class DataGridTemplateColumn : DataGridColumn
     {
-        public static readonly DependencyProperty CellTemplateProperty =
-            DependencyProperty.Register(nameof(CellTemplate), typeof(DataTemplate), typeof(DataGridTemplateColumn), new PropertyMetadata(null));
-
-        public DataTemplate CellTemplate
-        {
-            get { return (DataTemplate)GetValue(CellTemplateProperty); }
-            set { SetValue(CellTemplateProperty, value); }
-        }
+        public DataTemplate CellTemplate { get; set; }
 
         public override bool IsEditable
         {
@@ -383,10 +284,8 @@ namespace C1.WPF.DataGrid
 
         protected override FrameworkElement GenerateElement(WpfCell cell, object dataItem)
         {
-            var content = new ContentPresenter();
+            var content = new ContentPresenter { ContentTemplate = CellTemplate };
             BindingOperations.SetBinding(content, ContentPresenter.ContentProperty, new Binding());
-            BindingOperations.SetBinding(content, ContentPresenter.ContentTemplateProperty,
-                new Binding { Source = this, Path = new PropertyPath(CellTemplateProperty) });
             return CreatePresenter(content);
         }
 

@@ -13,12 +13,12 @@ namespace C1.WPF.DataGrid
         private readonly C1DataGrid _grid;
         private readonly DataGridRowPresenter _presenter;
 
-        /// <summary>A row that belongs to no grid yet (used for rows written in XAML, such as summary rows).</summary>
+        /// <summary>A row that belongs to no grid (used for rows written in XAML, such as summary rows).</summary>
         public DataGridRow()
         {
         }
 
-        internal DataGridRow(C1DataGrid grid, object dataItem, DataGridRowPresenter presenter)
+        internal DataGridRow(C1DataGrid grid, object dataItem, DataGridRowPresenter presenter = null)
         {
             _grid = grid;
             DataItem = dataItem;
@@ -26,25 +26,18 @@ namespace C1.WPF.DataGrid
         }
 
         /// <summary>The item the row shows.</summary>
-        public object DataItem { get; private set; }
+        public object DataItem { get; }
 
         /// <summary>Position of the item in the grid's Items, or -1.</summary>
         public int Index
         {
-            get { return _grid == null || DataItem == null ? -1 : _grid.Items.IndexOf(DataItem); }
+            get { return _grid == null ? -1 : _grid.Items.IndexOf(DataItem); }
         }
 
         /// <summary>The element that shows the row, or null while the row is not shown.</summary>
         public DataGridRowPresenter Presenter
         {
-            get
-            {
-                if (_presenter != null)
-                    return _presenter;
-                if (_grid == null || DataItem == null)
-                    return null;
-                return _grid.ItemContainerGenerator.ContainerFromItem(DataItem) as DataGridRowPresenter;
-            }
+            get { return _presenter ?? _grid?.ItemContainerGenerator.ContainerFromItem(DataItem) as DataGridRowPresenter; }
         }
     }
 
@@ -58,34 +51,21 @@ namespace C1.WPF.DataGrid
     {
         private readonly DataGridCellPresenter _presenter;
 
-        internal DataGridCell(DataGridRow row, DataGridColumn column)
-            : this(row, column, null)
-        {
-        }
-
-        internal DataGridCell(DataGridRow row, DataGridColumn column, DataGridCellPresenter presenter)
+        internal DataGridCell(DataGridRow row, DataGridColumn column, DataGridCellPresenter presenter = null)
         {
             Row = row;
             Column = column;
             _presenter = presenter;
         }
 
-        public DataGridRow Row { get; private set; }
+        public DataGridRow Row { get; }
 
-        public DataGridColumn Column { get; private set; }
+        public DataGridColumn Column { get; }
 
         /// <summary>The element that shows the cell's value, or null while the cell is not shown or is being edited.</summary>
         public DataGridCellPresenter Presenter
         {
-            get
-            {
-                if (_presenter != null)
-                    return _presenter;
-                DataGridRowPresenter rowPresenter = Row == null ? null : Row.Presenter;
-                if (rowPresenter == null || Column == null)
-                    return null;
-                return Column.GetCellContent(rowPresenter) as DataGridCellPresenter;
-            }
+            get { return _presenter ?? (Row.Presenter is DataGridRowPresenter row ? Column.GetCellContent(row) as DataGridCellPresenter : null); }
         }
     }
 

@@ -15,9 +15,9 @@ namespace C1.WPF.DataGrid
             Column = column;
         }
 
-        public DataGridRow Row { get; private set; }
+        public DataGridRow Row { get; }
 
-        public DataGridColumn Column { get; private set; }
+        public DataGridColumn Column { get; }
     }
 
     /// <summary>C1DataGrid.BeganEdit: the column being edited and its editor.</summary>
@@ -29,9 +29,9 @@ namespace C1.WPF.DataGrid
             EditingElement = editingElement;
         }
 
-        public DataGridColumn Column { get; private set; }
+        public DataGridColumn Column { get; }
 
-        public FrameworkElement EditingElement { get; private set; }
+        public FrameworkElement EditingElement { get; }
     }
 
     /// <summary>C1DataGrid.CommittedEdit, LoadedCellPresenter and UnloadedCellPresenter: the cell.</summary>
@@ -42,7 +42,7 @@ namespace C1.WPF.DataGrid
             Cell = cell;
         }
 
-        public DataGridCell Cell { get; private set; }
+        public DataGridCell Cell { get; }
     }
 
     /// <summary>

@@ -7,7 +7,6 @@ using System.Windows.Markup;
 [assembly: XmlnsDefinition("http://schemas.componentone.com/winfx/2006/xaml", "C1.WPF")]
 [assembly: XmlnsDefinition("http://schemas.componentone.com/winfx/2006/xaml", "C1.WPF.DataGrid")]
 [assembly: XmlnsDefinition("http://schemas.componentone.com/winfx/2006/xaml", "C1.WPF.DateTimeEditors")]
-[assembly: XmlnsPrefix("http://schemas.componentone.com/winfx/2006/xaml", "c1")]
 
 // Themes/Generic.xaml holds the templates of C1NumericBox and C1ComboBox.
 [assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
