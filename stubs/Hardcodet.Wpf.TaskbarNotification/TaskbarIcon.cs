@@ -18,24 +18,9 @@ namespace Hardcodet.Wpf.TaskbarNotification
         private Popup _balloonPopup;
         private DispatcherTimer _balloonTimer;
 
-        public static readonly DependencyProperty IconProperty =
-            DependencyProperty.Register(nameof(Icon), typeof(System.Drawing.Icon), typeof(TaskbarIcon), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty ToolTipTextProperty =
-            DependencyProperty.Register(nameof(ToolTipText), typeof(string), typeof(TaskbarIcon), new PropertyMetadata(string.Empty));
-
         /// <summary>The TaskbarIcon that shows a balloon, set on the balloon.</summary>
         public static readonly DependencyProperty ParentTaskbarIconProperty =
             DependencyProperty.RegisterAttached("ParentTaskbarIcon", typeof(TaskbarIcon), typeof(TaskbarIcon));
-
-        public static readonly RoutedEvent TrayLeftMouseDownEvent =
-            EventManager.RegisterRoutedEvent("TrayLeftMouseDown", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
-
-        public static readonly RoutedEvent TrayRightMouseDownEvent =
-            EventManager.RegisterRoutedEvent("TrayRightMouseDown", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
-
-        public static readonly RoutedEvent TrayBalloonTipClickedEvent =
-            EventManager.RegisterRoutedEvent("TrayBalloonTipClicked", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
 
         /// <summary>Raised on a custom balloon when it is shown.</summary>
         public static readonly RoutedEvent BalloonShowingEvent =
@@ -46,36 +31,19 @@ namespace Hardcodet.Wpf.TaskbarNotification
             EventManager.RegisterRoutedEvent("BalloonClosing", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
 
         /// <summary>The icon of the tray entry.</summary>
-        public System.Drawing.Icon Icon
-        {
-            get { return (System.Drawing.Icon)GetValue(IconProperty); }
-            set { SetValue(IconProperty, value); }
-        }
+        public System.Drawing.Icon Icon { get; set; }
 
         /// <summary>The tool tip of the tray entry.</summary>
-        public string ToolTipText
-        {
-            get { return (string)GetValue(ToolTipTextProperty); }
-            set { SetValue(ToolTipTextProperty, value); }
-        }
+        public string ToolTipText { get; set; }
 
-        public event RoutedEventHandler TrayLeftMouseDown
-        {
-            add { AddHandler(TrayLeftMouseDownEvent, value); }
-            remove { RemoveHandler(TrayLeftMouseDownEvent, value); }
-        }
+        // With no tray entry these are never raised.
+#pragma warning disable CS0067
+        public event RoutedEventHandler TrayLeftMouseDown;
 
-        public event RoutedEventHandler TrayRightMouseDown
-        {
-            add { AddHandler(TrayRightMouseDownEvent, value); }
-            remove { RemoveHandler(TrayRightMouseDownEvent, value); }
-        }
+        public event RoutedEventHandler TrayRightMouseDown;
 
-        public event RoutedEventHandler TrayBalloonTipClicked
-        {
-            add { AddHandler(TrayBalloonTipClickedEvent, value); }
-            remove { RemoveHandler(TrayBalloonTipClickedEvent, value); }
-        }
+        public event RoutedEventHandler TrayBalloonTipClicked;
+#pragma warning restore CS0067
 
         public static TaskbarIcon GetParentTaskbarIcon(DependencyObject element)
         {
