@@ -10,35 +10,17 @@ using System.Windows.Markup;
 using System.Windows.Threading;
 
 [assembly: XmlnsDefinition("http://www.hardcodet.net/taskbar", "Hardcodet.Wpf.TaskbarNotification")]
-[assembly: XmlnsPrefix("http://www.hardcodet.net/taskbar", "tb")]
 
 namespace Hardcodet.Wpf.TaskbarNotification
 {
     public class TaskbarIcon : FrameworkElement
     {
         private Popup _balloonPopup;
-        private UIElement _balloon;
         private DispatcherTimer _balloonTimer;
 
-        public static readonly DependencyProperty IconProperty =
-            DependencyProperty.Register(nameof(Icon), typeof(System.Drawing.Icon), typeof(TaskbarIcon), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty ToolTipTextProperty =
-            DependencyProperty.Register(nameof(ToolTipText), typeof(string), typeof(TaskbarIcon), new PropertyMetadata(string.Empty));
-
-        /// <summary>The TaskbarIcon that shows a balloon; set on the balloon and inherited by its children.</summary>
+        /// <summary>The TaskbarIcon that shows a balloon, set on the balloon.</summary>
         public static readonly DependencyProperty ParentTaskbarIconProperty =
-            DependencyProperty.RegisterAttached("ParentTaskbarIcon", typeof(TaskbarIcon), typeof(TaskbarIcon),
-                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
-
-        public static readonly RoutedEvent TrayLeftMouseDownEvent =
-            EventManager.RegisterRoutedEvent("TrayLeftMouseDown", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
-
-        public static readonly RoutedEvent TrayRightMouseDownEvent =
-            EventManager.RegisterRoutedEvent("TrayRightMouseDown", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
-
-        public static readonly RoutedEvent TrayBalloonTipClickedEvent =
-            EventManager.RegisterRoutedEvent("TrayBalloonTipClicked", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
+            DependencyProperty.RegisterAttached("ParentTaskbarIcon", typeof(TaskbarIcon), typeof(TaskbarIcon));
 
         /// <summary>Raised on a custom balloon when it is shown.</summary>
         public static readonly RoutedEvent BalloonShowingEvent =
@@ -49,45 +31,23 @@ namespace Hardcodet.Wpf.TaskbarNotification
             EventManager.RegisterRoutedEvent("BalloonClosing", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
 
         /// <summary>The icon of the tray entry.</summary>
-        public System.Drawing.Icon Icon
-        {
-            get { return (System.Drawing.Icon)GetValue(IconProperty); }
-            set { SetValue(IconProperty, value); }
-        }
+        public System.Drawing.Icon Icon { get; set; }
 
         /// <summary>The tool tip of the tray entry.</summary>
-        public string ToolTipText
-        {
-            get { return (string)GetValue(ToolTipTextProperty); }
-            set { SetValue(ToolTipTextProperty, value); }
-        }
+        public string ToolTipText { get; set; }
 
-        public event RoutedEventHandler TrayLeftMouseDown
-        {
-            add { AddHandler(TrayLeftMouseDownEvent, value); }
-            remove { RemoveHandler(TrayLeftMouseDownEvent, value); }
-        }
+        // With no tray entry these are never raised.
+#pragma warning disable CS0067
+        public event RoutedEventHandler TrayLeftMouseDown;
 
-        public event RoutedEventHandler TrayRightMouseDown
-        {
-            add { AddHandler(TrayRightMouseDownEvent, value); }
-            remove { RemoveHandler(TrayRightMouseDownEvent, value); }
-        }
+        public event RoutedEventHandler TrayRightMouseDown;
 
-        public event RoutedEventHandler TrayBalloonTipClicked
-        {
-            add { AddHandler(TrayBalloonTipClickedEvent, value); }
-            remove { RemoveHandler(TrayBalloonTipClickedEvent, value); }
-        }
+        public event RoutedEventHandler TrayBalloonTipClicked;
+#pragma warning restore CS0067
 
         public static TaskbarIcon GetParentTaskbarIcon(DependencyObject element)
         {
             return (TaskbarIcon)element.GetValue(ParentTaskbarIconProperty);
-        }
-
-        internal static void SetParentTaskbarIcon(DependencyObject element, TaskbarIcon value)
-        {
-            element.SetValue(ParentTaskbarIconProperty, value);
         }
 
         public static void AddBalloonClosingHandler(DependencyObject element, RoutedEventHandler handler)
@@ -111,16 +71,13 @@ namespace Hardcodet.Wpf.TaskbarNotification
             {
                 AllowsTransparency = true,
                 PopupAnimation = animation,
-                StaysOpen = true,
                 Placement = PlacementMode.AbsolutePoint,
                 HorizontalOffset = Math.Max(workArea.Left, workArea.Right - balloon.DesiredSize.Width - 1),
                 VerticalOffset = Math.Max(workArea.Top, workArea.Bottom - balloon.DesiredSize.Height - 1),
                 Child = balloon,
             };
-            SetParentTaskbarIcon(balloon, this);
-            popup.Closed += Popup_Closed;
+            balloon.SetValue(ParentTaskbarIconProperty, this);
             _balloonPopup = popup;
-            _balloon = balloon;
             popup.IsOpen = true;
             balloon.RaiseEvent(new RoutedEventArgs(BalloonShowingEvent, this));
 
@@ -139,7 +96,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
         public void CloseBalloon()
         {
             StopTimer();
-            UIElement balloon = _balloon;
+            UIElement balloon = _balloonPopup?.Child;
             if (balloon == null)
                 return;
             var args = new RoutedEventArgs(BalloonClosingEvent, this);
@@ -151,26 +108,12 @@ namespace Hardcodet.Wpf.TaskbarNotification
         private void CloseBalloonNow()
         {
             StopTimer();
-            Popup popup = _balloonPopup;
+            if (_balloonPopup != null)
+            {
+                _balloonPopup.IsOpen = false;
+                _balloonPopup.Child = null;
+            }
             _balloonPopup = null;
-            _balloon = null;
-            if (popup != null)
-            {
-                popup.Closed -= Popup_Closed;
-                popup.IsOpen = false;
-                popup.Child = null;
-            }
-        }
-
-        private void Popup_Closed(object sender, EventArgs e)
-        {
-            // The balloon closed its popup itself (after its own fade-out).
-            if (ReferenceEquals(sender, _balloonPopup))
-            {
-                StopTimer();
-                _balloonPopup = null;
-                _balloon = null;
-            }
         }
 
         private void StopTimer()
