@@ -17,7 +17,7 @@ namespace InventoryPlus
         {
             // Every thread starts signed out; LoginWindow puts the user's identity on this principal.
             AppDomain.CurrentDomain.SetThreadPrincipal(new CustomPrincipal());
-            Plugins = new PluginLoader<IPlugin>(Path.Combine(AppContext.BaseDirectory, "Plugins")).Plugins ?? new List<IPlugin>();
+            Plugins = new PluginLoader<IPlugin>(Path.Combine(AppContext.BaseDirectory, "Plugins")).Plugins;
             base.OnStartup(e);
         }
     }

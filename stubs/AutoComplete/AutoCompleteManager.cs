@@ -25,7 +25,7 @@ namespace AutoComplete.core
 
         public AutoCompleteManager(TextBox textBox)
         {
-            _textBox = textBox ?? throw new ArgumentNullException(nameof(textBox));
+            _textBox = textBox;
 
             // Items that take no focus, so a click does not take it from the box (and close the list).
             var itemStyle = new Style(typeof(ListBoxItem));
@@ -38,7 +38,7 @@ namespace AutoComplete.core
             _textBox.LostKeyboardFocus += (s, e) => Show(null);
         }
 
-        /// <summary>Where the suggestions come from; without one nothing is suggested.</summary>
+        /// <summary>Where the suggestions come from.</summary>
         public IAutoCompleteDataProvider DataProvider { get; set; }
 
         /// <summary>Whether the DataProvider is asked on a worker thread.</summary>
@@ -51,7 +51,7 @@ namespace AutoComplete.core
             string text = _textBox.Text;
             IAutoCompleteDataProvider provider = DataProvider;
             int queryNumber = ++_queryNumber;
-            if (provider == null || string.IsNullOrEmpty(text) || !_textBox.IsKeyboardFocusWithin)
+            if (string.IsNullOrEmpty(text) || !_textBox.IsKeyboardFocusWithin)
                 Show(null);
             else if (!Asynchronous)
                 Show(GetItems(provider, text));
@@ -66,15 +66,7 @@ namespace AutoComplete.core
 
         private static List<string> GetItems(IAutoCompleteDataProvider provider, string text)
         {
-            try
-            {
-                return (provider.GetItems(text) ?? Enumerable.Empty<string>()).ToList();
-            }
-            catch (Exception)
-            {
-                // A provider that fails offers nothing; typing goes on.
-                return new List<string>();
-            }
+            return provider.GetItems(text).ToList();
         }
 
         /// <summary>Lists the suggestions under the box; none (or null) closes the list.</summary>
@@ -89,7 +81,7 @@ namespace AutoComplete.core
         private void List_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             var element = e.OriginalSource as DependencyObject;
-            var container = element == null ? null : ItemsControl.ContainerFromElement(_list, element) as ListBoxItem;
+            var container = ItemsControl.ContainerFromElement(_list, element) as ListBoxItem;
             if (container == null)
                 return;
             string suggestion = (string)container.Content;

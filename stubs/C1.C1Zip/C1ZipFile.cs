@@ -3,7 +3,6 @@
 // file, Open names the zip file to add to, Password (when set) encrypts the entries added after
 // it (traditional PKWARE encryption, which Windows Explorer and 7-Zip open), Entries.Add puts a
 // file into the zip under its file name, Close ends the work. Each Add is written at once.
-using System;
 using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
 
@@ -28,8 +27,6 @@ namespace C1.C1Zip
         /// <summary>Makes an empty zip file (replacing any file of that name) and works on it.</summary>
         public void Create(string fileName)
         {
-            if (string.IsNullOrEmpty(fileName))
-                throw new ArgumentNullException(nameof(fileName));
             using (var stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None))
             using (var zip = new ZipOutputStream(stream))
             {
@@ -41,10 +38,6 @@ namespace C1.C1Zip
         /// <summary>Works on an existing zip file.</summary>
         public void Open(string fileName)
         {
-            if (string.IsNullOrEmpty(fileName))
-                throw new ArgumentNullException(nameof(fileName));
-            if (!File.Exists(fileName))
-                throw new FileNotFoundException("Zip file not found.", fileName);
             _fileName = fileName;
         }
 
@@ -56,13 +49,6 @@ namespace C1.C1Zip
 
         internal void AddFile(string sourceFile, string entryName)
         {
-            if (_fileName == null)
-                throw new InvalidOperationException("No zip file is open: call Create or Open first.");
-            if (string.IsNullOrEmpty(sourceFile))
-                throw new ArgumentNullException(nameof(sourceFile));
-            if (!File.Exists(sourceFile))
-                throw new FileNotFoundException("File to add not found.", sourceFile);
-
             using (var zip = new ZipFile(_fileName))
             {
                 if (!string.IsNullOrEmpty(Password))

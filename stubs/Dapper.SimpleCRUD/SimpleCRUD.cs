@@ -46,7 +46,7 @@ namespace Dapper
         public static T Get<T>(this IDbConnection connection, object id, IDbTransaction transaction = null)
         {
             EntityMap map = MapOf(typeof(T));
-            string sql = SelectSql(map) + " where " + Quote(map.RequireKey().Column) + " = @id";
+            string sql = SelectSql(map) + " where " + Quote(map.Key.Column) + " = @id";
             return connection.Query<T>(sql, new { id }, transaction, true).FirstOrDefault();
         }
 
@@ -94,7 +94,6 @@ namespace Dapper
         /// </summary>
         public static long? Insert<TEntity>(this IDbConnection connection, TEntity entityToInsert, IDbTransaction transaction = null)
         {
-            if (entityToInsert == null) throw new ArgumentNullException(nameof(entityToInsert));
             EntityMap map = MapOf(entityToInsert.GetType());
             bool autoKey = map.Key != null && IsInteger(map.Key.Property.PropertyType);
             List<ColumnMap> columns = map.Columns.Where(c => !(autoKey && c == map.Key)).ToList();
@@ -116,9 +115,8 @@ namespace Dapper
         /// <summary>Writes every column but the key to the row with the entity's key; returns rows affected.</summary>
         public static int Update<TEntity>(this IDbConnection connection, TEntity entityToUpdate)
         {
-            if (entityToUpdate == null) throw new ArgumentNullException(nameof(entityToUpdate));
             EntityMap map = MapOf(entityToUpdate.GetType());
-            ColumnMap key = map.RequireKey();
+            ColumnMap key = map.Key;
             List<ColumnMap> columns = map.Columns.Where(c => c != key).ToList();
 
             string sql = "update " + Quote(map.Table) + " set "
@@ -131,15 +129,14 @@ namespace Dapper
         /// <summary>Deletes the row with the entity's key; returns rows affected.</summary>
         public static int Delete<T>(this IDbConnection connection, T entityToDelete)
         {
-            if (entityToDelete == null) throw new ArgumentNullException(nameof(entityToDelete));
-            return connection.Delete<T>(MapOf(typeof(T)).RequireKey().Property.GetValue(entityToDelete));
+            return connection.Delete<T>(MapOf(typeof(T)).Key.Property.GetValue(entityToDelete));
         }
 
         /// <summary>Deletes the row of table T whose key equals id; returns rows affected.</summary>
         public static int Delete<T>(this IDbConnection connection, object id)
         {
             EntityMap map = MapOf(typeof(T));
-            string sql = "delete from " + Quote(map.Table) + " where " + Quote(map.RequireKey().Column) + " = @id";
+            string sql = "delete from " + Quote(map.Table) + " where " + Quote(map.Key.Column) + " = @id";
             return connection.Execute(sql, new { id });
         }
 
@@ -153,17 +150,9 @@ namespace Dapper
 
         private sealed class EntityMap
         {
-            public Type Type;
             public string Table;
             public List<ColumnMap> Columns; // every mapped column, the key included
-            public ColumnMap Key;           // null when the class has none
-
-            public ColumnMap RequireKey()
-            {
-                if (Key == null)
-                    throw new InvalidOperationException("Entity " + Type.Name + " has no [Key] property and no property named Id.");
-                return Key;
-            }
+            public ColumnMap Key;
         }
 
         private static EntityMap MapOf(Type type)
@@ -174,7 +163,7 @@ namespace Dapper
         private static EntityMap BuildMap(Type type)
         {
             TableAttribute table = type.GetCustomAttribute<TableAttribute>(true);
-            EntityMap map = new EntityMap { Type = type, Table = table != null ? table.Name : type.Name, Columns = new List<ColumnMap>() };
+            EntityMap map = new EntityMap { Table = table != null ? table.Name : type.Name, Columns = new List<ColumnMap>() };
 
             // Most derived declaration first, so a property re-declared with "new" is mapped once.
             IEnumerable<PropertyInfo> properties = type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
@@ -239,11 +228,9 @@ namespace Dapper
 
         private static string WhereSql(EntityMap map, object whereConditions, DynamicParameters parameters)
         {
-            if (whereConditions == null) return "";
             List<string> terms = new List<string>();
             foreach (PropertyInfo p in whereConditions.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (p.GetIndexParameters().Length > 0) continue;
                 ColumnMap mapped = map.Columns.FirstOrDefault(c => string.Equals(c.Property.Name, p.Name, StringComparison.OrdinalIgnoreCase));
                 string column = Quote(mapped != null ? mapped.Column : p.Name);
                 object value = p.GetValue(whereConditions);

@@ -61,8 +61,6 @@ namespace Hardcodet.Wpf.TaskbarNotification
         /// </summary>
         public void ShowCustomBalloon(UIElement balloon, PopupAnimation animation, int? timeout)
         {
-            if (balloon == null)
-                throw new ArgumentNullException(nameof(balloon));
             CloseBalloonNow();
 
             balloon.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));

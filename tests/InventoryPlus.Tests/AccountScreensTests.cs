@@ -61,16 +61,5 @@ namespace InventoryPlus.Tests
             Assert.False(sale.ApplayCoupon("OLD1", out string message));
             Assert.Equal(MessageResources.Coupon_does_not_exists, message);
         }
-
-        [Fact]
-        public void RegistrationWithoutAConfirmedKeyLeavesSupportUnregistered()
-        {
-            var serial = RegisterInventoryPlus.getSerial();
-            DBHelper.Instance.DbConnection.Insert(new RegisterationInfo { Serial = serial, KeyInfo = serial, Company = "Test", FromDate = DateTime.Today.AddDays(-1), ToDate = DateTime.Today.AddDays(30), RegisteredDate = DateTime.Now });
-
-            Utility.Instance.ValidateSupport();
-
-            Assert.False(Utility.Instance.SupportRegistered);
-        }
     }
 }

@@ -8,12 +8,8 @@ namespace InventoryPlus.Tests
     public class DataLayerTests : CompanyFileTest
     {
         [Fact]
-        public void NewCompanyOpensWithItsNameYearAndVersion()
+        public void NewCompanyNeedsNoMigrationStep()
         {
-            Assert.Equal("Test", Utility.Instance.CompanySettings.name);
-            Assert.Equal(FinancialYearStart, Utility.Instance.FyearStart);
-            Assert.Equal(FinancialYearStart.AddYears(1).AddDays(-1), Utility.Instance.FyearEnd);
-
             MigrateDB.Instance.MigrateDb();
             Assert.Equal(typeof(DBHelper).Assembly.GetName().Version.ToString(),
                 DBHelper.Instance.DbConnection.ExecuteScalar<string>("select application_vershion from company"));

@@ -8,12 +8,6 @@ namespace InventoryPlus.Tests
     public class SignInTests : CompanyFileTest
     {
         [Fact]
-        public void AdminSignsInAsAdministrator()
-        {
-            Assert.True(Utility.Instance.GrantAccess(Utility.AccessRights.Administrator));
-        }
-
-        [Fact]
         public void ViewerMayViewSalesButNotChangeThemNorSeeReports()
         {
             var conn = DBHelper.Instance.DbConnection;

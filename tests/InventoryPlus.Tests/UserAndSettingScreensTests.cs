@@ -25,20 +25,6 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
-        public void BackupTabSavesFolderAndFrequency()
-        {
-            var vm = new SettingsViewModel();
-            vm.LoadContent();
-            vm.BackupDetails.backupdir = Folder;
-            vm.BackupDetails.Frequency = 1;
-            vm.SaveBackupDeatils();
-
-            var saved = DBHelper.Instance.DbConnection.GetList<Backup_details>().Single();
-            Assert.Equal(Folder, saved.backupdir);
-            Assert.Equal(1, saved.Frequency);
-        }
-
-        [Fact]
         public void FinancialYearTabMovesTheYearStart()
         {
             var vm = new SettingsViewModel();

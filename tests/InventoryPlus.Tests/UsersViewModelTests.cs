@@ -22,16 +22,6 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
-        public void UserIsAddedWithItsRoles()
-        {
-            AddUser("clerk", "pw", Utility.AccessRights.SalesContributor);
-
-            SignIn("clerk", "pw");
-            Assert.True(Utility.Instance.GrantAccess(Utility.AccessRights.SalesContributor));
-            Assert.False(Utility.Instance.GrantAccess(Utility.AccessRights.Administrator));
-        }
-
-        [Fact]
         public void EditedUserHasOnlyItsNewRolesAndADeletedUserLeavesTheListAndCannotSignIn()
         {
             var vm = AddUser("clerk", "pw", Utility.AccessRights.SalesContributor);

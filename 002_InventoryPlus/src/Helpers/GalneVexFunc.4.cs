@@ -6,12 +6,27 @@ using System.Text;
 using Business.Entities;
 using Business.Entities.Entities;
 using Common.Utilities;
+using DevExpress.Xpf.NavBar;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Messaging;
 using InventoryPlus.DataSet;
 using InventoryPlus.Library;
+using InventoryPlus.View;
 using System.Windows.Controls;
 using System.Windows;
 using Dapper;
+using Common;
 using LocalResources;
+using DevExpress.Xpf.Grid;
+using System.Dynamic;
+using System.Linq.Expressions;
+using DevExpress.XtraPrinting;
+using Entities = Business.Entities.Entities;
+using DevExpress.Xpf.Printing;
+using CommonServiceLocator;
+using System.ComponentModel.Composition;
+using DevExpress.XtraReports.UI;
+using System.Windows.Threading;
 
 namespace InventoryPlus.Helpers
 {

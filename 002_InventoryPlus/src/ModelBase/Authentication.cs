@@ -20,7 +20,7 @@ namespace ModelBase.Bases
             Email = email;
             LocalCulture = localCulture;
             LoginTime = loginTime;
-            Roles = roles ?? new List<UsersRole>();
+            Roles = roles;
         }
 
         public long Id { get; private set; }

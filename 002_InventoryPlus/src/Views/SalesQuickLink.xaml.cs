@@ -6,6 +6,7 @@ using System.IO;
 using InventoryPlus.Library;
 using InventoryPlus.ViewModel;
 using LocalResources;
+using DialogResult = System.Windows.Forms.DialogResult;
 using CommonServiceLocator;
 using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 

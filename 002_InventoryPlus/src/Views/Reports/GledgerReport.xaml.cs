@@ -389,7 +389,7 @@ namespace InventoryPlus.Views.Reports
 
                             _logger.Trace(String.Format("OpenInvoice purchase_no = {0},bill_dt ={1} ", SelectedItem.vrano, SelectedItem.date));
                             // FirstOrDefault throws on .Id when the entry's head is missing from
-                            // TranderColl. date.Value throws when the entry has no date.
+                            // TraderColl. date.Value throws when the entry has no date.
                             Purchase.Vm.SelectedPurchaseHeader.Head_Id = Purchase.Vm.TraderColl.Where(s => s.Id == SelectedItem.Head_Id).FirstOrDefault().Id;
                             Purchase.Vm.SelectedPurchaseHeader.bill_dt = SelectedItem.date.Value.Date;
                             Purchase.Vm.SelectedPurchaseHeader.type = type;
