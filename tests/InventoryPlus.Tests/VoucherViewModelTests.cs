@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Business.Entities.Entities;
 using Common.Utilities;
@@ -43,18 +42,12 @@ namespace InventoryPlus.Tests
             return vm;
         }
 
-        /// <summary>Save commits the voucher, then prints it through a WPF window, which cannot load here.</summary>
-        private static void Save(VoucherViewModel vm)
-        {
-            Assert.Contains("PresentationFramework", Assert.Throws<FileNotFoundException>(() => vm.Save("R")).Message);
-        }
-
         [Fact]
         public void ReceiptFromACustomerLowersHisBalanceAndTakesTheNextNumber()
         {
             var ravi = AddParty("Ravi", ob: 100);
 
-            Save(Receipt((ravi, 60)));
+            Receipt((ravi, 60)).Save("R");
 
             var balance = GalneVexFunc.getLedgerBalance(ravi);
             Assert.Equal(40, balance.balance);
@@ -71,7 +64,7 @@ namespace InventoryPlus.Tests
             var ravi = AddParty("Ravi", billwise: true);
             AddBill(ravi, 1, 100);
 
-            Save(Receipt((ravi, 100)));
+            Receipt((ravi, 100)).Save("R");
 
             Assert.Equal(1, DBHelper.Instance.DbConnection.ExecuteScalar<long>("select nil_balance from Invoice_payment where vra_no = '1'"));
         }
@@ -83,14 +76,36 @@ namespace InventoryPlus.Tests
             var mala = AddParty("Mala", billwise: true);
             AddBill(ravi, 1, 100);
             AddBill(mala, 2, 50);
-            Save(Receipt((ravi, 100), (mala, 50)));
+            var receipt = Receipt((ravi, 100), (mala, 50));
+            receipt.Header.particular = "cheque 4411";
+            receipt.Save("R");
 
             var vm = new VoucherViewModel();
             vm.onLoad("R");
             Assert.True(vm.loadVoucher(1, "R"));
 
+            Assert.Equal("cheque 4411", vm.Header.particular);
             Assert.Equal(2, vm.Voucher.Count);
             Assert.All(vm.Voucher, line => Assert.Equal(line.Head_Id, Assert.Single(line.Customer_Transaction).party_id));
+        }
+
+        [Fact]
+        public void JournalWithACashLineIsStoredAsEntered()
+        {
+            var ravi = AddParty("Ravi");
+            var vm = new VoucherViewModel();
+            vm.onLoad("J");
+            vm.AddNewVourcher("J");
+            vm.Adjustment[0].Head_Id = 1;
+            vm.Adjustment[0].debit = 500;
+            vm.AddNewVourcher("J");
+            vm.Adjustment[1].Head_Id = ravi.Id;
+            vm.Adjustment[1].credit = 500;
+
+            vm.Save("J");
+
+            var cash = Assert.Single(DBHelper.Instance.DbConnection.GetList<cashbook>(new { Head_Id = 1L }));
+            Assert.Equal("500 0", $"{cash.debit:0} {cash.credit:0}");
         }
     }
 }

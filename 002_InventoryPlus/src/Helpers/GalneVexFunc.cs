@@ -25,6 +25,7 @@ namespace InventoryPlus.Helpers
             var last = transactions.LastOrDefault();
             return new DataSet.General_Ledger
             {
+                Head_Id = head.Id,
                 debit = transactions.Sum(s => s.debit),
                 credit = transactions.Sum(s => s.credit),
                 balance = last == null ? 0 : last.balance,

@@ -82,7 +82,7 @@ namespace InventoryPlus.ViewModel
         public Items getItem(long Id)
         {
             _logger.Debug("Started");
-            var list = DBHelper.Instance.DbConnection.Get<Items>(Id);
+            var list = Library.Utility.Instance.getItem(Id);
             _logger.Debug("Completed");
             return list;
         }

@@ -232,7 +232,6 @@ namespace InventoryPlus.ViewModel
                     {
                         Header.vrano = Number.ToString();
                         Header.date = Voucher[0].date;
-                        Header.particular = Voucher[0].particular;
                         if (type == "R")
                         {
                             // To find which line is the header's cash or bank head, the code first
@@ -313,6 +312,8 @@ namespace InventoryPlus.ViewModel
                                 }
                             }
                         }
+                        // Taken from a party line: the balancing line carries the party's name.
+                        Header.particular = Voucher[0].particular;
                     }
                     RaisePropertyChanged("Voucher");
                     RaisePropertyChanged("Header");
@@ -530,10 +531,6 @@ namespace InventoryPlus.ViewModel
                         }
                     }
                 }
-                // Printing and reloading happen only after the commit. If Save throws, the screen
-                // keeps what the user entered so it can be saved again.
-                Print(type);
-                onLoad(type);
             }
             if (type == "J")
             {
@@ -565,27 +562,7 @@ namespace InventoryPlus.ViewModel
                             });
                             foreach (var itm in Adjustment)
                             {
-                                decimal drAmount = 0m;
-                                decimal crAmount = 0m;
-                                // For journal lines on a cash account, debit and credit are
-                                // swapped before the insert and swapped back afterwards. This
-                                // keeps the stored direction different from what the grid shows
-                                // while leaving the grid unchanged for printing. The swap-back is
-                                // skipped when both amounts are zero.
-                                if (HeadsColl.Where(s => s.Id == itm.Head_Id).Select(s => s.Group_Id).DefaultIfEmpty(0).First() == Utility.Instance.CashAccount)
-                                {
-
-                                    drAmount = itm.credit.GetValueOrDefault(0m);
-                                    crAmount = itm.debit.GetValueOrDefault(0m);
-                                    itm.credit = crAmount;
-                                    itm.debit = drAmount;
-                                }
                                 conn.Insert(itm);
-                                if (drAmount + crAmount > 0m)
-                                {
-                                    itm.credit = drAmount;
-                                    itm.debit = crAmount;
-                                }
                             }
                             if (count == 0)
                             {
@@ -601,8 +578,6 @@ namespace InventoryPlus.ViewModel
                         }
                     }
                 }
-                Print(type);
-                onLoad(type);
             }
             _logger.Debug("Completed");
         }

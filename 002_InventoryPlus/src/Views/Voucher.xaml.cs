@@ -252,6 +252,10 @@ namespace InventoryPlus.Views
             UiServices.SetBusyState();
 
             Vm.Save(sVoucher);
+            // Printing and reloading happen only after the commit. If Save throws, the screen
+            // keeps what the user entered so it can be saved again.
+            Vm.Print(sVoucher);
+            Vm.onLoad(sVoucher);
             cmbHeadsBy.Focus();
         }
 
