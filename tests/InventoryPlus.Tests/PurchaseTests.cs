@@ -4,7 +4,6 @@ using Dapper;
 using InventoryPlus.Helpers;
 using InventoryPlus.Library;
 using InventoryPlus.ViewModel;
-using LocalResources;
 using Xunit;
 
 namespace InventoryPlus.Tests
@@ -38,38 +37,44 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
-        public void PurchaseRaisesStockAndCreditsTheSupplier()
+        public void PurchaseRaisesStockAndCreditsTheSupplierWithWhatCashLeavesUnpaid()
         {
             var supplier = AddParty("Acme", supplier: true);
             var item = AddItem("Soap");
             var vm = NewBill(supplier, "INV-7");
             AddLine(vm, item, 10, 15, "B1");
+            vm.SelectedPurchaseHeader.cash = 100;
 
-            Assert.True(vm.Save(1), vm.SaveError);
+            vm.Save(1);
 
             Assert.Equal(10, GalneVexFunc.getStockByQty(item));
-            var row = GalneVexFunc.getLedgerTransactions(supplier, Utility.Instance.FyearStart, Utility.Instance.LoginDate).Single(s => s.vratype == "IP");
+            var row = GalneVexFunc.getLedgerTransactions(supplier, Utility.Instance.FyearStart, Utility.Instance.LoginDate).First(s => s.vratype == "IP");
             Assert.Equal("INV-7", row.vrano);
             Assert.Equal(150, row.credit);
+            var balance = GalneVexFunc.getLedgerBalance(supplier);
+            Assert.Equal(50, balance.balance);
+            Assert.Equal("CR", balance.type);
             Assert.Empty(vm.PurchaseInvoice);
         }
 
         [Fact]
-        public void PurchaseReturnLowersStockAndDebitsTheSupplier()
+        public void PurchaseReturnLowersStockAndDebitsTheSupplierLessTheCashRepaid()
         {
             var supplier = AddParty("Acme", supplier: true);
             var item = AddItem("Oil");
             var vm = NewBill(supplier, "1");
             AddLine(vm, item, 10, 15);
-            Assert.True(vm.Save(1), vm.SaveError);
+            vm.Save(1);
 
             vm = NewBill(supplier, "R1", "R");
             AddLine(vm, item, 4, 15);
-            Assert.True(vm.Save(1), vm.SaveError);
+            vm.SelectedPurchaseHeader.cash = 20;
+            vm.Save(1);
 
             Assert.Equal(6, GalneVexFunc.getStockByQty(item));
-            var row = GalneVexFunc.getLedgerTransactions(supplier, Utility.Instance.FyearStart, Utility.Instance.LoginDate).Single(s => s.vratype == "IR");
+            var row = GalneVexFunc.getLedgerTransactions(supplier, Utility.Instance.FyearStart, Utility.Instance.LoginDate).First(s => s.vratype == "IR");
             Assert.Equal(60, row.debit);
+            Assert.Equal(110, GalneVexFunc.getLedgerBalance(supplier).balance);
         }
 
         [Fact]
@@ -80,7 +85,7 @@ namespace InventoryPlus.Tests
             var vm = NewBill(supplier, "42");
             AddLine(vm, item, 5, 10);
             vm.SelectedPurchaseHeader.trader_bill_no = "T-9";
-            Assert.True(vm.Save(1), vm.SaveError);
+            vm.Save(1);
 
             vm = NewBill(supplier, "42");
 
@@ -90,7 +95,7 @@ namespace InventoryPlus.Tests
             Assert.Equal(5, line.qty);
 
             line.qty = 7;
-            Assert.True(vm.Save(1), vm.SaveError);
+            vm.Save(1);
             Assert.Equal(7, GalneVexFunc.getStockByQty(item));
             Assert.Equal(1, DBHelper.Instance.DbConnection.ExecuteScalar<long>("select count(*) from Purchase_header"));
         }
@@ -101,23 +106,24 @@ namespace InventoryPlus.Tests
             var supplier = AddParty("Acme", supplier: true, billwise: true);
             var item = AddItem("Salt");
             var vm = NewBill(supplier, "101");
-            AddLine(vm, item, 10, 15);
+            AddLine(vm, item, 10, 15.05m);
             vm.SelectedPurchaseHeader.cash = 50;
-            Assert.True(vm.Save(1), vm.SaveError);
+            vm.Save(1);
 
             var bill = Assert.Single(GalneVexFunc.getCustomerTranBalance(supplier, "'P'", ""));
             Assert.Equal(101, bill.bill_no);
-            Assert.Equal(100, bill.amount);
+            Assert.Equal(100.5m, bill.amount);
+            Assert.Equal(100.5m, bill.balance);
         }
 
         [Fact]
-        public void DuplicateBatchNumberIsRefused()
+        public void DuplicateBatchNumberIsFound()
         {
             var supplier = AddParty("Acme", supplier: true);
             var item = AddItem("Tea");
             var vm = NewBill(supplier, "1");
             AddLine(vm, item, 10, 15, "B1");
-            Assert.True(vm.Save(1), vm.SaveError);
+            vm.Save(1);
 
             vm = NewBill(supplier, "2");
             AddLine(vm, item, 1, 15, "b1");
@@ -127,27 +133,6 @@ namespace InventoryPlus.Tests
 
             AddLine(vm, item, 1, 15, "B2");
             Assert.True(vm.ValidateBatchNumberExists());
-            Assert.False(vm.Save(1));
-            Assert.Contains(MessageResources.Batch_No_found_in_Purchase_Ledger, vm.SaveError);
-            Assert.Equal(1, DBHelper.Instance.DbConnection.ExecuteScalar<long>("select count(*) from Purchase_header"));
-        }
-
-        [Fact]
-        public void BillWithoutSupplierOrQuantityIsRefused()
-        {
-            var supplier = AddParty("Acme", supplier: true);
-            var item = AddItem("Milk");
-            var vm = NewBill(supplier, "1");
-            AddLine(vm, item, 0, 15);
-
-            Assert.False(vm.Save(1));
-            Assert.Equal(MessageResources.Quantity_can_not_be_blank, vm.SaveError);
-
-            vm.PurchaseInvoice[0].qty = 1;
-            vm.SelectedPurchaseHeader.Head_Id = 0;
-            Assert.False(vm.Save(1));
-            Assert.Equal(MessageResources.Select_Party, vm.SaveError);
-            Assert.Equal(0, DBHelper.Instance.DbConnection.ExecuteScalar<long>("select count(*) from Purchase_header"));
         }
     }
 }

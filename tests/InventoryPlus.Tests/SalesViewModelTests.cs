@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -91,15 +90,16 @@ namespace InventoryPlus.Tests
         }
 
         /// <summary>
-        /// SaveSalesTransaction: recalculate, then Save(1). Save commits the bill and then prints it
-        /// through a WPF preview (PrintBill), which cannot load here.
+        /// SaveSalesTransaction: recalculate, then what Save(1) commits: the script BuildSql makes.
+        /// Save then prints the bill (PrintBill names WPF types, so a test cannot call Save).
         /// </summary>
         private static Sales_header SaveBill(SalesViewModel vm)
         {
             foreach (var line in vm.SalesInvoice)
                 vm.CalculateItemAmount(line);
             vm.CalcualteTotalAmount();
-            Assert.Contains("PresentationFramework", Assert.Throws<FileNotFoundException>(() => vm.Save(1)).Message);
+            var buildSql = typeof(SalesViewModel).GetMethod("BuildSql", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            DBHelper.Instance.DbConnection.ExecuteScalar<long>(buildSql.Invoke(vm, new object[] { new System.Text.StringBuilder() }).ToString());
             return DBHelper.Instance.DbConnection.GetList<Sales_header>(new { bill_no = vm.SelectedSalesHeader.bill_no, type = vm.SelectedSalesHeader.type }).Single();
         }
 
@@ -174,6 +174,23 @@ namespace InventoryPlus.Tests
             Assert.Equal(90, bill.net_amount);
             Assert.Equal(5, DBHelper.Instance.DbConnection.GetList<Sales_invoice>(new { bill_no = 1 }).Single().discount);
             Assert.Equal(1, DBHelper.Instance.DbConnection.Get<Discount_Coupon>(coupons.SelectedItem.Id).claim_Count);
+        });
+
+        [Fact]
+        public void FlatCouponOnANewLineTakesItsAmountOff() => OnScreen(() =>
+        {
+            var coupons = new DiscountViewModel();
+            coupons.onLoad();
+            coupons.SelectedItem = new Discount_Coupon { name = "Ten off", code = "TENOFF", discount_type = 1, discount = 10, discount_type_on = 1, coupon_can_be_used = -1, coupon_can_be_used_by_user = -1, claim_Count = 0 };
+            coupons.Save(1);
+            var tea = NewItem("Tea", 50, 5);
+            var vm = OpenSales();
+            var line = AddLine(vm, tea, 2);
+
+            Assert.True(vm.ApplayCoupon("TENOFF", out _));
+
+            Assert.Equal(5, line.discount);
+            Assert.Equal(90, vm.SelectedSalesHeader.net_amount);
         });
 
         [Fact]

@@ -12,16 +12,17 @@ namespace InventoryPlus.Tests
     public class StockAndLedgerTests : CompanyFileTest
     {
         [Fact]
-        public void StockOfABatchFollowsPurchasePurchaseReturnAndSale()
+        public void StockOfABatchFollowsPurchasePurchaseReturnSaleAndSalesReturnAtAnotherRate()
         {
             var item = AddItem("Soap");
             AddPurchase(item.Id, "P", 10);
             AddPurchase(item.Id, "R", 2);
             AddSale(item.Id, 1, 3, 60);
+            AddSale(item.Id, 2, 1, 25, "C");
 
             var batch = Assert.Single(GalneVexFunc.getStockByBatch(item, null, "", "", ""));
             Assert.Equal("B1", batch.batch_no);
-            Assert.Equal(5, batch.stock_qty);
+            Assert.Equal(6, batch.stock_qty);
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace InventoryPlus.Helpers
                              bill_no = s.bill_no,
                              bill_dt = Convert.ToDateTime(s.bill_dt),
                              bill_type = s.bill_type,
-                             balance = s.bal_amount,
+                             balance = Convert.ToDecimal(s.bal_amount),
                              balance_type = s.bal_amount < 0 ? "DB" : "CR",
                              amount = s.amount,
                              credit_period = Convert.ToInt16(s.credit_period),

@@ -27,7 +27,7 @@ namespace InventoryPlus.Helpers
                                                                         InventoryPlus.Library.Utility.Instance.CompanySettings.Currency_No_Of_DecimalPlace.ToString(),
                                                                       @") AS rate, 'C' as type, '{3}' as batch_no, uom   FROM sales_Invoice WHERE item_id={0}  and type='C' and date(bill_dt) between date('{1}') and  date('{2}') group by uom  )");
 
-        public static string SQL_Stock_by_QTY_AllBatch = @"select distinct rst.batch_no, date(rst.batch_dt) as batch_dt, rst.mrp, rst.rate, rst.uom, {1},
+        public static string SQL_Stock_by_QTY_AllBatch = @"select distinct rst.batch_no, date(rst.batch_dt) as batch_dt, rst.mrp, rst.uom, {1},
                                                         (select ifnull(O,0)+ifnull(P,0)-ifnull(R,0)-ifnull(S,0)+ifnull(C,0)+ifnull(SIN,0)-ifnull(SOUT,0) from  ( SELECT  
                                                         (select sum(purchase_Invoice.qty)  FROM purchase_Invoice WHERE item_id={0} and ifnull(uom,0)=rst.uom  and type='P' and mrp=rst.mrp and ifnull(batch_no,'') = rst.batch_no and ifnull(date(batch_dt),'')=ifnull(rst.batch_dt,'') ) as P,  
 											            (select sum(purchase_Invoice.qty)  FROM purchase_Invoice WHERE item_id={0}  and ifnull(uom,0)=rst.uom and type='O'  and mrp=rst.mrp and ifnull(batch_no,'') = rst.batch_no and ifnull(date(batch_dt),'')=ifnull(rst.batch_dt,'') ) as O,  
@@ -63,8 +63,12 @@ namespace InventoryPlus.Helpers
 
         public static string SQLTraderTransaction = @" --party purchase transaction
                             select * from ( select date(bill_dt) as date, ('P. Inv No. '||CAST(bill_no as text)) as particular, net_amount as credit, 0 as debit,  Head_Id, bill_no as vrano,'IP' as vratype from Purchase_header where Head_Id={0} and type='P'  and date(bill_dt) between date('{1}') and  date('{2}')  union all
+                            --party purchase cash paid
+                            select date(bill_dt) as date, ('Cash Paid : '|| CAST(cash as text) || ' - P. Inv No. '||CAST(bill_no as text)) as particular, 0 as credit, cash as debit,  Head_Id, bill_no as vrano,'IP' as vratype from Purchase_header where Head_Id={0} and type='P' and cash>0  and date(bill_dt) between date('{1}') and  date('{2}')  union all
                             --party purchase return transaction
                             select date(bill_dt) as date, ('P. R. Inv No. '||CAST(bill_no as text)) as particular, 0 as credit, net_amount as debit,  Head_Id, bill_no as vrano,'IR' as vratype from Purchase_header where Head_Id={0} and type='R'  and date(bill_dt) between date('{1}') and  date('{2}')  union all
+                            --party purchase return cash paid
+                            select date(bill_dt) as date, ('Cash Paid : '|| CAST(cash as text) || ' - P. R. Inv No. '||CAST(bill_no as text)) as particular, cash as credit, 0 as debit,  Head_Id, bill_no as vrano,'IR' as vratype from Purchase_header where Head_Id={0} and type='R' and cash>0  and date(bill_dt) between date('{1}') and  date('{2}')  union all
                             --customer sales transaction
                             select date(bill_dt) as date, ('S. Bill No. '||CAST(bill_no as text)) as particular, 0 as credit, net_amount as debit,  Head_Id, CAST(bill_no as text) as vrano,'S' as vratype from sales_header where Head_Id={0} and type='S' and Head_Id in (select h.Id from Heads h inner join Heads_groups g on h.Group_Id=g.Id where g.Id<>20 and h.Id={0}) and date(bill_dt) between date('{1}') and  date('{2}')  union all
                             --cheque and credit card paid for sale

@@ -36,7 +36,7 @@ namespace InventoryPlus.ViewModel
         private bool _isDeleteBtnEnable;
 
         // Key (bill_no, Head_Id, type) of the bill loadPurchase found, or null for a new bill.
-        // Saving replaces that bill, and a save under another key must not hit an existing one.
+        // Saving replaces that bill.
         private Purchase_header _loadedBill;
 
         public List<Custom_field_master> CustomfieldPurchaseHeaderColl = new List<Custom_field_master>();
@@ -136,9 +136,6 @@ namespace InventoryPlus.ViewModel
             get { return _isDeleteBtnEnable; }
             set { _isDeleteBtnEnable = value; RaisePropertyChanged("isDeleteBtnEnable"); }
         }
-
-        /// <summary>Why the last Save refused, or null when it saved.</summary>
-        public string SaveError { get; private set; }
         #endregion
 
         #region Methods
@@ -315,31 +312,18 @@ namespace InventoryPlus.ViewModel
         }
 
         /// <summary>
-        /// saveType 1 saves the bill (replacing the loaded one), 2 deletes the loaded bill. Returns
-        /// false, with SaveError set, when the bill is refused; after a save or delete the screen
-        /// starts a new bill.
+        /// saveType 1 saves the bill (replacing the loaded one), 2 deletes the loaded bill; the
+        /// screen checks the bill first. After a save or delete the screen starts a new bill.
         /// </summary>
-        public bool Save(int saveType)
+        public void Save(int saveType)
         {
             _logger.Debug("Started");
-            SaveError = null;
             if (saveType == 2)
             {
-                if (_loadedBill == null)
-                {
-                    SaveError = LocalResources.MessageResources.Can_not_be_deleted;
-                    return false;
-                }
-                RunInTransaction((conn, tran) => DeleteBill(conn, tran, _loadedBill));
+                if (_loadedBill != null)
+                    RunInTransaction((conn, tran) => DeleteBill(conn, tran, _loadedBill));
                 ClearScreen();
-                return true;
-            }
-
-            SaveError = Validate();
-            if (SaveError != null)
-            {
-                _logger.Debug("Refused: " + SaveError);
-                return false;
+                return;
             }
 
             var header = SelectedPurchaseHeader;
@@ -357,17 +341,8 @@ namespace InventoryPlus.ViewModel
             header.net_amount = PurchaseInvoice.Sum(s => Math.Round(s.qty.GetValueOrDefault(0) * s.rate.GetValueOrDefault(0), decimals, MidpointRounding.AwayFromZero) + s.vat_amt.GetValueOrDefault(0))
                 + header.add_amt.GetValueOrDefault(0) - header.less_amt.GetValueOrDefault(0);
 
-            bool refused = false;
             RunInTransaction((conn, tran) =>
             {
-                bool exists = conn.ExecuteScalar<long>("select count(*) from Purchase_header where bill_no=@bill_no and Head_Id=@Head_Id and type=@type", new { header.bill_no, header.Head_Id, header.type }, tran) > 0;
-                bool sameAsLoaded = _loadedBill != null && string.Equals(_loadedBill.bill_no, header.bill_no, StringComparison.OrdinalIgnoreCase)
-                    && _loadedBill.Head_Id == header.Head_Id && _loadedBill.type == header.type;
-                if (exists && !sameAsLoaded)
-                {
-                    refused = true;
-                    return;
-                }
                 if (_loadedBill != null)
                     DeleteBill(conn, tran, _loadedBill);
 
@@ -396,45 +371,9 @@ namespace InventoryPlus.ViewModel
                         new { party_id = header.Head_Id, amount = unpaid, bill_no = billNo, bill_dt = header.bill_dt.ConvertToDbStringDateOnly(), bill_type = header.type, header.modifiedBy }, tran);
                 }
             });
-            if (refused)
-            {
-                SaveError = LocalResources.LabelResources.Bill_no + " " + header.bill_no + ": " + LocalResources.MessageResources.Name_Already_Exists;
-                return false;
-            }
 
             ClearScreen();
             _logger.Debug("Completed");
-            return true;
-        }
-
-        /// <summary>The first reason the bill cannot be saved, or null.</summary>
-        private string Validate()
-        {
-            var header = SelectedPurchaseHeader;
-            if (header == null || header.Head_Id.GetValueOrDefault(0) == 0)
-                return LocalResources.MessageResources.Select_Party;
-            if (string.IsNullOrWhiteSpace(header.bill_no))
-                return LocalResources.LabelResources.Bill_no + ": " + LocalResources.ErrorResources.RequiredField;
-            if (header.bill_dt == null)
-                return LocalResources.ErrorResources.RequiredField;
-            if (PurchaseInvoice == null || PurchaseInvoice.Count == 0 || PurchaseInvoice.Any(s => s.Item_Id == 0))
-                return LocalResources.MessageResources.Item_Name_can_not_be_blank;
-            if (PurchaseInvoice.Any(s => s.qty.GetValueOrDefault(0) <= 0))
-                return LocalResources.MessageResources.Quantity_can_not_be_blank;
-            if (PurchaseInvoice.Any(s => s.rate == null || s.rate < 0))
-                return LocalResources.MessageResources.Rate_can_not_be_blank;
-            if (PurchaseInvoice.Any(s => s.uom.GetValueOrDefault(0) == 0))
-                return LocalResources.MessageResources.Select_Unit;
-
-            var batchItems = Utility.Instance.ItemsColl.Where(s => s.stock_type == (int)Utility.StockType.Batch).Select(s => s.Id).ToList();
-            if (PurchaseInvoice.Any(s => batchItems.Contains(s.Item_Id) && string.IsNullOrWhiteSpace(s.batch_no)))
-                return LocalResources.MessageResources.Batch_number_not_selected_or_entered;
-            var twice = PurchaseInvoice.Where(s => !string.IsNullOrWhiteSpace(s.batch_no))
-                .GroupBy(s => new { s.Item_Id, batch = s.batch_no.Trim().ToUpperInvariant() })
-                .FirstOrDefault(g => g.Count() > 1);
-            if (twice != null)
-                return twice.First().batch_no.Trim() + " - " + LocalResources.MessageResources.Batch_No_found_in_Purchase_Ledger;
-            return null;
         }
 
         private static void DeleteBill(IDbConnection conn, IDbTransaction tran, Purchase_header bill)

@@ -864,7 +864,7 @@ namespace InventoryPlus.ViewModel
                     }
 
                     //Applay the discount on all the sales ledger item
-                    foreach (var sv in _SalesInvoice.OrderByDescending(s => s.totalAmount).Where(s => s.discount == 0))
+                    foreach (var sv in _SalesInvoice.OrderByDescending(s => s.totalAmount).Where(s => s.discount.GetValueOrDefault(0) == 0))
                     {
                         if (requiredDiscout > 0)
                         {
@@ -896,7 +896,7 @@ namespace InventoryPlus.ViewModel
 
                         bool isSuccss = false;
                         //Applay the discount on all the sales ledger item
-                        foreach (var sv in _SalesInvoice.OrderByDescending(s => s.totalAmount).Where(s => s.discount == 0 && itmColl.Contains(s.Item_Id)))
+                        foreach (var sv in _SalesInvoice.OrderByDescending(s => s.totalAmount).Where(s => s.discount.GetValueOrDefault(0) == 0 && itmColl.Contains(s.Item_Id)))
                         {
                             if (requiredDiscout > 0)
                             {

@@ -227,11 +227,7 @@ namespace InventoryPlus.Views{
             }
             UiServices.SetBusyState();
             // Save(1) is used here, while the delete-all button uses Save(2) on the same invoice.
-            if (!Vm.Save(1))
-            {
-                MessageBox.Show(Vm.SaveError, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
-            }
+            Vm.Save(1);
             refreshScreen();
             cmbTrader.Focus();
         }
@@ -658,11 +654,7 @@ namespace InventoryPlus.Views{
                 return;
             }
             UiServices.SetBusyState();
-            if (!Vm.Save(2))
-            {
-                MessageBox.Show(Vm.SaveError, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
-            }
+            Vm.Save(2);
             refreshScreen();
         }
 
