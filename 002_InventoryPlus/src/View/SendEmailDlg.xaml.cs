@@ -2,6 +2,7 @@ namespace InventoryPlus.View
 {
     using System;
     using System.Collections.Generic;
+    using System.Configuration;
     using System.IO;
     using System.Linq;
     using System.Reflection;
@@ -188,6 +189,7 @@ namespace InventoryPlus.View
             //  Message txt file
             string logLocation = Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName + "\\logs\\";
             string messageLocation = logLocation + "Message.txt";
+            Directory.CreateDirectory(logLocation);
 
             // Message.txt is written into the logs folder, so the *.txt scan in loadAttachments
             // picks it up and it ends up inside the archive as well as being uploaded on its own.
@@ -220,9 +222,9 @@ namespace InventoryPlus.View
             {
                 // The message goes up first with count=0; the archive with count=1 carries the
                 // sender and subject, so the two calls must stay in this order.
-                client.UploadFile("http://www.vendor-support.example/softwares/InventoryPlus/ConnectInevntoryPlus.php?count=0", "POST", messageLocation);
+                client.UploadFile(ConfigurationManager.AppSettings["ContactURL"] + "?count=0", "POST", messageLocation);
 
-                byte[] result = client.UploadFile("http://www.vendor-support.example/softwares/InventoryPlus/ConnectInevntoryPlus.php?count=1&from=" + Uri.EscapeDataString(this.txtFromEmail.Text) + "&subject=" + Uri.EscapeDataString(this.txtSubject.Text ?? string.Empty), "POST", AttachmentFile);
+                byte[] result = client.UploadFile(ConfigurationManager.AppSettings["ContactURL"] + "?count=1&from=" + Uri.EscapeDataString(this.txtFromEmail.Text) + "&subject=" + Uri.EscapeDataString(this.txtSubject.Text ?? string.Empty), "POST", AttachmentFile);
                 string strResult = System.Text.Encoding.UTF8.GetString(result, 0, result.Length);
                 // Cleanup happens only on this exact reply text; any other reply still shows the
                 // success message below but leaves the files on disk.
