@@ -38,9 +38,13 @@ namespace DevExpress.XtraReports.UI
 
         public PrinterSettingsUsing DefaultPrinterSettingsUsing { get; } = new PrinterSettingsUsing();
 
-        /// <summary>Reads the layout (a REPX file) from the stream's current position to its end.</summary>
+        /// <summary>Reads the layout (a REPX file) from the stream's current position to its end; no stream is no layout.</summary>
         public void LoadLayout(Stream stream)
         {
+            if (stream == null)
+            {
+                return;
+            }
             using (MemoryStream copy = new MemoryStream())
             {
                 stream.CopyTo(copy);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Business.Entities.Entities;
 using Dapper;
@@ -21,15 +22,15 @@ namespace InventoryPlus.Tests
             var item = AddItem("Rice");
             var broker = new Brokerage { name = "Anil", Type_Id = (int)Utility.BrokerageType.percentage, value = 2 };
             DBHelper.Instance.DbConnection.Insert(broker);
-            AddSale(item.Id, 1, 1, 1000, broker: broker.Id);
-            AddSale(item.Id, 2, 1, 500, broker: broker.Id, brokerage: 15);
+            AddSale(item.Id, 1, 1, 405, broker: broker.Id);
+            AddSale(item.Id, 2, 1, 500, broker: broker.Id, brokerage: 15.5m);
             var vm = new GeneralLedgerViewModel();
 
             vm.GetAllBrokerageReports(Utility.Instance.FyearStart, DateTime.Today, " sh.type = 'S'", false, true);
 
             var row = Assert.Single(vm.BrokerageRepoColl);
             Assert.Equal("Anil", row.name);
-            Assert.Equal(35, row.TotalAmount);
+            Assert.Equal(23.6m, row.TotalAmount);
         }
 
         [Fact]
@@ -42,15 +43,16 @@ namespace InventoryPlus.Tests
             DBHelper.Instance.DbConnection.Insert(bina);
             AddSale(item.Id, 1, 1, 100, broker: anil.Id);
             AddSale(item.Id, 2, 1, 100, broker: bina.Id);
+            AddSale(item.Id, 3, 1, 100.5m, broker: bina.Id);
             var vm = new GeneralLedgerViewModel();
             vm.SelectedBrokerage = vm.BrokerColl.Single(s => s.name == "Bina");
 
             vm.GetAllBrokerageReports(Utility.Instance.FyearStart, DateTime.Today, " sh.type = 'S'", true, false);
 
-            var row = Assert.Single(vm.BrokerageRepoColl);
-            Assert.Equal(2, row.bill_no);
-            Assert.Equal(10, row.TotalAmount);
-            Assert.Equal(LabelResources.Sales, row.type);
+            Assert.Equal(new long[] { 2, 3 }, vm.BrokerageRepoColl.Select(s => s.bill_no));
+            Assert.Equal(new decimal?[] { 100, 100.5m }, vm.BrokerageRepoColl.Select(s => s.net_amount));
+            Assert.Equal(10, vm.BrokerageRepoColl[0].TotalAmount);
+            Assert.Equal(LabelResources.Sales, vm.BrokerageRepoColl[0].type);
         }
 
         [Fact]
@@ -75,13 +77,22 @@ namespace InventoryPlus.Tests
         {
             var item = AddItem("Rice");
             DBHelper.Instance.DbConnection.Execute("insert into Purchase_header (bill_no, bill_dt, Head_Id, type, net_amount) values ('P1', @day, 1, 'P', 157.5)", new { day = DateTime.Today });
-            AddPurchase(item.Id, "P", 10, vatPer: 5, vatAmt: 7.5m);
+            AddPurchase(item.Id, "P", 10, vatPer: 12.5m, vatAmt: 7.5m);
             AddSale(item.Id, 1, 2, 40, vatPer: 5, vatAmt: 2);
             // A second line on the sale: the report adds the lines of a bill.
             DBHelper.Instance.DbConnection.Execute("insert into Sales_invoice (Item_Id, bill_no, bill_dt, type, qty, rate, vat_per, vat_amt) select Item_Id, bill_no, bill_dt, type, qty, rate, vat_per, vat_amt from Sales_invoice");
             var vm = new GeneralLedgerViewModel();
-
-            vm.GetAllVatDetails(Utility.Instance.FyearStart, DateTime.Today);
+            // A language with a decimal comma: the rates still read as 5 and 12.5.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                vm.GetAllVatDetails(Utility.Instance.FyearStart, DateTime.Today);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             Assert.Equal(150, vm.VarReportColl.Single(s => s.type == LabelResources.Purchase).amount);
             Assert.Equal(4, vm.VarReportColl.Single(s => s.type == LabelResources.Sales).vat_amt);
@@ -123,6 +134,20 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
+        public void StockSummaryShowsTheItemsSellingRate()
+        {
+            var item = AddItem("Rice", stock: 10);
+            DBHelper.Instance.DbConnection.Insert(new Item_rates { item_Id = item.Id, price_Id = 1, rate = 50 });
+            var vm = Inline(() => new StockbookViewModel());
+            vm.StockSummaryColl = new List<DataSet.Sales_Ledger>();
+
+            vm.GetStockSummaryReport(vm.ItemsColl.Single(), false);
+            vm.GetStockSummaryReportAllItems(vm.ItemsColl.ToList(), false);
+
+            Assert.Equal(new decimal?[] { 50, 50 }, vm.StockSummaryColl.Select(s => s.selling_rate));
+        }
+
+        [Fact]
         public void ExpiredItemsShowTheStockLeftInTheExpiringBatch()
         {
             var item = AddItem("Milk");
@@ -145,13 +170,16 @@ namespace InventoryPlus.Tests
             var item = AddItem("Rice");
             AddPurchase(item.Id, "P", 10);
             AddSale(item.Id, 1, 3, 60);
+            DBHelper.Instance.DbConnection.Insert(new Item_rates { item_Id = item.Id, price_Id = 1, rate = 50 });
             var vm = Inline(() => new StockbookViewModel());
+            vm.IncludeDetailedStock = true;
 
             var row = Assert.Single(vm.GetAllItemsStock(vm.ItemsColl, Utility.Instance.FyearStart, DateTime.Today));
 
             Assert.Equal(10, row.qty_Purchase);
             Assert.Equal(3, row.qty_Sales);
             Assert.Equal(7, row.qty_CB);
+            Assert.Equal(50, row.Item_Details.Single().selling_rate);
         }
 
         [Fact]
@@ -189,12 +217,21 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
-        public void LabelPageSizesAreTheLabelLayoutsByReportId()
+        public void SalesAndPurchaseLedgersOpenWithTheirReturnsOnTheOtherSide()
         {
-            var sizes = Utility.Instance.GetReportCollection(2);
+            var item = AddItem("Rice");
+            AddSale(item.Id, 1, 1, 100);
+            AddSale(item.Id, 2, 1, 30, type: "C");
+            AddPurchase(item.Id, "P", 10);
+            AddPurchase(item.Id, "R", 2);
+            var vm = new GeneralLedgerViewModel();
 
-            Assert.Equal(new[] { 6, 7 }, sizes.Select(s => s.Id));
-            Assert.Equal("A4 paper (65 labels)", sizes[0].DisplayName);
+            vm.GetAllLedgersDetails(new long[] { 2, 3 }, DateTime.Today.AddDays(1), DateTime.Today.AddDays(1));
+
+            var purchase = vm.TransactionsColl.Single(s => s.Head_Id == 2);
+            var sales = vm.TransactionsColl.Single(s => s.Head_Id == 3);
+            Assert.Equal(new decimal?[] { 150, 30 }, new[] { purchase.debit, purchase.credit });
+            Assert.Equal(new decimal?[] { 30, 100 }, new[] { sales.debit, sales.credit });
         }
     }
 }

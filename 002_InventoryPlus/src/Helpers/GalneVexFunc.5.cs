@@ -34,10 +34,10 @@ namespace InventoryPlus.Helpers
             else
             {
 
-                // Sums the same transaction query from year start to the day before fromDate, e.g.
-                // fromDate 10th gives the range start to 9th.
-                sb.AppendLine(string.Format("select sum(credit) as credit, sum(debit) as debit from ( " + SQLHelper.SQLInvoiceSplTransaction + " ) ", head.Id, Library.Utility.Instance.FyearStart.ConvertToDbStringDateOnly(), fromDate.Date.AddDays(-1).ConvertToDbStringDateOnly()));
-                var obled = DBHelper.Instance.DbConnection.Query<General_Ledger>(sb.ToString()).FirstOrDefault();
+                // Sums this extract's rows (their sides swapped as below) from year start to the
+                // day before fromDate, e.g. fromDate 10th gives the range start to 9th.
+                var obrows = getSpecialLedgerExtract(head, Library.Utility.Instance.FyearStart, fromDate.Date.AddDays(-1));
+                var obled = new General_Ledger { credit = obrows.Sum(s => s.credit), debit = obrows.Sum(s => s.debit) };
                 // The summed row carries no date or kind, so it is dated fromDate and tagged "OB"
                 // to sort first.
                 obled.date = fromDate.Date;

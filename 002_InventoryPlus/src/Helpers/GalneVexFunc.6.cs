@@ -17,9 +17,9 @@ namespace InventoryPlus.Helpers
         /// </summary>
         public static List<VatReport> getVatReports(DateTime fromDate,DateTime toDate)
         {
-            // Every rate from SQLVatPer is joined into one comma-separated string, e.g. 5 and 12.5
-            // give "5,12.5"; null rates join as empty entries.
-            var vat_cat = string.Join(",", DBHelper.Instance.DbConnection.Query<Nullable<decimal>>(SQLHelper.SQLVatPer).ToList());
+            // Every rate from SQLVatPer is joined in the US culture into one comma-separated
+            // string, e.g. 5 and 12.5 give "5,12.5" in any language; null rates join as null.
+            var vat_cat = string.Join(",", DBHelper.Instance.DbConnection.Query<Nullable<decimal>>(SQLHelper.SQLVatPer).Select(s => s.ToStringUSCulture()).ToList());
             var q = string.Format(SQLHelper.SQLVatReport, vat_cat,fromDate.ConvertToDbStringDateOnly(),toDate.ConvertToDbStringDateOnly());
             // Rows come back dynamic, so each column is converted explicitly; a null or unparsable
             // date or number makes Convert throw.

@@ -361,7 +361,7 @@ namespace InventoryPlus.ViewModel
                     {
                         // With a percentage rate, the total is net amount / 100 * rate, rounded to
                         // the company's currency decimal places. For example, 2500 at 2 gives 50.
-                        objBrokerageRepo.TotalAmount = objRecord.totalAmount == null ? 0 : Math.Round((objRecord.totalAmount / 100) * rate, Library.Utility.Instance.CompanySettings.Currency_No_Of_DecimalPlace);
+                        objBrokerageRepo.TotalAmount = objRecord.totalAmount == null ? 0 : Math.Round((Convert.ToDecimal(objRecord.totalAmount) / 100) * rate, Library.Utility.Instance.CompanySettings.Currency_No_Of_DecimalPlace);
 
 
                         objBrokerageRepo.brokerage_amt = rate;
@@ -372,7 +372,7 @@ namespace InventoryPlus.ViewModel
                     {
                         // With a quantity rate, the total is rate times the summed quantity. For
                         // example, a rate of 1.5 and a quantity of 40 give 60.
-                        objBrokerageRepo.TotalAmount = objRecord.qty == null ? 0 : (rate * objRecord.qty);
+                        objBrokerageRepo.TotalAmount = objRecord.qty == null ? 0 : (rate * Convert.ToDecimal(objRecord.qty));
 
 
                         objBrokerageRepo.brokerage_amt = rate;
@@ -383,7 +383,7 @@ namespace InventoryPlus.ViewModel
                     {
                         // Stored per-bill brokerage is added on top of the rate-based figure, so
                         // each bill is counted by exactly one of the two queries.
-                        objBrokerageRepo.TotalAmount += objRecordBasedOnRecordBrokerage.brokerageTotalAmount;
+                        objBrokerageRepo.TotalAmount += Convert.ToDecimal(objRecordBasedOnRecordBrokerage.brokerageTotalAmount);
                     }
 
                     BrokerageRepoColl.Add(objBrokerageRepo);
@@ -420,8 +420,9 @@ namespace InventoryPlus.ViewModel
             }
 
             // Rows are grouped per type, broker and bill number, and ordered that way. Each result
-            // row is therefore one bill, with its line amounts and quantities summed.
-            List<BrokerageReport> lst = DBHelper.Instance.DbConnection.Query<BrokerageReport>(string.Format(@" select sh.bill_no, date(sh.bill_dt) as bill_dt, sh.type, ifnull(sh.net_amount,0) as net_amount, ifnull(sum(si.qty),0) as qty , ifnull(sh.brokerage_amt,0) as brokerage_amt from Sales_header sh inner join sales_Invoice si on sh.bill_no=si.bill_no and sh.bill_dt=si.bill_dt and sh.type=si.type where brokerage_Id=@brokerageId and date(sh.bill_dt)>=date(@fromDate) and date(sh.bill_dt)<=date(@toDate) and ({0}) group by sh.type, sh.brokerage_Id, sh.bill_no order by sh.type, sh.brokerage_Id, sh.bill_no ", type), new { brokerageId = objBrokerage.Id, fromDate = fromDate.Date.ConvertToDbStringDateOnly(), toDate = toDate.Date.ConvertToDbStringDateOnly() }).ToList();
+            // row is therefore one bill: its net amount and brokerage from the header, its line
+            // quantities summed, all as reals so that whole and fractional bills map alike.
+            List<BrokerageReport> lst = DBHelper.Instance.DbConnection.Query<BrokerageReport>(string.Format(@" select sh.bill_no, date(sh.bill_dt) as bill_dt, sh.type, cast(ifnull(sh.net_amount,0) as real) as net_amount, cast(ifnull(sum(si.qty),0) as real) as qty , cast(ifnull(sh.brokerage_amt,0) as real) as brokerage_amt from Sales_header sh inner join sales_Invoice si on sh.bill_no=si.bill_no and sh.bill_dt=si.bill_dt and sh.type=si.type where brokerage_Id=@brokerageId and date(sh.bill_dt)>=date(@fromDate) and date(sh.bill_dt)<=date(@toDate) and ({0}) group by sh.type, sh.brokerage_Id, sh.bill_no order by sh.type, sh.brokerage_Id, sh.bill_no ", type), new { brokerageId = objBrokerage.Id, fromDate = fromDate.Date.ConvertToDbStringDateOnly(), toDate = toDate.Date.ConvertToDbStringDateOnly() }).ToList();
 
             foreach (var o in lst)
             {

@@ -458,6 +458,7 @@ namespace InventoryPlus.ViewModel
             }
             else
             {
+                Itm = Utility.Instance.getItem(Itm.Id);
                 Sales_Ledger si = new Sales_Ledger()
                 {
                     Id = Itm.Id,
@@ -490,6 +491,7 @@ namespace InventoryPlus.ViewModel
             }
             else
             {
+                Itm = Utility.Instance.getItem(Itm.Id);
                 Sales_Ledger si = new Sales_Ledger()
                 {
                     Id = Itm.Id,
@@ -571,6 +573,7 @@ namespace InventoryPlus.ViewModel
         }
         public Sales_Ledger getStockListFromItem(Items Itm)
         {
+            Itm = Utility.Instance.getItem(Itm.Id);
             Sales_Ledger si = new Sales_Ledger()
             {
                 Id = Itm.Id,

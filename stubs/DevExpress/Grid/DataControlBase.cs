@@ -403,16 +403,22 @@ namespace DevExpress.Xpf.Grid
             GenerateColumns();
         }
 
-        /// <summary>With AddNew, adds a column for each property of the items that no column shows yet.</summary>
+        /// <summary>
+        /// With AddNew, adds a column for each property of the items that no column shows yet: of
+        /// the first row, or, while there is none, of the item type of the list (an empty list
+        /// still has its columns; the first row then adds any the type did not give).
+        /// </summary>
         private void GenerateColumns()
         {
             object first = Items.Count > 0 ? Items[0] : null;
-            if (generated || first == null || AutoGenerateColumns == AutoGenerateColumnsMode.None)
+            Type itemType = ItemsSource?.GetType().GetInterfaces()
+                .FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>))?.GetGenericArguments()[0];
+            if (generated || (first == null && itemType == null) || AutoGenerateColumns == AutoGenerateColumnsMode.None)
             {
                 return;
             }
-            generated = true;
-            columns.AddRange(TypeDescriptor.GetProperties(first).Cast<PropertyDescriptor>()
+            generated = first != null;
+            columns.AddRange((first != null ? TypeDescriptor.GetProperties(first) : TypeDescriptor.GetProperties(itemType)).Cast<PropertyDescriptor>()
                 .Where(p => p.IsBrowsable && columns[p.Name] == null)
                 .Select(p => new GridColumn { FieldName = p.Name, Header = p.DisplayName, ReadOnly = p.IsReadOnly })
                 .ToList());

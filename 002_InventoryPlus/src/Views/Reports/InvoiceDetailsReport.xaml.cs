@@ -322,12 +322,13 @@ namespace InventoryPlus.Views.Reports
             // prefix may go.
             condition += " {0}type != 'O' and  date({0}bill_dt)>=date('" + txtFromDate.DateTime.ConvertToDbStringDateOnly() + "') and date({0}bill_dt)<=date('" + txtToDate.DateTime.ConvertToDbStringDateOnly() + "') ";
 
-            if (chkSelectedItem.IsChecked == true && cmbItems.SelectedItemValue != null)
+            // The summary reads bill headers, which have no Item_Id, so it takes no item clause.
+            if (chkSelectedItem.IsChecked == true && chkSummaryByParty.IsChecked != true && cmbItems.SelectedItem != null)
             {
                 if (condition.Length > 0) condition += " and ";
                 // The item id comes from the selected entity and is written into the text as a
                 // number.
-                condition += string.Format(" Item_Id={0} ", ((Business.Entities.Entities.Items)cmbItems.SelectedItemValue).Id.ToString());
+                condition += string.Format(" Item_Id={0} ", ((Business.Entities.Entities.Items)cmbItems.SelectedItem).Id.ToString());
             }
             if (chkParty.IsChecked == true && cmbParty.SelectedItemValue != null)
             {
