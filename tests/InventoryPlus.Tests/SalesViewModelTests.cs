@@ -135,6 +135,26 @@ namespace InventoryPlus.Tests
         });
 
         [Fact]
+        public void BrokerTiedToTheCustomerIsPickedOnHisBill() => OnScreen(() =>
+        {
+            var ravi = AddParty("Ravi");
+            var anu = AddParty("Anu");
+            var brokers = new BrokerageViewModel();
+            brokers.onLoad();
+            brokers.SelectedItem = new Brokerage { Type_Id = 1, name = "Amar", Head_Id = anu.Id, value = 2 };
+            brokers.SaveBroker(1);
+            brokers.SelectedItem = new Brokerage { Type_Id = 1, name = "Kumar", Head_Id = ravi.Id, value = 2 };
+            brokers.SaveBroker(1);
+            var vm = OpenSales();
+            vm.RefreshBrokerage(); // as SalesDetails does with brokerage enabled
+
+            vm.SelectedCustomer = vm.CustomerColl.Single(s => s.Id == ravi.Id);
+            tasks.RunAll();
+
+            Assert.Equal(brokers.SelectedItem.Id, vm.SelectedSalesHeader.brokerage_Id);
+        });
+
+        [Fact]
         public void ReturnPaidBackByCardRaisesTheStockAndCreditsTheCardHead() => OnScreen(() =>
         {
             var soap = NewItem("Soap", 20, 5);

@@ -75,8 +75,9 @@ namespace DevExpress.Xpf.Editors
 
     /// <summary>
     /// A number editor. EditValue (a decimal, or null when the text is empty), Value and Text
-    /// follow each other; MinValue and MaxValue clip the value. The mask and button settings are
-    /// kept, not used.
+    /// follow each other; MinValue and MaxValue clip the value. A "p" mask reads the typed number
+    /// as a percentage (EditValue is it over 100) and shows the value as one; other mask and
+    /// button settings are kept, not used.
     /// </summary>
     public class SpinEdit : TextEdit
     {
@@ -175,7 +176,7 @@ namespace DevExpress.Xpf.Editors
                 return;
             }
             decimal typed;
-            if (EditorHelper.TryParseDecimal(Text, EditorHelper.CultureOf(this), out typed)
+            if (TryReadText(out typed)
                 && EditorHelper.ToDecimal(EditValue, EditorHelper.CultureOf(this)) != typed)
             {
                 SetCurrentValue(EditValueProperty, typed);
@@ -200,11 +201,22 @@ namespace DevExpress.Xpf.Editors
                     SetCurrentValue(TextProperty, string.Empty);
                 }
             }
-            else if (!EditorHelper.TryParseDecimal(Text, culture, out shown) || shown != number.Value)
+            else if (!TryReadText(out shown) || shown != number.Value)
             {
-                string format = BindingOperations.IsDataBound(this, TextProperty) ? null : DisplayFormatString;
+                string format = BindingOperations.IsDataBound(this, TextProperty) ? null : Mask == "p" ? "p" : DisplayFormatString;
                 SetCurrentValue(TextProperty, EditorHelper.Format(number.Value, format, culture));
             }
+        }
+
+        /// <summary>The number the text reads as; under a "p" mask the typed percentage over 100.</summary>
+        private bool TryReadText(out decimal number)
+        {
+            bool read = EditorHelper.TryParseDecimal(Text, EditorHelper.CultureOf(this), out number);
+            if (Mask == "p")
+            {
+                number /= 100;
+            }
+            return read;
         }
 
         protected override void OnLostKeyboardFocus(KeyboardFocusChangedEventArgs e)
