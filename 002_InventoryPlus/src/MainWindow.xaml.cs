@@ -599,6 +599,12 @@ namespace InventoryPlus
             _mainFrame.NavigationService.Navigate(new Views.Inventory.PhysicalStock());
         }
 
+        private void btnItemDetails_Click(object sender, RoutedEventArgs e)
+        {
+            UiServices.SetBusyState();
+            _mainFrame.NavigationService.Navigate(new ItemsDetail());
+        }
+
         private void btnItemsImport_Click(object sender, RoutedEventArgs e)
         {
             UiServices.SetBusyState();

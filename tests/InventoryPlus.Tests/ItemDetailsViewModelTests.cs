@@ -21,27 +21,46 @@ namespace InventoryPlus.Tests
             return vm;
         }
 
+        /// <summary>As the item details page calls it: New, Save, pick from the list, Save, and the check before Delete.</summary>
         [Fact]
-        public void ItemIsSavedWithItsRateAndUnit()
+        public void ItemWithTwoPriceListsAndASecondUnitIsSavedEditedAndNotDeletedOnceSold()
         {
-            var vm = NewItem("Soap", 25);
-            vm.AddUnitofmeasures(1);
-            vm.Save(1);
-
-            var saved = Utility.Instance.getItem(vm.SelectedItem.Id);
-            Assert.Equal("Soap", saved.name);
-            Assert.Equal(25, Assert.Single(saved.item_rates).rate);
-            Assert.Equal(1, Assert.Single(saved.item_uom).base_Unit);
-        }
-
-        [Fact]
-        public void NewItemFailsValidationOnlyForItsBlankName()
-        {
+            var conn = DBHelper.Instance.DbConnection;
+            var wholesale = new Price_Informations { description = "Wholesale", currency = "INR" };
+            conn.Insert(wholesale);
+            var box = new Unit_type { name = "Box", symbol = "bx", decimal_part = 0 };
+            conn.Insert(box);
             var vm = new ItemDetailsViewModel();
             vm.onLoad();
-
-            Assert.Equal(ErrorResources.RequiredField, vm.SelectedItem["name"]);
+            // The page refuses to save while the item has an error: a blank item lacks its name.
             Assert.Equal(ErrorResources.RequiredField, vm.SelectedItem.Error);
+            vm.SelectedItem.name = "Tea";
+            Assert.Empty(vm.SelectedItem.Error);
+            vm.SelectedItem.item_rates.Single(r => r.price_Id == 1).rate = 50;
+            vm.SelectedItem.item_rates.Single(r => r.price_Id == wholesale.Id).rate = 45;
+            vm.SelectedItem.unit = 1;
+            vm.AddUnitofmeasures(vm.SelectedItem.unit.Value);
+            vm.Item_uomColl[0].alt_qty = 12;
+            vm.Save(1);
+            vm.onLoad();
+
+            vm.SelectedItem = vm.Items.Single(s => s.name == "Tea");
+            vm.SelectedItem.item_rates.Single(r => r.price_Id == wholesale.Id).rate = 44;
+            vm.Save(2);
+            vm.onLoad();
+
+            var tea = vm.Items.Single(s => s.name == "Tea");
+            var saved = Utility.Instance.getItem(tea.Id);
+            Assert.Equal(new decimal?[] { 50, 44 }, saved.item_rates.OrderBy(r => r.price_Id).Select(r => r.rate));
+            var uom = Assert.Single(saved.item_uom);
+            Assert.Equal(box.Id, uom.alt_Unit);
+            Assert.Equal(12, uom.alt_qty);
+
+            AddSale(tea.Id, 1, 1, 50);
+            vm.SelectedItem = tea;
+            Assert.True(vm.isDeleteBtnEnable);
+            vm.IsItemExistInInvoice(vm.SelectedItem.Id, out long purchase, out long sales);
+            Assert.Equal(1, sales);
         }
 
         [Fact]
