@@ -68,10 +68,10 @@ namespace InventoryPlus.Tests
         }
 
         /// <summary>A one-line sale (or return, type "C") of batch B1 and its header.</summary>
-        protected static void AddSale(long itemId, long billNo, decimal qty, decimal netAmount, string type = "S", long headId = 1, long? broker = null, decimal? brokerage = null, long? user = null, decimal vatPer = 0, decimal vatAmt = 0)
+        protected static void AddSale(long itemId, long billNo, decimal qty, decimal netAmount, string type = "S", long? broker = null, decimal? brokerage = null, long? user = null, decimal vatPer = 0, decimal vatAmt = 0)
         {
             var conn = DBHelper.Instance.DbConnection;
-            conn.Insert(new Sales_header { bill_no = billNo, bill_dt = DateTime.Today, Head_Id = headId, type = type, net_amount = netAmount, brokerage_Id = broker, brokerage_amt = brokerage, createdBy = user });
+            conn.Insert(new Sales_header { bill_no = billNo, bill_dt = DateTime.Today, Head_Id = 1, type = type, net_amount = netAmount, brokerage_Id = broker, brokerage_amt = brokerage, createdBy = user });
             conn.Insert(new Sales_invoice { Item_Id = itemId, bill_no = billNo, bill_dt = DateTime.Today, type = type, qty = qty, mrp = 20, rate = netAmount / qty, discount = 0, batch_no = "B1", uom = 1, vat_per = vatPer, vat_amt = vatAmt });
         }
 

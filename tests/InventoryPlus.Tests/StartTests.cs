@@ -21,7 +21,6 @@ namespace InventoryPlus.Tests
             Assert.Equal(FinancialYearStart.Year + "-" + (FinancialYearStart.Year + 1), recent.FinancialYear);
             Assert.True(recent.IsDefaultCompany);
 
-            reopened.SetDefaultCompany(CompanyPath);
             reopened.DeleteCompanyFromRecentList(CompanyPath);
             Assert.DoesNotContain(new MainViewModel().RecentCompanniesColl, s => s.Path == CompanyPath);
         }

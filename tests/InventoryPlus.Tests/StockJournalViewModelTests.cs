@@ -33,19 +33,13 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
-        public void JournalTakesTheSourceOutAndPutsTheTargetIn()
-        {
-            Post();
-
-            Assert.Equal(6, GalneVexFunc.getStockByQty(flour));
-            Assert.Equal(2, GalneVexFunc.getStockByQty(bread));
-            Assert.Equal(2, Utility.Instance.DefaultSettings.stockJournal_no);
-        }
-
-        [Fact]
         public void SavedJournalIsFoundEditedAndDeleted()
         {
             var vm = Post();
+            // The source goes out, the target comes in, and the next journal takes the next number.
+            Assert.Equal(6, GalneVexFunc.getStockByQty(flour));
+            Assert.Equal(2, GalneVexFunc.getStockByQty(bread));
+            Assert.Equal(2, Utility.Instance.DefaultSettings.stockJournal_no);
             vm.RefreshJournal();
             vm.SelectedStockheader.ref_no = 1;
 

@@ -42,19 +42,15 @@ namespace InventoryPlus.Tests
         {
             var vm = new ReportConfigViewModel();
             var report = vm.ReportsInfo.First();
+            // As ManageReports' Select does: the imported layout is saved as the draft.
             report.draft_file = new byte[] { 1, 2, 3 };
             report.is_draft = true;
             vm.SaveReport(report);
 
             vm.onLoadReportInfo();
             report = vm.ReportsInfo.Single(r => r.Id == report.Id);
-            Assert.Null(report.file);
-            report.file = report.draft_file;
-            report.is_draft = false;
-            vm.SaveReport(report);
-
-            vm.onLoadReportInfo();
-            Assert.Equal(new byte[] { 1, 2, 3 }, vm.ReportsInfo.Single(r => r.Id == report.Id).file);
+            Assert.Equal(new byte[] { 1, 2, 3 }, report.draft_file);
+            Assert.True(report.is_draft);
         }
 
         [Fact]

@@ -59,17 +59,6 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
-        public void ReceiptPayingABillInFullMarksItNilBalance()
-        {
-            var ravi = AddParty("Ravi", billwise: true);
-            AddBill(ravi, 1, 100);
-
-            Receipt((ravi, 100)).Save("R");
-
-            Assert.Equal(1, DBHelper.Instance.DbConnection.ExecuteScalar<long>("select nil_balance from Invoice_payment where vra_no = '1'"));
-        }
-
-        [Fact]
         public void ReloadedReceiptGivesEachPartyOnlyItsOwnBills()
         {
             var ravi = AddParty("Ravi", billwise: true);
@@ -79,6 +68,8 @@ namespace InventoryPlus.Tests
             var receipt = Receipt((ravi, 100), (mala, 50));
             receipt.Header.particular = "cheque 4411";
             receipt.Save("R");
+            // Each bill is paid in full, so each is marked nil balance.
+            Assert.Equal(2, DBHelper.Instance.DbConnection.ExecuteScalar<long>("select sum(nil_balance) from Invoice_payment where vra_no = '1'"));
 
             var vm = new VoucherViewModel();
             vm.onLoad("R");
