@@ -38,7 +38,7 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
-        public void ImportedLayoutStaysADraftUntilPublished()
+        public void ImportedLayoutIsSavedAsADraft()
         {
             var vm = new ReportConfigViewModel();
             var report = vm.ReportsInfo.First();
