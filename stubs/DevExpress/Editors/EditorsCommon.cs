@@ -73,19 +73,6 @@ namespace DevExpress.Xpf.Editors
             }
         }
 
-        /// <summary>Formats a number with a DevExpress display format ("n2" or "{0:n2}").</summary>
-        public static string Format(decimal value, string format, CultureInfo culture)
-        {
-            try
-            {
-                return format != null && format.IndexOf('{') >= 0 ? string.Format(culture, format, value) : value.ToString(format, culture);
-            }
-            catch (FormatException)
-            {
-                return value.ToString(culture);
-            }
-        }
-
         /// <summary>Reads a number typed by a user ("1,234.50", "12 %", "$ 3").</summary>
         public static bool TryParseDecimal(string text, CultureInfo culture, out decimal value)
         {

@@ -204,7 +204,7 @@ namespace DevExpress.Xpf.Editors
             else if (!TryReadText(out shown) || shown != number.Value)
             {
                 string format = BindingOperations.IsDataBound(this, TextProperty) ? null : Mask == "p" ? "p" : DisplayFormatString;
-                SetCurrentValue(TextProperty, EditorHelper.Format(number.Value, format, culture));
+                SetCurrentValue(TextProperty, number.Value.ToString(format, culture));
             }
         }
 

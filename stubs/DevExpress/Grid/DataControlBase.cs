@@ -116,7 +116,7 @@ namespace DevExpress.Xpf.Grid
             set
             {
                 view = value;
-                view.Attach(this);
+                view.grid = this;
                 IsReadOnly = !view.AllowEditing;
             }
         }
@@ -149,21 +149,13 @@ namespace DevExpress.Xpf.Grid
             return visibleIndex >= 0 && visibleIndex < Items.Count ? visibleIndex : InvalidRowHandle;
         }
 
-        /// <summary>Selects the row (adds it to the selection when several rows can be selected).</summary>
+        /// <summary>Selects the row.</summary>
         public void SelectItem(int rowHandle)
         {
             object row = GetRow(rowHandle);
-            if (row == null)
-            {
-                return;
-            }
-            if (base.SelectionMode == DataGridSelectionMode.Single)
+            if (row != null)
             {
                 SetCurrentValue(SelectedItemProperty, row);
-            }
-            else if (!SelectedItems.Contains(row))
-            {
-                SelectedItems.Add(row);
             }
         }
 
@@ -299,25 +291,17 @@ namespace DevExpress.Xpf.Grid
                 presenter.SetValue(ContentPresenter.ContentTemplateProperty, column.CellTemplate);
                 made = new DataGridTemplateColumn { CellTemplate = new DataTemplate { VisualTree = presenter } };
             }
-            else if (lookup != null && lookup.ItemsSource != null && cellBinding != null)
+            else if (lookup != null && lookup.ItemsSource != null)
             {
                 // A lookup whose ItemsSource binding found no list stays a text column below, so
                 // its cells still show the value.
-                DataGridComboBoxColumn combo = new DataGridComboBoxColumn
+                made = new DataGridComboBoxColumn
                 {
                     ItemsSource = lookup.ItemsSource,
-                    DisplayMemberPath = lookup.DisplayMember ?? string.Empty,
-                    SelectedValuePath = lookup.ValueMember ?? string.Empty,
+                    DisplayMemberPath = lookup.DisplayMember,
+                    SelectedValuePath = lookup.ValueMember,
+                    SelectedValueBinding = cellBinding,
                 };
-                if (string.IsNullOrEmpty(lookup.ValueMember))
-                {
-                    combo.SelectedItemBinding = cellBinding;
-                }
-                else
-                {
-                    combo.SelectedValueBinding = cellBinding;
-                }
-                made = combo;
             }
             else
             {
@@ -428,10 +412,6 @@ namespace DevExpress.Xpf.Grid
 
         private void OnCurrentItemChanged(object oldItem, object newItem)
         {
-            if (newItem == CollectionView.NewItemPlaceholder)
-            {
-                return;
-            }
             // The selection follows first, so the handlers below read the new row as SelectedItem.
             if (base.SelectionMode == DataGridSelectionMode.Single && newItem != null)
             {
@@ -555,12 +535,12 @@ namespace DevExpress.Xpf.Grid
             {
                 return;
             }
-            GridCellValidationEventArgs validation = new GridCellValidationEventArgs(TableView.ValidateCellEvent, view, EditorValue(e.EditingElement), column);
+            GridCellValidationEventArgs validation = new GridCellValidationEventArgs(TableView.ValidateCellEvent, view, (e.EditingElement as TextBox)?.Text, column);
             view.RaiseEvent(validation);
             if (!validation.IsValid)
             {
                 e.Cancel = true;
-                e.EditingElement.ToolTip = validation.ErrorContent ?? "Invalid value";
+                e.EditingElement.ToolTip = validation.ErrorContent;
                 return;
             }
             object row = e.Row.Item;
@@ -574,20 +554,6 @@ namespace DevExpress.Xpf.Grid
                     view.RaiseEvent(new CellValueChangedEventArgs(TableView.CellValueChangedEvent, view, row, column, value, oldValue));
                 }
             }));
-        }
-
-        /// <summary>The value an editor holds: a text cell's text, a combo box cell's value.</summary>
-        private static object EditorValue(FrameworkElement editor)
-        {
-            if (editor is TextBox text)
-            {
-                return text.Text;
-            }
-            if (editor is ComboBox combo)
-            {
-                return string.IsNullOrEmpty(combo.SelectedValuePath) ? combo.SelectedItem : combo.SelectedValue;
-            }
-            return null;
         }
 
         // ---- search panel ----

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Data;
 using System.Windows.Threading;
 using DevExpress.Xpf.Editors;
 
@@ -13,9 +12,8 @@ namespace DevExpress.Xpf.Grid
 {
     /// <summary>
     /// A grid's view: its settings and the focused-row, editing and search API. It is not in the
-    /// visual tree; its DataContext follows the grid's, and its PreviewKeyDown and
-    /// MouseDoubleClick fire for the grid's keys and double clicks. Settings other than
-    /// AllowEditing are kept, not used.
+    /// visual tree; its PreviewKeyDown and MouseDoubleClick fire for the grid's keys and double
+    /// clicks. Settings other than AllowEditing are kept, not used.
     /// </summary>
     public abstract class DataViewBase : Control
     {
@@ -113,16 +111,6 @@ namespace DevExpress.Xpf.Grid
         public new bool Focus()
         {
             return grid != null && grid.Focus();
-        }
-
-        internal void Attach(DataControlBase owner)
-        {
-            grid = owner;
-            SetBinding(DataContextProperty, new Binding("DataContext") { Source = owner });
-            if (SearchControl != null)
-            {
-                owner.PlaceSearchControl(SearchControl);
-            }
         }
     }
 
