@@ -1,8 +1,8 @@
 // Stand-in for the WPF text-box autocomplete library (AutoComplete.core.AutoCompleteManager).
 // A plain stand-in written for this project from its callers: while text is typed into the
-// TextBox, the DataProvider is asked for suggestions (on a worker thread when Asynchronous),
-// which are listed in a popup under the box. A click on one puts it into the box; the list
-// closes when the box loses focus.
+// TextBox, the DataProvider is asked for suggestions on a worker thread (the program sets
+// Asynchronous), which are listed in a popup under the box. A click on one puts it into the
+// box; the list closes when the box loses focus.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,7 +41,7 @@ namespace AutoComplete.core
         /// <summary>Where the suggestions come from.</summary>
         public IAutoCompleteDataProvider DataProvider { get; set; }
 
-        /// <summary>Whether the DataProvider is asked on a worker thread.</summary>
+        /// <summary>Set by the program: the DataProvider is asked on a worker thread.</summary>
         public bool Asynchronous { get; set; }
 
         private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
@@ -53,20 +53,13 @@ namespace AutoComplete.core
             int queryNumber = ++_queryNumber;
             if (string.IsNullOrEmpty(text) || !_textBox.IsKeyboardFocusWithin)
                 Show(null);
-            else if (!Asynchronous)
-                Show(GetItems(provider, text));
             else
-                Task.Run(() => GetItems(provider, text)).ContinueWith(task => _textBox.Dispatcher.BeginInvoke(new Action(() =>
+                Task.Run(() => provider.GetItems(text).ToList()).ContinueWith(task => _textBox.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     // Only the answer to the latest text counts.
                     if (queryNumber == _queryNumber)
                         Show(task.Result);
                 })));
-        }
-
-        private static List<string> GetItems(IAutoCompleteDataProvider provider, string text)
-        {
-            return provider.GetItems(text).ToList();
         }
 
         /// <summary>Lists the suggestions under the box; none (or null) closes the list.</summary>

@@ -15,7 +15,6 @@ namespace C1.WPF
         public string C1Text
         {
             get { return Text; }
-            set { Text = value; }
         }
     }
 }

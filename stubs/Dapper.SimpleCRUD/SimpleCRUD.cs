@@ -76,14 +76,14 @@ namespace Dapper
         /// </summary>
         public static IEnumerable<T> GetList<T>(this IDbConnection connection, string conditions, object parameters = null, IDbTransaction transaction = null, int? commandTimeout = null)
         {
-            string sql = SelectSql(MapOf(typeof(T))) + " " + (conditions ?? "");
+            string sql = SelectSql(MapOf(typeof(T))) + " " + conditions;
             return connection.Query<T>(sql, parameters, transaction, true, commandTimeout);
         }
 
         /// <summary>Counts the rows matching conditions (as in GetList; empty counts all rows).</summary>
-        public static int RecordCount<T>(this IDbConnection connection, string conditions = "", object parameters = null)
+        public static int RecordCount<T>(this IDbConnection connection, string conditions, object parameters = null)
         {
-            string sql = "select count(1) from " + Quote(MapOf(typeof(T)).Table) + " " + (conditions ?? "");
+            string sql = "select count(1) from " + Quote(MapOf(typeof(T)).Table) + " " + conditions;
             return connection.ExecuteScalar<int>(sql, parameters);
         }
 
@@ -165,13 +165,8 @@ namespace Dapper
             TableAttribute table = type.GetCustomAttribute<TableAttribute>(true);
             EntityMap map = new EntityMap { Table = table != null ? table.Name : type.Name, Columns = new List<ColumnMap>() };
 
-            // Most derived declaration first, so a property re-declared with "new" is mapped once.
-            IEnumerable<PropertyInfo> properties = type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                .OrderByDescending(p => Depth(p.DeclaringType));
-            HashSet<string> seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-            foreach (PropertyInfo p in properties)
+            foreach (PropertyInfo p in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (!seen.Add(p.Name)) continue;
                 if (p.GetIndexParameters().Length > 0) continue;
                 if (p.GetGetMethod() == null || p.GetSetMethod() == null) continue;
                 if (!IsSimple(p.PropertyType)) continue;
@@ -182,13 +177,6 @@ namespace Dapper
             map.Key = map.Columns.FirstOrDefault(c => c.Property.IsDefined(typeof(KeyAttribute), true))
                    ?? map.Columns.FirstOrDefault(c => string.Equals(c.Property.Name, "Id", StringComparison.OrdinalIgnoreCase));
             return map;
-        }
-
-        private static int Depth(Type type)
-        {
-            int depth = 0;
-            for (Type t = type; t != null; t = t.BaseType) depth++;
-            return depth;
         }
 
         private static bool IsNotEditable(PropertyInfo p)

@@ -2,7 +2,8 @@
 // A plain stand-in written for this project from its callers. No icon is put into the
 // notification area, so the tray mouse events are never raised; a custom balloon is shown in a
 // WPF Popup at the bottom right of the work area, with the BalloonShowing and BalloonClosing
-// routed events raised on it as the balloon's own XAML and code expect.
+// routed events raised on it as the balloon's own XAML and code expect. The program's one
+// balloon (UCTNotificationWindow) handles BalloonClosing and closes its popup itself.
 using System;
 using System.Windows;
 using System.Windows.Controls.Primitives;
@@ -15,7 +16,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
 {
     public class TaskbarIcon : FrameworkElement
     {
-        private Popup _balloonPopup;
+        private UIElement _balloon;
         private DispatcherTimer _balloonTimer;
 
         /// <summary>The TaskbarIcon that shows a balloon, set on the balloon.</summary>
@@ -26,7 +27,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
         public static readonly RoutedEvent BalloonShowingEvent =
             EventManager.RegisterRoutedEvent("BalloonShowing", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
 
-        /// <summary>Raised on a custom balloon before it is closed; a handler that marks it handled closes the balloon itself.</summary>
+        /// <summary>Raised on a custom balloon when it is to close; the balloon closes itself.</summary>
         public static readonly RoutedEvent BalloonClosingEvent =
             EventManager.RegisterRoutedEvent("BalloonClosing", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
 
@@ -57,12 +58,10 @@ namespace Hardcodet.Wpf.TaskbarNotification
 
         /// <summary>
         /// Shows a balloon made by the program in a Popup (which becomes the balloon's Parent) at
-        /// the bottom right of the work area, and closes it after timeout milliseconds if given.
+        /// the bottom right of the work area, and closes it after timeout milliseconds.
         /// </summary>
         public void ShowCustomBalloon(UIElement balloon, PopupAnimation animation, int? timeout)
         {
-            CloseBalloonNow();
-
             balloon.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
             Rect workArea = SystemParameters.WorkArea;
             var popup = new Popup
@@ -75,52 +74,20 @@ namespace Hardcodet.Wpf.TaskbarNotification
                 Child = balloon,
             };
             balloon.SetValue(ParentTaskbarIconProperty, this);
-            _balloonPopup = popup;
+            _balloon = balloon;
             popup.IsOpen = true;
             balloon.RaiseEvent(new RoutedEventArgs(BalloonShowingEvent, this));
 
-            if (timeout.HasValue)
-            {
-                _balloonTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(timeout.Value) };
-                _balloonTimer.Tick += (s, e) => CloseBalloon();
-                _balloonTimer.Start();
-            }
+            _balloonTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(timeout.Value) };
+            _balloonTimer.Tick += (s, e) => CloseBalloon();
+            _balloonTimer.Start();
         }
 
-        /// <summary>
-        /// Closes the balloon shown: raises BalloonClosing on it and closes the popup unless a
-        /// handler marked the event handled (the balloon then closes its popup itself).
-        /// </summary>
+        /// <summary>Closes the balloon shown: raises BalloonClosing on it (the balloon closes its popup).</summary>
         public void CloseBalloon()
         {
-            StopTimer();
-            UIElement balloon = _balloonPopup?.Child;
-            if (balloon == null)
-                return;
-            var args = new RoutedEventArgs(BalloonClosingEvent, this);
-            balloon.RaiseEvent(args);
-            if (!args.Handled)
-                CloseBalloonNow();
-        }
-
-        private void CloseBalloonNow()
-        {
-            StopTimer();
-            if (_balloonPopup != null)
-            {
-                _balloonPopup.IsOpen = false;
-                _balloonPopup.Child = null;
-            }
-            _balloonPopup = null;
-        }
-
-        private void StopTimer()
-        {
-            if (_balloonTimer != null)
-            {
-                _balloonTimer.Stop();
-                _balloonTimer = null;
-            }
+            _balloonTimer.Stop();
+            _balloon.RaiseEvent(new RoutedEventArgs(BalloonClosingEvent, this));
         }
     }
 }

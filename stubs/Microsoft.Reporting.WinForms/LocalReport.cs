@@ -82,12 +82,7 @@ namespace Microsoft.Reporting.WinForms
     /// <summary>A subreport being rendered: its parameters, and the data sources the handler fills.</summary>
     public class SubreportProcessingEventArgs : EventArgs
     {
-        public SubreportProcessingEventArgs(IList<ReportParameter> parameters)
-        {
-            Parameters = parameters;
-        }
-
-        public IList<ReportParameter> Parameters { get; }
+        public IList<ReportParameter> Parameters { get; } = new List<ReportParameter>();
 
         public ReportDataSourceCollection DataSources { get; } = new ReportDataSourceCollection();
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Data.SQLite;
 using System.IO;
+using Dapper;
 using InventoryPlus;
 
 // Makes the blank company file 002_InventoryPlus/data/InventoryPlus.ini from the schema script
@@ -10,14 +11,7 @@ string data = Path.Combine("002_InventoryPlus", "data");
 string target = Path.Combine(data, "InventoryPlus.ini");
 File.Delete(target);
 DBHelper.Instance.SqliteDBPath = target;
-using (var connection = new SQLiteConnection(DBHelper.Instance.ConnectionString))
-{
-    connection.Open();
-    using (var command = connection.CreateCommand())
-    {
-        command.CommandText = File.ReadAllText(Path.Combine(data, "InventoryPlus.sql"));
-        command.ExecuteNonQuery();
-    }
-}
+DBHelper.Instance.DbConnection.Execute(File.ReadAllText(Path.Combine(data, "InventoryPlus.sql")));
+DBHelper.Instance.Close();
 SQLiteConnection.ClearAllPools();
 Console.WriteLine("Written " + target);

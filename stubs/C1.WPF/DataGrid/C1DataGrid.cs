@@ -47,10 +47,7 @@ namespace C1.WPF.DataGrid
             {
                 var rows = new DataGridRowCollection();
                 foreach (object item in Items)
-                {
-                    if (item != CollectionView.NewItemPlaceholder)
-                        rows.Add(new DataGridRow(this, item));
-                }
+                    rows.Add(new DataGridRow(this, item));
                 return rows;
             }
         }
@@ -76,15 +73,9 @@ namespace C1.WPF.DataGrid
             get { return base.CurrentColumn as DataGridColumn; }
         }
 
-        /// <summary>The current cell, or null; setting it scrolls to the cell and selects its row.</summary>
+        /// <summary>Setting the current cell scrolls to it and selects its row.</summary>
         public new DataGridCell CurrentCell
         {
-            get
-            {
-                DataGridRow row = CurrentRow;
-                DataGridColumn column = CurrentColumn;
-                return row == null || column == null ? null : new DataGridCell(row, column);
-            }
             set { MoveTo(value.Row.DataItem, value.Column); }
         }
 
