@@ -10,8 +10,6 @@ namespace Business.Entities.Entities
         [Editable(false)]
         public long Id { get; set; }
         public long item_Id { get { return GetValue(() => item_Id); } set { SetValue(() => item_Id, value); } }
-        public decimal? landing_cost { get { return GetValue(() => landing_cost); } set { SetValue(() => landing_cost, value); } }
-        public decimal? selling_rate { get { return GetValue(() => selling_rate); } set { SetValue(() => selling_rate, value); } }
         public long base_Unit { get { return GetValue(() => base_Unit); } set { SetValue(() => base_Unit, value); } }
         public long alt_Unit { get { return GetValue(() => alt_Unit); } set { SetValue(() => alt_Unit, value); } }
         public decimal base_qty { get { return GetValue(() => base_qty); } set { SetValue(() => base_qty, value); } }

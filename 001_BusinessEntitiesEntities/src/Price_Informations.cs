@@ -10,9 +10,7 @@ namespace Business.Entities.Entities
         public long Id { get; set; }
         public string description { get { return GetValue(() => description); } set { SetValue(() => description, value); } }
         public string currency { get { return GetValue(() => currency); } set { SetValue(() => currency, value); } }
-        public int? sort_order { get { return GetValue(() => sort_order); } set { SetValue(() => sort_order, value); } }
         public string Currency_Symbol { get { return GetValue(() => Currency_Symbol); } set { SetValue(() => Currency_Symbol, value); } }
-        public bool? counter_sales_price { get { return GetValue(() => counter_sales_price); } set { SetValue(() => counter_sales_price, value); } }
         public long? modifiedBy { get { return GetValue(() => modifiedBy); } set { SetValue(() => modifiedBy, value); } }
         public DateTime? modifiedOn { get { return GetValue(() => modifiedOn); } set { SetValue(() => modifiedOn, value); } }
     }

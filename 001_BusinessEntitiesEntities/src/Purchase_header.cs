@@ -4,8 +4,8 @@ namespace Business.Entities.Entities
 {
     /// <summary>
     /// Header of a purchase bill ('P') or purchase return ('R'). A bill is known by its number,
-    /// supplier (Head_Id) and type. The supplier's ledger reads net_amount, the cash head reads
-    /// cash (SQLHelper.SQLTraderTransaction, SQLInvoiceSplTransaction). The table has no key.
+    /// supplier (Head_Id) and type. The supplier's ledger reads net_amount and cash, the cash head
+    /// reads cash (SQLHelper.SQLTraderTransaction, SQLInvoiceSplTransaction). The table has no key.
     /// </summary>
     public class Purchase_header : PropertyChangedNotification
     {

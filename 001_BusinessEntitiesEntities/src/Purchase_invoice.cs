@@ -27,9 +27,6 @@ namespace Business.Entities.Entities
         public DateTime? expire_dt { get { return GetValue(() => expire_dt); } set { SetValue(() => expire_dt, value); } }
         public long? uom { get { return GetValue(() => uom); } set { SetValue(() => uom, value); } }
         public int? nil_stock { get { return GetValue(() => nil_stock); } set { SetValue(() => nil_stock, value); } }
-        public string inv_no_forstock { get { return GetValue(() => inv_no_forstock); } set { SetValue(() => inv_no_forstock, value); } }
-        public DateTime? inv_dt_forStock { get { return GetValue(() => inv_dt_forStock); } set { SetValue(() => inv_dt_forStock, value); } }
-        public long? Loc_Id { get { return GetValue(() => Loc_Id); } set { SetValue(() => Loc_Id, value); } }
         public string fld1 { get { return GetValue(() => fld1); } set { SetValue(() => fld1, value); } }
         public string fld2 { get { return GetValue(() => fld2); } set { SetValue(() => fld2, value); } }
         public string fld3 { get { return GetValue(() => fld3); } set { SetValue(() => fld3, value); } }

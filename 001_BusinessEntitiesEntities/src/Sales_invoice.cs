@@ -23,7 +23,6 @@ namespace Business.Entities.Entities
         public DateTime? batch_dt { get { return GetValue(() => batch_dt); } set { SetValue(() => batch_dt, value); } }
         public DateTime? expire_dt { get { return GetValue(() => expire_dt); } set { SetValue(() => expire_dt, value); } }
         public long? uom { get { return GetValue(() => uom); } set { SetValue(() => uom, value); } }
-        public long? Loc_Id { get { return GetValue(() => Loc_Id); } set { SetValue(() => Loc_Id, value); } }
         public string fld1 { get { return GetValue(() => fld1); } set { SetValue(() => fld1, value); } }
         public string fld2 { get { return GetValue(() => fld2); } set { SetValue(() => fld2, value); } }
         public string fld3 { get { return GetValue(() => fld3); } set { SetValue(() => fld3, value); } }

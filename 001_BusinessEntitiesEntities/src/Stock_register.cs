@@ -13,7 +13,6 @@ namespace Business.Entities.Entities
         public long Item_Id { get { return GetValue(() => Item_Id); } set { SetValue(() => Item_Id, value); } }
         public long ref_no { get { return GetValue(() => ref_no); } set { SetValue(() => ref_no, value); } }
         public DateTime? ref_dt { get { return GetValue(() => ref_dt); } set { SetValue(() => ref_dt, value); } }
-        public long? Loc_Id { get { return GetValue(() => Loc_Id); } set { SetValue(() => Loc_Id, value); } }
         public int? ledger_type { get { return GetValue(() => ledger_type); } set { SetValue(() => ledger_type, value); } }
         public string type { get { return GetValue(() => type); } set { SetValue(() => type, value); } }
         public decimal? mrp { get { return GetValue(() => mrp); } set { SetValue(() => mrp, value); } }

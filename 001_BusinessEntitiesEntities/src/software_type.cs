@@ -8,6 +8,5 @@ namespace Business.Entities.Entities
     {
         public long rowid { get; set; }
         public bool? IsMedical { get { return GetValue(() => IsMedical); } set { SetValue(() => IsMedical, value); } }
-        public bool? IsSupermarket { get { return GetValue(() => IsSupermarket); } set { SetValue(() => IsSupermarket, value); } }
     }
 }

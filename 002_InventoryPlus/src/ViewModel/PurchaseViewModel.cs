@@ -90,19 +90,12 @@ namespace InventoryPlus.ViewModel
         }
 
         /// <summary>
-        /// "P" purchase or "R" purchase return: the type of the bill loaded or being entered. It
-        /// is also written to the header.
+        /// "P" purchase or "R" purchase return: the type of the bill loaded or being entered.
         /// </summary>
         public string PurchaseType
         {
             get { return _PurchaseType; }
-            set
-            {
-                _PurchaseType = value;
-                if (_SelectedPurchaseHeader != null)
-                    _SelectedPurchaseHeader.type = value;
-                RaisePropertyChanged("PurchaseType");
-            }
+            set { _PurchaseType = value; RaisePropertyChanged("PurchaseType"); }
         }
 
         /// <summary>Index in PurchaseInvoice of the focused line, or -1.</summary>
@@ -302,7 +295,7 @@ namespace InventoryPlus.ViewModel
             var lines = DBHelper.Instance.DbConnection.GetList<Purchase_invoice>("where bill_no=@bill_no and Head_Id=@Head_Id and type=@type order by rowid", key).ToList();
             lines.ForEach(s => { s.qty_old = s.qty; CalculateLine(s); });
 
-            _loadedBill = new Purchase_header { bill_no = header.bill_no, Head_Id = header.Head_Id, type = header.type, bill_dt = header.bill_dt };
+            _loadedBill = new Purchase_header { bill_no = header.bill_no, Head_Id = header.Head_Id, type = header.type };
             SelectedPurchaseHeader = header;
             PurchaseInvoice = new ObservableCollection<Purchase_invoice>(lines);
             SelectedIndex = lines.Count > 0 ? 0 : -1;
@@ -362,7 +355,7 @@ namespace InventoryPlus.ViewModel
 
                 // Bill-wise rows: Invoice_payment.bill_no is a number (vouchers read it as one),
                 // so a bill numbered otherwise gets none.
-                var supplier = TraderColl.FirstOrDefault(s => s.Id == header.Head_Id) ?? conn.Get<Heads>(header.Head_Id.Value, tran);
+                var supplier = conn.Get<Heads>(header.Head_Id.Value, tran);
                 long billNo;
                 decimal unpaid = header.net_amount.GetValueOrDefault(0) - header.cash.GetValueOrDefault(0);
                 if (supplier != null && supplier.Balance_bybill.GetValueOrDefault(false) && unpaid > 0 && long.TryParse(header.bill_no, out billNo))
