@@ -124,13 +124,16 @@ namespace InventoryPlus.Tests
             AddPurchase(item.Id, "P", 10, "M1");
             AddPurchase(item.Id, "P", 5, "M2");
             AddPurchase(item.Id, "P", 3, "M3");
-            DBHelper.Instance.DbConnection.Execute("update Purchase_invoice set mrp = 25 where batch_no = 'M3'");
+            var rice = AddItem("Rice", stock: 10);
+            AddPurchase(rice.Id, "P", 20, "R2");
+            DBHelper.Instance.DbConnection.Execute("update Purchase_invoice set mrp = 25 where batch_no in ('M3', 'R2')");
             var vm = Inline(() => new StockbookViewModel());
             vm.StockSummaryColl = new List<DataSet.Sales_Ledger>();
 
             vm.GetStockSummaryReportAllItems(vm.ItemsColl.ToList(), false);
 
-            Assert.Equal(new decimal[] { 15, 3 }, vm.StockSummaryColl.OrderBy(s => s.mrp).Select(s => s.qty));
+            Assert.Equal(new decimal[] { 15, 3 }, vm.StockSummaryColl.Where(s => s.item_name == "Milk").OrderBy(s => s.mrp).Select(s => s.qty));
+            Assert.Equal(30, vm.StockSummaryColl.Single(s => s.item_name == "Rice").qty);
         }
 
         [Fact]

@@ -1,12 +1,27 @@
 using Business.Entities.Entities;
 using Dapper;
 using InventoryPlus.Library;
+using System.Threading;
+using ModelBase.Bases;
 using Xunit;
 
 namespace InventoryPlus.Tests
 {
     public class SignInTests : CompanyFileTest
     {
+        [Fact]
+        public void NobodySignedInGetsNoMenu()
+        {
+            var rights = new[] { Utility.AccessRights.VoucherView, Utility.AccessRights.PurchaseView, Utility.AccessRights.SalesView, Utility.AccessRights.MasterEntryView, Utility.AccessRights.SupplierContributor, Utility.AccessRights.CustomerContributor, Utility.AccessRights.Viewer, Utility.AccessRights.ReportsView, Utility.AccessRights.Administrator };
+            var principal = new CustomPrincipal();
+            Thread.CurrentPrincipal = principal;
+            Assert.All(rights, r => Assert.False(Utility.Instance.GrantAccess(r)));
+
+            SignIn("admin", "1");
+            ((CustomPrincipal)Thread.CurrentPrincipal).Identity = new AnonymousIdentity();
+            Assert.All(rights, r => Assert.False(Utility.Instance.GrantAccess(r)));
+        }
+
         [Fact]
         public void ViewerMayViewSalesButNotChangeThemNorSeeReports()
         {

@@ -37,7 +37,7 @@ namespace ModelBase.Bases
 
     public class AnonymousIdentity : CustomIdentity
     {
-        public AnonymousIdentity() : base(0, string.Empty, string.Empty, "en-US", DateTime.MinValue, null)
+        public AnonymousIdentity() : base(0, string.Empty, string.Empty, "en-US", DateTime.MinValue, new List<UsersRole>())
         {
         }
     }

@@ -512,11 +512,7 @@ namespace InventoryPlus.ViewModel
             foreach(var itm in Itms)
             {
                 var linked = ItemsColl.Where(si => si.Id == itm.Id).FirstOrDefault().stock_type;
-                if (itm.stock_type == 2)
-                {
-                    IsBatchwise = true;
-                }
-                GetStockSummaryAllReport(itm, IsBatchwise);
+                GetStockSummaryAllReport(itm, IsBatchwise || itm.stock_type == 2);
             }
         }
 
