@@ -1,7 +1,7 @@
 using Business.Entities.Entities;
 using Dapper;
-using InventoryPlus.Library;
 using System.Threading;
+using InventoryPlus.Library;
 using ModelBase.Bases;
 using Xunit;
 
@@ -13,8 +13,7 @@ namespace InventoryPlus.Tests
         public void NobodySignedInGetsNoMenu()
         {
             var rights = new[] { Utility.AccessRights.VoucherView, Utility.AccessRights.PurchaseView, Utility.AccessRights.SalesView, Utility.AccessRights.MasterEntryView, Utility.AccessRights.SupplierContributor, Utility.AccessRights.CustomerContributor, Utility.AccessRights.Viewer, Utility.AccessRights.ReportsView, Utility.AccessRights.Administrator };
-            var principal = new CustomPrincipal();
-            Thread.CurrentPrincipal = principal;
+            Thread.CurrentPrincipal = new CustomPrincipal();
             Assert.All(rights, r => Assert.False(Utility.Instance.GrantAccess(r)));
 
             SignIn("admin", "1");
