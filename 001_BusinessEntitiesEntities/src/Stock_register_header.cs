@@ -19,10 +19,10 @@ namespace Business.Entities.Entities
         /// ref_no and ref_dt are value types, so Required always passes, even with 0 or
         /// DateTime.MinValue; a default date slips through unnoticed.
         /// </summary>
-        [Required(ErrorMessageResourceName = "RequiredField", ErrorMessageResourceType = typeof(LocalResources.ErrorResources))]
+        [System.ComponentModel.DataAnnotations.Required(ErrorMessageResourceName = "RequiredField", ErrorMessageResourceType = typeof(LocalResources.ErrorResources))]
         public long ref_no { get { return GetValue(() => ref_no); } set { SetValue(() => ref_no, value); } }
 
-        [Required(ErrorMessageResourceName = "RequiredField", ErrorMessageResourceType = typeof(LocalResources.ErrorResources))]
+        [System.ComponentModel.DataAnnotations.Required(ErrorMessageResourceName = "RequiredField", ErrorMessageResourceType = typeof(LocalResources.ErrorResources))]
         public DateTime ref_dt { get { return GetValue(() => ref_dt); } set { SetValue(() => ref_dt, value); } }
 
         public int ledger_type { get { return GetValue(() => ledger_type); } set { SetValue(() => ledger_type, value); } }
