@@ -57,7 +57,7 @@ namespace InventoryPlus
             foreach (var item in VersionHistory)
             {
                 // CurrentVersion is read once by the caller and not read again after each step. A
-                // step that rolls back therefore does not stop the later entries from being tried.
+                // step that fails rolls back and throws, so no later entry is tried.
                 if (item <= InstalledVersion)
                 {
                     if (item <= new System.Version("0.2.5.0") && CurrentVersion <= new System.Version("0.2.5.0"))
@@ -220,9 +220,11 @@ namespace InventoryPlus
                     catch (Exception)
                     {
                         // Any exception in the step ends here. All of its changes are undone,
-                        // including the version, and the method still goes on to VACUUMdb and
-                        // closes the busy window. DBMigrate then moves to the next entry.
+                        // including the version, the busy window is closed and the exception is
+                        // passed on, so DBMigrate runs no later entry.
                         trans.Rollback();
+                        wb.Close();
+                        throw;
                     }
                 }
             }
@@ -289,6 +291,8 @@ namespace InventoryPlus
                     catch (Exception)
                     {
                         trans.Rollback();
+                        wb.Close();
+                        throw;
                     }
                 }
             }
@@ -368,6 +372,8 @@ namespace InventoryPlus
                     catch (Exception)
                     {
                         trans.Rollback();
+                        wb.Close();
+                        throw;
                     }
                 }
             }
@@ -411,6 +417,8 @@ namespace InventoryPlus
                     catch (Exception)
                     {
                         trans.Rollback();
+                        wb.Close();
+                        throw;
                     }
                 }
             }
@@ -451,6 +459,8 @@ namespace InventoryPlus
                     catch (Exception)
                     {
                         trans.Rollback();
+                        wb.Close();
+                        throw;
                     }
                 }
             }
@@ -548,6 +558,8 @@ namespace InventoryPlus
                     catch (Exception)
                     {
                         trans.Rollback();
+                        wb.Close();
+                        throw;
                     }
                 }
             }
@@ -597,6 +609,8 @@ namespace InventoryPlus
                     catch (Exception)
                     {
                         trans.Rollback();
+                        wb.Close();
+                        throw;
                     }
                 }
             }
@@ -826,6 +840,8 @@ namespace InventoryPlus
                     catch (Exception)
                     {
                         trans.Rollback();
+                        wb.Close();
+                        throw;
                     }
                 }
             }
@@ -880,6 +896,8 @@ namespace InventoryPlus
                     catch (Exception)
                     {
                         trans.Rollback();
+                        wb.Close();
+                        throw;
                     }
                 }
             }
@@ -930,6 +948,8 @@ namespace InventoryPlus
                     catch (Exception)
                     {
                         trans.Rollback();
+                        wb.Close();
+                        throw;
                     }
                 }
             }
@@ -1001,6 +1021,8 @@ namespace InventoryPlus
                     catch (Exception)
                     {
                         trans.Rollback();
+                        wb.Close();
+                        throw;
                     }
                 }
             }
@@ -1106,6 +1128,8 @@ namespace InventoryPlus
                     catch (Exception)
                     {
                         trans.Rollback();
+                        wb.Close();
+                        throw;
                     }
                 }
             }
@@ -1158,6 +1182,8 @@ namespace InventoryPlus
                     catch (Exception)
                     {
                         trans.Rollback();
+                        wb.Close();
+                        throw;
                     }
                 }
             }
@@ -1356,6 +1382,8 @@ namespace InventoryPlus
                     catch (Exception)
                     {
                         trans.Rollback();
+                        wb.Close();
+                        throw;
                     }
                 }
             }
