@@ -30,7 +30,7 @@ namespace InventoryPlus.Plugin
 
         public void Dispose()
         {
-            _container.Dispose();
+            _container?.Dispose();
         }
     }
 }
