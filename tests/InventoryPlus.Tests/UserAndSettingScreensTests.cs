@@ -18,6 +18,7 @@ namespace InventoryPlus.Tests
         {
             var vm = new UsersViewModel();
             vm.GetCurrentLoggedInUser(Utility.Instance.Identity.Id);
+            Assert.Contains(vm.RoleColl, r => r.IsSelected && r.Role == "Administrator");
             Assert.True(vm.UpdatePassword(vm.SelectedItem.Id, "2"));
 
             Assert.Throws<UnauthorizedAccessException>(() => SignIn("admin", "1"));

@@ -157,8 +157,9 @@ namespace InventoryPlus.ViewModel
         {
             var conn = DBHelper.Instance.DbConnection;
 
-            SelectedItem = conn.GetList<Users>(new { ID = Id }).FirstOrDefault();
-            SelectedItem.Roles = new List<UsersRole>(conn.GetList<UsersRole>(new { UsersId = Id }));
+            var user = conn.GetList<Users>(new { ID = Id }).FirstOrDefault();
+            user.Roles = new List<UsersRole>(conn.GetList<UsersRole>(new { UsersId = Id }));
+            SelectedItem = user;
         }
 
         private void LoadRoles()
@@ -335,7 +336,7 @@ namespace InventoryPlus.ViewModel
                 {
                     try
                     {
-                        conn.Query("UPDATE [Users] SET Password = @newPsw,modifiedOn=datetime(@modifiedOn) WHERE ID=@ID", new { newPsw, modifiedOn = DateTime.Now.ConvertToDbString(), ID = SelectedItem.Id });
+                        conn.Query("UPDATE [Users] SET Password = @newPsw,modifiedOn=datetime(@modifiedOn) WHERE ID=@ID", new { newPsw, modifiedOn = DateTime.Now.ConvertToDbString(), ID = Id });
                         tran.Commit();
                     }
                     catch (Exception)
