@@ -542,6 +542,7 @@ namespace InventoryPlus.Views
                     return;
                 }
 
+            var query = DBHelper.Instance.SqliteDBPath;
             try
             {
                 UiServices.SetCulture("en-GB");
@@ -551,7 +552,7 @@ namespace InventoryPlus.Views
                 DBHelper.Instance.Close();
                 // Holds the current file path so the connection can be pointed back at it after
                 // the previous year has been read.
-                var query = DBHelper.Instance.SqliteDBPath;
+                query = DBHelper.Instance.SqliteDBPath;
 
                 DBHelper.Instance.SqliteDBPath = lblSelectedCompanyFileName.Text;
                 SQLiteConnection conn = DBHelper.Instance.DbConnection;
@@ -694,6 +695,13 @@ namespace InventoryPlus.Views
             }
             catch (Exception ex)
             {
+                if (DBHelper.Instance.SqliteDBPath != query)
+                {
+                    DBHelper.Instance.Close();
+                    DBHelper.Instance.SqliteDBPath = query;
+                    Utility.Instance.LoadDefaults();
+                    Utility.Instance.UpdateFinancialYear();
+                }
                 System.Windows.MessageBox.Show(ex.Message, MessageResources.Warning, System.Windows.MessageBoxButton.OK);
                 throw;
             }
