@@ -60,6 +60,7 @@ namespace InventoryPlus.Views
                 // outside FyearStart to FyearEnd.
                 txtLoginDate.MinValue = Utility.Instance.FyearStart;
                 txtLoginDate.MaxValue = Utility.Instance.FyearEnd;
+                var storedLoginDate = Utility.Instance.LoginDate;
                 txtLoginDate.DateTime = DateTime.Now;
 
                 // After the year has ended, the login date is clamped to the last day of the year;
@@ -71,7 +72,7 @@ namespace InventoryPlus.Views
                 }
                 else 
                 {
-                    txtLoginDate.DateTime = Utility.Instance.LoginDate;
+                    txtLoginDate.DateTime = storedLoginDate;
                 }
 
                  lblLoginUser.Text=Thread.CurrentPrincipal.Identity.Name;
@@ -94,9 +95,8 @@ namespace InventoryPlus.Views
                 {
                     grdFreeWare.Visibility = System.Windows.Visibility.Collapsed;
                     grdCompanyDetails.Visibility = System.Windows.Visibility.Visible;
-                    // This reads CompanySettings without the null check used above, so it needs
-                    // settings to be loaded when support is registered.
-                    if (Utility.Instance.CompanySettings.company_logo != null)
+                    // CompanySettings may not be loaded, so it is checked before the logo is read.
+                    if (Utility.Instance.CompanySettings != null && Utility.Instance.CompanySettings.company_logo != null)
                     {
                         setLogoImage();
                     }
