@@ -280,6 +280,7 @@ namespace InventoryPlus.Views.Inventory
                         ledgerBatch.lc = selectedItem.lc;
                         ledgerBatch.mrp = selectBatch.mrp;
                         ledgerBatch.rate = selectBatch.rate;
+                        ledgerBatch.amount = ledgerBatch.rate.GetValueOrDefault(0) * ledgerBatch.qty.GetValueOrDefault(0);
                         ledgerBatch.expire_dt = selectBatch.expire_dt;
                         ledgerBatch.stock_type = selectdGrp.stock_type;
 
