@@ -50,7 +50,10 @@ namespace InventoryPlus.Views.Others
 
                     Vm.SaveReport(selectedRepinfo);
                 }
-                catch { }
+                catch (System.Exception ex)
+                {
+                    MessageBox.Show(ex.Message, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
 
             if (button.CommandParameter.ToString() == "Publish")
