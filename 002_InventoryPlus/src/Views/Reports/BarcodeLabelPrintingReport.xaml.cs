@@ -72,7 +72,7 @@ namespace InventoryPlus.Views.Reports
 				sticker.BarcodeLabel = txtPrefix.Text + txtLabel.Text + txtSufix.Text;
 				sticker.company = Utility.Instance.CompanySettings.name;
 				sticker.phone = Utility.Instance.CompanySettings.phone;
-				Entities.Items item = cmbItems.SelectedItem as Entities.Items;
+				Entities.Items item = rbtnMaterial.IsChecked.Value ? cmbItems.SelectedItem as Entities.Items : null;
 				// Items with a barcode print their own name and barcode. A typed rate overrides
 				// the selling rate, and either is prefixed with the currency name.
 				if (item != null && item.barcode != null && item.barcode.Length > 0)
