@@ -56,6 +56,7 @@ namespace InventoryPlus.Views.Reports
 
         private void InvoiceDetailsReport_Loaded(object sender, RoutedEventArgs e)
         {
+            this.Loaded -= InvoiceDetailsReport_Loaded;
             // WPF bindings format dates and numbers as en-US unless the element language is set.
             // This makes the grids follow the current culture.
             this.Language = XmlLanguage.GetLanguage(System.Globalization.CultureInfo.CurrentCulture.IetfLanguageTag);
@@ -77,7 +78,7 @@ namespace InventoryPlus.Views.Reports
             GridInvoiceBind();
             Vm.loadCustomFields();
 
-            // Summaries are added on every Loaded. The count is taken on item_name, and quantity
+            // Summaries are added on the first Loaded only. The count is taken on item_name, and quantity
             // and amount are summed per type group and overall.
             grdInvoiceReport.GroupSummary.Add(DevExpress.Data.SummaryItemType.Count, "item_name");
             grdInvoiceReport.GroupSummary.Add(DevExpress.Data.SummaryItemType.Sum, "qty");
