@@ -97,7 +97,7 @@ namespace InventoryPlus.Views.Reports
                     filter += " and ";
                 filter += string.Format(" createdBy={0} ", ((Users)cmbUsers.SelectedItemValue).Id.ToString());
             }
-            if (chkType.IsChecked == true)
+            if (chkType.IsChecked == true && (cmbType.SelectedIndex == 0 || cmbType.SelectedIndex == 1))
             {
                 if (filter.Length > 0)
                     filter += " and ";
