@@ -355,6 +355,7 @@ public partial class SalesEntry : Page
                     {
                         selectedBatch.nil_batch_item = true;
                         selectedBatch.stock_qty = stk_qty;
+                        selectedBatch.rate = selectedItm.selling_rate.GetValueOrDefault(0);
                     }
                 }
                 else
