@@ -561,11 +561,12 @@ namespace InventoryPlus.Views
             switch (result)
             {
                 case System.Windows.Forms.DialogResult.OK:
+                    byte[] previousLogo = this.Vm.Company.company_logo;
                     try
                     {
                         // The whole file is read into memory and stored as raw bytes. If reading
-                        // or decoding fails, the exception is ignored and the image on screen
-                        // stays as it was.
+                        // or decoding fails, the previous logo is kept, the error is shown and
+                        // the image on screen stays as it was.
                         FileStream fs = new FileStream(dlg.FileName, FileMode.Open, FileAccess.Read);
                         imageData = new byte[fs.Length];
                         fs.Read(imageData, 0, Convert.ToInt32(fs.Length));    //put the picture into binary stream
@@ -573,8 +574,10 @@ namespace InventoryPlus.Views
                         this.Vm.Company.company_logo = imageData;
                         this.setLogoImage();
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        this.Vm.Company.company_logo = previousLogo;
+                        MessageBox.Show(ex.Message, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                     break;
                 case System.Windows.Forms.DialogResult.Cancel:
