@@ -32,6 +32,7 @@ namespace InventoryPlus.Views.Reports
 
         void GledgerReport_Loaded(object sender, RoutedEventArgs e)
         {
+            this.Loaded -= GledgerReport_Loaded;
             this.Language = XmlLanguage.GetLanguage(CultureInfo.CurrentCulture.IetfLanguageTag);
             // The from-date defaults to the first day of the login month and is limited to the
             // financial year. For example, a login date of 17 March gives 1 March.

@@ -48,6 +48,7 @@ namespace InventoryPlus.Views.Reports
 
 		void StockMonthlyReport_Loaded(object sender, RoutedEventArgs e)
 		{
+			this.Loaded -= StockMonthlyReport_Loaded;
 			this.Language = XmlLanguage.GetLanguage(System.Globalization.CultureInfo.CurrentCulture.IetfLanguageTag);
 			// When opened for a given item the report runs immediately; otherwise the first item
 			// is only preselected and nothing is extracted.
@@ -59,8 +60,8 @@ namespace InventoryPlus.Views.Reports
 			{
 				cmbItems.SelectedIndex = 0;
 			}
-			// Summaries are added on every Loaded, so navigating back to this page adds the same
-			// sums again.
+			// Summaries are added on the first Loaded only, so navigating back to this page does
+			// not add the same sums again.
 			SetAggrigateGridColumn();
 		}
 

@@ -36,6 +36,7 @@ namespace InventoryPlus.Views.Reports
 
         private void StockbookReport_Loaded(object sender, RoutedEventArgs e)
         {
+            Loaded -= StockbookReport_Loaded;
             Language = XmlLanguage.GetLanguage(CultureInfo.CurrentCulture.IetfLanguageTag);
 
             // The default range runs from the first day of the login month up to the login date.
