@@ -4,10 +4,10 @@ using System.IO;
 using Dapper;
 using InventoryPlus;
 
-// Makes the blank company file 002_InventoryPlus/data/InventoryPlus.ini from the schema script
+// Makes the blank company file InventoryPlus/data/InventoryPlus.ini from the schema script
 // beside it, encrypted with DBHelper's password. Run from the repository root:
 //   dotnet run --project tools/MakeCompanyFile
-string data = Path.Combine("002_InventoryPlus", "data");
+string data = Path.Combine("InventoryPlus", "data");
 string target = Path.Combine(data, "InventoryPlus.ini");
 File.Delete(target);
 DBHelper.Instance.SqliteDBPath = target;

@@ -16,7 +16,7 @@
 -- Conventions: ids, int, long: INTEGER; bool: BOOLEAN; decimal: NUMERIC; float/double: REAL;
 -- DateTime: DATETIME; strings: VARCHAR/NVARCHAR; byte[]: BLOB. Tables created by MigrateDB are
 -- written as its CREATE TABLE statements with its later ALTERs applied. Tables that predate
--- MigrateDB are rebuilt from the entity classes (001_BusinessEntitiesEntities) and the SQL in the
+-- MigrateDB are rebuilt from the entity classes (Business.Entities) and the SQL in the
 -- program. Entities whose Id maps to [Column("rowid")] (company, cashbook, Backup_details,
 -- Discount_Items, RegisterationInfo, Stock_register_header, UsersRole.rowid) use the implicit
 -- rowid and have no Id column.
