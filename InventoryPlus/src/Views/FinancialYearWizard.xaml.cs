@@ -542,6 +542,8 @@ namespace InventoryPlus.Views
                     return;
                 }
 
+            // Holds the current file path so the connection can be pointed back at it after
+            // the previous year has been read, or when reading it fails.
             var query = DBHelper.Instance.SqliteDBPath;
             try
             {
@@ -550,9 +552,6 @@ namespace InventoryPlus.Views
                 UpdateCompanyProgress(0);
 
                 DBHelper.Instance.Close();
-                // Holds the current file path so the connection can be pointed back at it after
-                // the previous year has been read.
-                query = DBHelper.Instance.SqliteDBPath;
 
                 DBHelper.Instance.SqliteDBPath = lblSelectedCompanyFileName.Text;
                 SQLiteConnection conn = DBHelper.Instance.DbConnection;
