@@ -1,10 +1,8 @@
 // Stand-in written for this project (InventoryPlus): it replaces the Dapper.SimpleCRUD library,
 // which is not served here, and was written from its callers in the entity classes.
 //
-// Only the four attributes the entity files use are defined. There is deliberately no
-// Dapper.RequiredAttribute: Stock_register_header.cs has both `using Dapper;` and
-// `using System.ComponentModel.DataAnnotations;` and writes a bare [Required(...)], which must keep
-// meaning the DataAnnotations one.
+// Only the four attributes the entity files use are defined; their [Required(...)] is the
+// DataAnnotations one.
 using System;
 
 namespace Dapper
