@@ -114,10 +114,6 @@ namespace Business.Entities.Entities {
         [StringLength(50)]
         public string classification { get { return GetValue(() => classification); } set { SetValue(() => classification, value); } }
 
-        /// <summary>
-        /// StringLength on a long has no length to check; only the value stored matters here.
-        /// </summary>
-        [StringLength(90)]
         public long under { get { return GetValue(() => under); } set { SetValue(() => under, value); } }
         public long? sales_Head_Id { get { return GetValue(() => sales_Head_Id); } set { SetValue(() => sales_Head_Id, value); } }
         public long? SalesReturn_Head_Id { get { return GetValue(() => SalesReturn_Head_Id); } set { SetValue(() => SalesReturn_Head_Id, value); } }

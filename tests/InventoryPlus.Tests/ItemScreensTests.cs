@@ -21,6 +21,9 @@ namespace InventoryPlus.Tests
             vm.SelectedGroupItem = group;
             vm.SaveGroup(1);
             Assert.Contains(vm.ItemsGroups, g => g.Id == group.Id && g.group_name == "Oils");
+            // A group with a parent passes its own checks, as a bound grid asks for them.
+            group.under = 1;
+            Assert.Equal("", group.Error);
 
             AddItem("Coconut oil", group.Id);
             Assert.True(vm.GroupNameExistInItem(group.Id));
