@@ -81,6 +81,26 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
+        public void ReceiptMovedToAnotherDateKeepsOneSettlementAndIsDeletedWhole()
+        {
+            var ravi = AddParty("Ravi", billwise: true);
+            AddBill(ravi, 1, 100);
+            Receipt((ravi, 100)).Save("R");
+            var vm = new VoucherViewModel();
+            vm.onLoad("R");
+            Assert.True(vm.loadVoucher(1, "R"));
+
+            vm.Header.date = vm.Header.date.Value.AddDays(-1);
+            vm.Save("R");
+            Assert.Equal(1, DBHelper.Instance.DbConnection.ExecuteScalar<long>("select count(*) from Invoice_payment where vra_no = '1'"));
+
+            Assert.True(vm.loadVoucher(1, "R"));
+            vm.Header.date = vm.Header.date.Value.AddDays(1);
+            vm.Delete(1, "R");
+            Assert.Equal(0, DBHelper.Instance.DbConnection.ExecuteScalar<long>("select count(*) from Invoice_payment where vra_no = '1'"));
+        }
+
+        [Fact]
         public void JournalWithACashLineIsStoredAsEntered()
         {
             var ravi = AddParty("Ravi");

@@ -375,10 +375,9 @@ namespace InventoryPlus.ViewModel
                             {
                                 conn.Execute("delete from  cashbook where vrano=@vrano and vratype=@vratype", new { vrano = Header.vrano, vratype = type });
                                 // The bill-wise rows have no link to the ledger rows, so they are
-                                // found by voucher number, type and calendar day. Comparing
-                                // through date() keeps the time of day in vra_date from making a
-                                // match fail.
-                                conn.Execute("delete from  Invoice_payment where vra_no=@vrano and date(vra_date)=date(@vradt) and vra_type=@vratype", new { vrano = Header.vrano, vradt = Header.date, vratype = type });
+                                // found by voucher number and type, as the ledger rows are; the
+                                // date on screen may have been changed since they were saved.
+                                conn.Execute("delete from  Invoice_payment where vra_no=@vrano and vra_type=@vratype", new { vrano = Header.vrano, vratype = type });
                             }
                             if (type == "R")
                             {
@@ -590,10 +589,10 @@ namespace InventoryPlus.ViewModel
                 using (IDbConnection conn = new SQLiteConnection(DBHelper.Instance.ConnectionString))
                 {
                     conn.Open();
-                    // These deletes use the header's number and date, not the Number argument, and
-                    // they run without a transaction.
+                    // These deletes use the header's number, not the Number argument, and they run
+                    // without a transaction.
                     conn.Execute("delete from  cashbook where vrano=@vrano and vratype=@vratype", new { vrano = Header.vrano, vratype = type });
-                    conn.Execute("delete from  Invoice_payment where vra_no=@vrano and date(vra_date)=date(@vradt) and vra_type=@vratype", new { vrano = Header.vrano, vradt = Header.date, vratype = type });
+                    conn.Execute("delete from  Invoice_payment where vra_no=@vrano and vra_type=@vratype", new { vrano = Header.vrano, vratype = type });
                 }
                 onLoad(type);
             }
