@@ -630,7 +630,7 @@ namespace InventoryPlus.Library
             string strBackupFolder = "";
             Backup_details bckp = DBHelper.Instance.DbConnection.GetList<Backup_details>().FirstOrDefault();
             ;
-            if (bckp != null && bckp.autobackup == true || IsForcedBackup)
+            if (bckp != null && (bckp.autobackup == true || IsForcedBackup))
             {
                 // Frequency 0, 1 and 2 make the next backup due 1, 7 or 14 days after the last
                 // one. Any other value, or no previous backup, leaves the captured start time,
