@@ -226,27 +226,31 @@ namespace InventoryPlus.View
 
                 byte[] result = client.UploadFile(ConfigurationManager.AppSettings["ContactURL"] + "?count=1&from=" + Uri.EscapeDataString(this.txtFromEmail.Text) + "&subject=" + Uri.EscapeDataString(this.txtSubject.Text ?? string.Empty), "POST", AttachmentFile);
                 string strResult = System.Text.Encoding.UTF8.GetString(result, 0, result.Length);
-                // Cleanup happens only on this exact reply text; any other reply still shows the
-                // success message below but leaves the files on disk.
+                // Cleanup and the success message happen only on this exact reply text; any other
+                // reply is passed on as an error and leaves the files on disk.
                 if (strResult == "File Sent Successfully.")
                 {
                     File.Delete(AttachmentFile);
                     File.Delete(messageLocation);
                     foreach (var attachment in this.AttachmentColl)
                     {
-                        // Only files whose folder is part of the logs path are deleted, so the
-                        // user's own attachments from elsewhere are left alone.
-                        if(logLocation.Contains(attachment.Path))
+                        // Only files from the logs folder itself are deleted, so the user's own
+                        // attachments from elsewhere are left alone.
+                        if(logLocation == attachment.Path + "\\")
                         {
                             File.Delete(attachment.Path + "\\" + attachment.Filename);
                         }
                     }
                 }
+                else
+                    throw new WebException(strResult);
                 MessageBox.Show("Contacted InventoryPlus team successfully!! \nTeam will get back to you soon", MessageResources.Message);
             }
             catch (Exception)
             {
                 MessageBox.Show("Internet connection is required or there might be some other network issues ", "Unable to reach InventoryPlus team");
+                // The Send handler must not take a failed upload as sent.
+                throw;
             }
         }
 
