@@ -147,15 +147,14 @@ namespace InventoryPlus.Views.Others
                     item.company = InventoryPlus.Library.Utility.Instance.CompanySettings.name;
                     item.phone = InventoryPlus.Library.Utility.Instance.CompanySettings.phone;
 
-                    // Every label copies the first item in the collection. Its barcode is
-                    // overwritten in place on that shared item object.
+                    // Every label copies the first item in the collection, with a sample barcode;
+                    // the shared item object itself is left as it is.
                     Business.Entities.Entities.Items selectedItem = InventoryPlus.Library.Utility.Instance.ItemsColl.FirstOrDefault();
                     if (selectedItem != null && selectedItem.name != null && selectedItem.name.Length > 0)
                     {
-                        selectedItem.barcode = "123445678";
                         item.rate = InventoryPlus.Library.Utility.Instance.CompanySettings.Currency_Formal_Name + " " + selectedItem.selling_rate.GetValueOrDefault(0).ToString("N");
                         item.name = selectedItem.name;
-                        item.barcode = selectedItem.barcode;
+                        item.barcode = "123445678";
                     }
                     items.Add(item);
                 }
