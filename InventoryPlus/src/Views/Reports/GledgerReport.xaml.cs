@@ -78,8 +78,7 @@ namespace InventoryPlus.Views.Reports
 
             string SelectedCulture = System.Threading.Thread.CurrentThread.CurrentCulture.Name;
             // Switches an ar-SA session to en-GB while the ledger is queried, and restores ar-SA
-            // after the grid data is fetched. If the party filter returns early below, the restore
-            // step is skipped and the thread stays in en-GB.
+            // after the grid data is fetched, also when the party filter returns early below.
             if (SelectedCulture == "ar-SA")
             { UiServices.SetCulture("en-GB"); }
 
@@ -119,7 +118,11 @@ namespace InventoryPlus.Views.Reports
             {
                 //if null return
                 if (cmbParty.SelectedItem == null)
+                {
+                    if (SelectedCulture == "ar-SA")
+                    { UiServices.SetCulture(SelectedCulture); }
                     return;
+                }
 
                 List<long> PartyList = new List<long>();
                 PartyList.Add(Convert.ToInt64(cmbParty.EditValue));
@@ -321,9 +324,9 @@ namespace InventoryPlus.Views.Reports
         {
             chkFilterByParty.IsChecked = true;
 
-            // The cast assumes the selected item is a Heads instance. Choosing a party outside
-            // group 19 hides the reconcile panel and shows the ledger grid again.
-            if ((cmbParty.SelectedItem as Business.Entities.Entities.Heads).Group_Id != 19)
+            // Choosing a party outside group 19, or clearing the choice, hides the reconcile panel
+            // and shows the ledger grid again.
+            if ((cmbParty.SelectedItem as Business.Entities.Entities.Heads)?.Group_Id != 19)
             {
                 btnReconsile.IsEnabled = false;
                 pnlReconcile.Visibility = Visibility.Collapsed;
