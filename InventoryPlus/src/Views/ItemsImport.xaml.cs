@@ -307,7 +307,7 @@ namespace InventoryPlus.Views
                     }                    
                 }
               
-               // The grid is bound and the buttons are enabled before the error throw below, so
+               // The grid is bound and the buttons are enabled before the error message below, so
                // rows that did load stay visible.
                bindItem();
                 if (ImportedItems.Count() > 0)
@@ -317,8 +317,9 @@ namespace InventoryPlus.Views
                 }
                 if (error > 0)
                 {
-                    // This throw escapes the click handler after the preview is already shown.
-                    throw new Exception("Import Failed with exception");
+                    // Shown after the preview, so the rows that did load can still be saved.
+                    MessageBox.Show("Import Failed with exception", LocalResources.MessageResources.Message, MessageBoxButton.OK);
+                    return;
                 }
 
                 ImportProgress("Click on Save button to start loaded Items import");
