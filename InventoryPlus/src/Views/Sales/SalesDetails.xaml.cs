@@ -146,7 +146,7 @@ namespace InventoryPlus.Views.Sales
                     if (Vm.CustomfieldCustomerColl.Where(s => s.label == itm.label).Count() > 0)
                     {
                         // When several customer fields share a label, the first one found wins.
-                        setSalesHeaderFromCustomer(Vm.CustomfieldCustomerColl.Where(s => s.label == itm.label).FirstOrDefault().Id);
+                        setSalesHeaderFromCustomer(Vm.CustomfieldCustomerColl.Where(s => s.label == itm.label).FirstOrDefault().Id, itm.Id);
                     }
                 }
 
@@ -157,39 +157,40 @@ namespace InventoryPlus.Views.Sales
         /// set the sales header from customer value only if Customfield label is same in customer and sales header
         /// </summary>
         /// <param name="custField"></param>
+        /// <param name="headerField"></param>
 
-        void setSalesHeaderFromCustomer(long custField)
+        void setSalesHeaderFromCustomer(long custField, long headerField)
         {
             // A value is copied only into a header field that is still blank, so a value the user
-            // already typed is kept. The copy reads the customer field with the same number as the
-            // matched customer field Id.
-            if (custField == 1 && string.IsNullOrWhiteSpace(Vm.SelectedSalesHeader.fld1))
+            // already typed is kept. The matched customer field's value goes into the header field
+            // that has the same label.
+            string value = new[] { Vm.SelectedCustomer.fld1, Vm.SelectedCustomer.fld2, Vm.SelectedCustomer.fld3, Vm.SelectedCustomer.fld4, Vm.SelectedCustomer.fld5 }[custField - 1];
+            if (headerField == 1 && string.IsNullOrWhiteSpace(Vm.SelectedSalesHeader.fld1))
             {
-                Vm.SelectedSalesHeader.fld1 = Vm.SelectedCustomer.fld1;
+                Vm.SelectedSalesHeader.fld1 = value;
             }
-            if (custField == 2 && string.IsNullOrWhiteSpace(Vm.SelectedSalesHeader.fld2))
+            if (headerField == 2 && string.IsNullOrWhiteSpace(Vm.SelectedSalesHeader.fld2))
             {
-                Vm.SelectedSalesHeader.fld2 = Vm.SelectedCustomer.fld2;
+                Vm.SelectedSalesHeader.fld2 = value;
             }
-            if (custField == 3 && string.IsNullOrWhiteSpace(Vm.SelectedSalesHeader.fld3))
+            if (headerField == 3 && string.IsNullOrWhiteSpace(Vm.SelectedSalesHeader.fld3))
             {
-                Vm.SelectedSalesHeader.fld3 = Vm.SelectedCustomer.fld3;
-            }
-
-            if (custField == 4 && string.IsNullOrWhiteSpace(Vm.SelectedSalesHeader.fld4))
-            {
-                Vm.SelectedSalesHeader.fld4 = Vm.SelectedCustomer.fld4;
+                Vm.SelectedSalesHeader.fld3 = value;
             }
 
-            if (custField == 5 && string.IsNullOrWhiteSpace(Vm.SelectedSalesHeader.fld5))
+            if (headerField == 4 && string.IsNullOrWhiteSpace(Vm.SelectedSalesHeader.fld4))
             {
-                Vm.SelectedSalesHeader.fld5 = Vm.SelectedCustomer.fld5;
+                Vm.SelectedSalesHeader.fld4 = value;
+            }
+
+            if (headerField == 5 && string.IsNullOrWhiteSpace(Vm.SelectedSalesHeader.fld5))
+            {
+                Vm.SelectedSalesHeader.fld5 = value;
             }
         }
         /// <summary>
         /// Switching between sale and return with lines already entered asks for confirmation.
-        /// Answering No leaves the type unchanged and skips Refresh, though the radio button itself
-        /// has already changed.
+        /// Answering No leaves the type unchanged, checks its radio button again and skips Refresh.
         /// </summary>
         private void rbtn_Click(object sender, RoutedEventArgs e)
         {
@@ -203,6 +204,7 @@ namespace InventoryPlus.Views.Sales
                         if (MessageBox.Show(LocalResources.MessageResources.Refresh_Screen, LocalResources.MessageResources.Message,
                                  MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                         {
+                            rbtnSalesReturn.IsChecked = true;
                             return;
                         }
                     }
@@ -231,6 +233,7 @@ namespace InventoryPlus.Views.Sales
                         if (MessageBox.Show(LocalResources.MessageResources.Refresh_Screen, LocalResources.MessageResources.Message,
                                                         MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                         {
+                            rbtnSales.IsChecked = true;
                             return;
                         }
 
