@@ -137,10 +137,11 @@ namespace InventoryPlus.Views
         /// </summary>
         private void RefreshScreen()
         {
-            // The suggested code is the list count plus one, so with 12 suppliers the new code is
-            // "13"; after deletions it can equal an existing code.
-            if (Vm.UserType == UserTypes.Trader) this.Vm.SelectedItem = new Heads() { Group_Id = Instance.TradeCreditor, interstate_party = false, ob = 0, obtype = "CR", cust_code = (this.Vm.TranderColl.Count() + 1).ToString(), Balance_bybill = false };
-            if (Vm.UserType == UserTypes.Customer) this.Vm.SelectedItem = new Heads() { Group_Id = Instance.TradeDebtor, interstate_party = false, ob = 0, obtype = "DB", cust_code = (this.Vm.TranderColl.Count() + 1).ToString(), Balance_bybill = false };
+            // The suggested code is one past the highest numeric code in the list, so with codes up
+            // to "13" the new code is "14", also after deletions.
+            string nextCode = (this.Vm.TranderColl.Select(s => long.TryParse(s.cust_code, out long code) ? code : 0).DefaultIfEmpty(0).Max() + 1).ToString();
+            if (Vm.UserType == UserTypes.Trader) this.Vm.SelectedItem = new Heads() { Group_Id = Instance.TradeCreditor, interstate_party = false, ob = 0, obtype = "CR", cust_code = nextCode, Balance_bybill = false };
+            if (Vm.UserType == UserTypes.Customer) this.Vm.SelectedItem = new Heads() { Group_Id = Instance.TradeDebtor, interstate_party = false, ob = 0, obtype = "DB", cust_code = nextCode, Balance_bybill = false };
             // Clears the grid selection so the blank record is not tied to a row.
             this.grdTraders.SelectedItem = null;
             btnSelectImage.Visibility = System.Windows.Visibility.Hidden;
