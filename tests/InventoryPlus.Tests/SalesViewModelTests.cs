@@ -120,6 +120,19 @@ namespace InventoryPlus.Tests
         });
 
         [Fact]
+        public void RateWithNoTaxChosenIsPricedWithoutTax() => OnScreen(() =>
+        {
+            var soap = NewItem("Soap", 20, 5);
+            soap.item_rates[0].tax_Id = null;
+            var vm = OpenSales();
+
+            var line = AddLine(vm, soap, 1);
+
+            Assert.Equal(20, line.rate);
+            Assert.Equal(0, line.vat_per);
+        });
+
+        [Fact]
         public void SwitchingTheBillTypeStartsTheNewBillOnTheFirstCustomer() => OnScreen(() =>
         {
             var ravi = AddParty("Ravi");

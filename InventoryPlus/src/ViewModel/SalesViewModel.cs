@@ -994,7 +994,7 @@ namespace InventoryPlus.ViewModel
             var itmPrice = Utility.Instance.getItemRate(selectedItem, Price_Id);
             sv.rate = itmPrice.rate.GetValueOrDefault();
             sv.mrp = sv.rate;
-            sv.vat_per = TaxInformationsColl.Where(s => s.Id == itmPrice.tax_Id).FirstOrDefault().percentage.GetValueOrDefault(0);
+            sv.vat_per = TaxInformationsColl.Where(s => s.Id == itmPrice.tax_Id).FirstOrDefault()?.percentage ?? 0;
             sv.tax_included = itmPrice.is_tax_inclusive;
             if (itmPrice.discount_amt.GetValueOrDefault(0) > 0)
             {
