@@ -153,6 +153,7 @@ namespace InventoryPlus.Views
                                 continue;
                             }
 
+                            values[1] = values[1].Replace("\"", "");
                             if (values[1] == null || values[1].Length == 0)
                             {
                                 ImportProgress(String.Format("Item {0}, Group is required field, select group before save ", values[0]));
