@@ -1289,9 +1289,8 @@ namespace InventoryPlus
 
                                 //fill item_rates and tax_head ids
                                 var result = dbConn.Query("select Id, mrp,selling_rate,ifnull(vat,0) as vat,discount, discount_per, discount_max_amt from Items").ToList();
-                                // This builds one Item_rates row per item. The inner catch
-                                // swallows a failure for a single item: that item gets no row, the
-                                // others continue, and the step still commits.
+                                // This builds one Item_rates row per item. A failure for any item
+                                // is passed on, so the whole step is rolled back as below.
                                 foreach (var item in result)
                                 {
                                     try
@@ -1319,8 +1318,7 @@ namespace InventoryPlus
                                     }
                                     catch (Exception)
                                     {
-
-
+                                        throw;
                                     }
                                 }
                                 dbConn.Execute(@"CREATE TABLE Reports_Info (
